@@ -1,0 +1,12 @@
+namespace Garlario.At.Common
+{
+	/// <summary>
+	/// The numbers follow declaration order; the lower-case names are what ToString returns.
+	/// </summary>
+	public enum NqType
+	{
+		quantify,
+		labeling,
+		none
+	}
+}

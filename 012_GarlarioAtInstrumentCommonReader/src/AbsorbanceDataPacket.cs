@@ -1,0 +1,125 @@
+using System;
+using System.Text;
+using System.IO;
+
+using Garlario.At.Common.Data;
+
+namespace Garlario.At.Instrument.Common.Reader
+{
+    /// <summary>
+    /// Basic packet structure for Absorbance data (after Ratio calculation in embedded code)
+    /// </summary>
+    public struct AbsorbanceDataPacket : IAbsorbanceDataPacket
+    {
+		public ushort labelNumber;
+		public ushort exWavelength;
+		public AbsorbanceDataItem[] dataItems;
+
+		#region IAbsorbanceDataPacket Properties
+		
+		public ushort LabelNumber
+		{
+			get { return labelNumber; }
+			set { labelNumber = value; }
+		}
+		
+		public ushort ExWavelength
+		{
+			get { return exWavelength; }
+			set { exWavelength = value; }
+		}
+		
+		public AbsorbanceDataItem[] DataItems
+		{
+			get { return dataItems; }
+		}
+		
+		#endregion IAbsorbanceDataPacket Properties
+		
+ 		/// <summary>
+ 		/// No item count is written, so the reader infers it from the stream length. dataItems must
+ 		/// be non-null or this throws.
+ 		/// </summary>
+ 		public void ToBinary(BinaryWriter binWriter)
+		{
+			//currently corporate for little endian
+			binWriter.Write(Endian.Reverse(labelNumber));
+			binWriter.Write(Endian.Reverse(exWavelength));
+            foreach (AbsorbanceDataItem dataItem in dataItems)
+                dataItem.ToBinary(binWriter);
+		}
+		
+		public byte[] ToBinary()
+		{
+			MemoryStream memStream;
+			BinaryWriter binWriter;
+
+			memStream = new MemoryStream();
+			binWriter = new BinaryWriter(memStream);
+			
+			ToBinary(binWriter);
+			// convert to array and save in variable
+			return memStream.ToArray();
+		}
+
+		/// <summary>
+		/// Items take every remaining byte, so this packet must end its stream.
+		/// </summary>
+		public void FromBinary(BinaryReader binReader)
+		{
+			// currently corporate little endian
+		 	labelNumber     = Endian.Reverse(binReader.ReadUInt16());
+			exWavelength    = Endian.Reverse(binReader.ReadUInt16());
+            dataItems       = AbsorbanceDataItem.ArrayFromBinary(binReader);	
+		}
+		
+		public void FromBinary(byte[] binArray)
+		{
+			MemoryStream memStream;
+			BinaryReader binReader;
+
+			memStream = new MemoryStream(binArray);
+            binReader = new BinaryReader(memStream);
+
+            FromBinary(binReader);
+		}
+		
+		/// <summary>
+		/// Takes the interface, so any packet exposing these properties can be formatted. A null
+		/// DataItems throws.
+		/// </summary>
+		public static string GetDebugDescription(IAbsorbanceDataPacket oDataPacket,
+            string sDelimiter, AbsorbanceDataItem.ConvertTickerDelegate oTickerConverter)
+		{
+			StringBuilder stringBuilder;
+			stringBuilder = new StringBuilder();
+			stringBuilder.Append("Abs Datas: ");
+			stringBuilder.Append(sDelimiter); 
+			stringBuilder.AppendFormat("Label={0}", oDataPacket.LabelNumber);
+			stringBuilder.Append(sDelimiter); 
+			stringBuilder.AppendFormat("ExWL={0}", oDataPacket.ExWavelength);
+			stringBuilder.Append(sDelimiter); 
+			stringBuilder.Append("Data: ");
+
+			
+			foreach(AbsorbanceDataItem oDataItem in oDataPacket.DataItems)
+			{
+				if (oTickerConverter != null)
+				{
+					stringBuilder.Append(sDelimiter);
+					stringBuilder.AppendFormat("MeasCount={0}, RefCount={1}, Ticker(ms)={2}", 
+						oDataItem.measCount, oDataItem.refCount,
+						oTickerConverter(oDataItem.tickerOverflows, oDataItem.tickerCounter));
+				}
+				else
+				{
+                    stringBuilder.Append(sDelimiter);
+					stringBuilder.AppendFormat("MeasCount={0}, RefCount={1}, Ticker={2}, TickerOverflows={3}", 
+						oDataItem.measCount, oDataItem.refCount, 
+						oDataItem.tickerCounter, oDataItem.tickerOverflows);
+				}
+			}
+			return stringBuilder.ToString();
+		}
+	}
+}

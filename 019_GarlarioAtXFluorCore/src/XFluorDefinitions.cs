@@ -1,0 +1,10 @@
+namespace Garlario.At.XFluor.Core {
+    public enum XFluorDeviceEvent : int {
+        /// <summary>
+        /// Zero is the only event value defined here.
+        /// </summary>
+        NqBlanking = 0
+    }
+
+    public delegate void StartBlankingHandler();
+}
