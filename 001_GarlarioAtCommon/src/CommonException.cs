@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace Garlario.At.Common
 {
     [Serializable()]
-    public class CommonException : Garlario.At.GarlarioException
+    public class CommonException : GarlarioException
     {
 		/// <summary>
 		/// Shared by every instance; while it is null, Log and LogAdvancedInfo write nothing.

@@ -1,5 +1,4 @@
 using log4net;
-using Microsoft.Office.Interop.Excel;
 
 namespace Garlario.At.Common
 {

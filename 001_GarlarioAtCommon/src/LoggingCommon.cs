@@ -62,24 +62,24 @@ namespace Garlario.At.Common
         /// Adds a header line with the element count above the dump, for example "Memory Dump: 16
         /// byte(s)" followed by a newline.
         /// </summary>
-        private string GetDump(byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        private string GetDump(byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             // ShowAscii applies only to byte dumps; the int and double dumps below do not take it.
-            string sDump = Data.BinaryDump.Dump(arrBytes, offset, count, dumpType, columns, " ", m_bShowAscii);
+            string sDump = BinaryDump.Dump(arrBytes, offset, count, dumpType, columns, " ", m_bShowAscii);
             string sDumpMessage = string.Format(m_sMemoryDumpMask + Environment.NewLine, count);
             return sDumpMessage + sDump;
         }
 
-        private string GetDump(int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        private string GetDump(int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
-            string sDump = Data.BinaryDump.Dump(arrData, offset, count, columns, dumpType, " ");
+            string sDump = BinaryDump.Dump(arrData, offset, count, columns, dumpType, " ");
             string sDumpMessage = string.Format(m_sIntegerDumpMask + Environment.NewLine, count);
             return sDumpMessage + sDump;
         }
 
-        private string GetDump(double[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        private string GetDump(double[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
-            string sDump = Data.BinaryDump.Dump(arrData, offset, count, columns, dumpType, " ");
+            string sDump = BinaryDump.Dump(arrData, offset, count, columns, dumpType, " ");
             string sDumpMessage = string.Format(m_sDoubleDumpMask + Environment.NewLine, count);
             return sDumpMessage + sDump;
         }
@@ -94,13 +94,13 @@ namespace Garlario.At.Common
             m_oLogger.Debug(message, ex);
         }
 
-        public void DebugDump(byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void DebugDump(byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             m_oLogger.Debug(dump);
         }
 
-        public void DebugDump(object message, byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void DebugDump(object message, byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             // The message goes before the dump as "{0} : {1}"; a null message throws on ToString
@@ -109,26 +109,26 @@ namespace Garlario.At.Common
             m_oLogger.Debug(sDumpMessage);
         }
 
-        public void DebugDump(int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void DebugDump(int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Debug(dump);
         }
 
-        public void DebugDump(object message, int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void DebugDump(object message, int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Debug(sDumpMessage);
         }
 
-        public void DebugDump(double[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void DebugDump(double[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Debug(dump);
         }
 
-        public void DebugDump(object message, double[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void DebugDump(object message, double[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
@@ -145,43 +145,65 @@ namespace Garlario.At.Common
             m_oLogger.Info(message, ex);
         }
 
-        public void InfoDump(byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void InfoDump(byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             m_oLogger.Info(dump);
         }
 
-        public void InfoDump(object message, byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void InfoDump(object message, byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Info(sDumpMessage);
         }
 
-        public void InfoDump(int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void InfoDump(int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Info(dump);
         }
 
-        public void InfoDump(object message, int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void InfoDump(object message, int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Info(sDumpMessage);
         }
 
-        public void InfoDump(double[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void InfoDump(double[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Info(dump);
         }
 
-        public void InfoDump(object message, double[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void InfoDump(object message, double[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Info(sDumpMessage);
+        }
+
+        // Short forms of the info dumps: the whole array or a part of it, integers as DecInt32,
+        // 12 columns.
+        public void InfoDump(object message, int[] arrData)
+        {
+            InfoDump(message, arrData, 0, arrData.Length, DumpType.DecInt32, 12);
+        }
+
+        public void InfoDump(object message, int[] arrData, int offset, int count)
+        {
+            InfoDump(message, arrData, offset, count, DumpType.DecInt32, 12);
+        }
+
+        public void InfoDump(object message, int[] arrData, int offset, int count, DumpType dumpType)
+        {
+            InfoDump(message, arrData, offset, count, dumpType, 12);
+        }
+
+        public void InfoDump(object message, double[] arrData, int offset, int count, DumpType dumpType)
+        {
+            InfoDump(message, arrData, offset, count, dumpType, 12);
         }
 
         public void Warn(object message)
@@ -194,26 +216,26 @@ namespace Garlario.At.Common
             m_oLogger.Warn(message, ex);
         }
 
-        public void WarnDump(byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void WarnDump(byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             m_oLogger.Warn(dump);
         }
 
-        public void WarnDump(object message, byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void WarnDump(object message, byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Warn(sDumpMessage);
         }
 
-        public void WarnDump(int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void WarnDump(int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Warn(dump);
         }
 
-        public void WarnDump(object message, int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void WarnDump(object message, int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
@@ -230,26 +252,26 @@ namespace Garlario.At.Common
             m_oLogger.Error(message, ex);
         }
 
-        public void ErrorDump(byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void ErrorDump(byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             m_oLogger.Error(dump);
         }
 
-        public void ErrorDump(object message, byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void ErrorDump(object message, byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Error(sDumpMessage);
         }
 
-        public void ErrorDump(int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void ErrorDump(int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Error(dump);
         }
 
-        public void ErrorDump(object message, int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void ErrorDump(object message, int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
@@ -266,26 +288,26 @@ namespace Garlario.At.Common
             m_oLogger.Fatal(message, ex);
         }
 
-        public void FatalDump(byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void FatalDump(byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             m_oLogger.Fatal(dump);
         }
 
-        public void FatalDump(object message, byte[] arrBytes, int offset, int count, Data.BinaryDumpType dumpType, int columns)
+        public void FatalDump(object message, byte[] arrBytes, int offset, int count, BinaryDumpType dumpType, int columns)
         {
             string dump = GetDump(arrBytes, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);
             m_oLogger.Fatal(sDumpMessage);
         }
 
-        public void FatalDump(int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void FatalDump(int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             m_oLogger.Fatal(dump);
         }
 
-        public void FatalDump(object message, int[] arrData, int offset, int count, Data.DumpType dumpType, int columns)
+        public void FatalDump(object message, int[] arrData, int offset, int count, DumpType dumpType, int columns)
         {
             string dump = GetDump(arrData, offset, count, dumpType, columns);
             string sDumpMessage = string.Format(m_sTextDumpMask, message.ToString(), dump);

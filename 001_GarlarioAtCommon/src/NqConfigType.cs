@@ -28,6 +28,22 @@ namespace Garlario.At.Common
 		/// <summary>
 		/// MarkerType1 + MarkerType2
 		/// </summary>
-		MarkerTypeAny = MarkerType1 + MarkerType2
+		MarkerTypeAny = MarkerType1 + MarkerType2,
+		/// <summary>
+		/// markers of the labeling steps
+		/// </summary>
+		Quench_Marker = 1<<3,
+		Dissoc_Marker = 1<<4,
+		/// <summary>
+		/// samples of the quantification steps
+		/// </summary>
+		Standard = 1<<5,
+		FluorescenceIntensity = 1<<6,
+		FluorescenceConcentration = 1<<7,
+		NucleicAcidGeneral = 1<<8,
+		// Spellings other parts use.
+		Unknown = None,
+		Sample = SampleType,
+		Marker = MarkerType1
 	};
 }

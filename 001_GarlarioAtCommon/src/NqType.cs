@@ -7,6 +7,10 @@ namespace Garlario.At.Common
 	{
 		quantify,
 		labeling,
-		none
+		none,
+		// Spellings other parts use.
+		Quantification = quantify, Quantify = quantify, Single = quantify,
+		Labeling = labeling, sscDNA = labeling,
+		Unknown = none
 	}
 }

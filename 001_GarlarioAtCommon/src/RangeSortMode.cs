@@ -12,6 +12,14 @@ namespace Garlario.At.Common
 		/// <summary>
 		/// the list of values will not be sorted
 		/// </summary>
-		Unsorted
+		Unsorted,
+		/// <summary>
+		/// same as Unsorted: order and duplicates are kept
+		/// </summary>
+		None = Unsorted,
+		/// <summary>
+		/// same as Unsorted: order and duplicates are kept
+		/// </summary>
+		Maintain = Unsorted
 	}
 }

@@ -102,7 +102,12 @@ namespace Garlario.At.Common
 		/// that is displayed as decimal values of 
 		/// double type.
 		/// </summary>
-		DecDouble = 9
+		DecDouble = 9,
+		// Spellings other parts use for the same formats.
+		INTEGER = DecInt32, IntegerData = DecInt32, IntergerType = DecInt32, Decimal = DecInt32, DumpInt = DecInt32,
+		Format = DecInt32, Matrix = DecInt32, Array = DecInt32, CSVWithIndex = DecInt32, BYTE = DecInt32,
+		HEX = HexInt32, DUMP_HEX = HexInt32,
+		DoubleData = DecDouble, DoubleFixed = DecDouble, CSVWithIndexDouble = DecDouble, DUMP_SCIENTIFIC = DecDouble
 	}
 
 	/// <summary>
@@ -129,6 +134,8 @@ namespace Garlario.At.Common
 		/// dump records using a eight byte data format 
 		/// that is displayed as hexadecimal values.
 		/// </summary>
-		HexInt64 = 8
+		HexInt64 = 8,
+		// Spellings other parts use for the byte dump.
+		Hex = HexByte, Dump = HexByte
 	}
 }

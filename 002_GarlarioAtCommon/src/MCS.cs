@@ -173,7 +173,7 @@ namespace Garlario.At.Common
                 {
                     // Releasing the wrapper frees the COM server straight away instead of waiting
                     // for the runtime wrapper to be finalised.
-                    Marshal.ReleaseComObject(m_oMCS);
+                    if (Marshal.IsComObject(m_oMCS)) Marshal.ReleaseComObject(m_oMCS);
                 }
 
                 m_oMCS = null;
@@ -386,12 +386,9 @@ namespace Garlario.At.Common
             try
             {
 
-                // The third argument makes a missing ProgID registration throw instead of
-                // returning null, so the failure is logged and rethrown below.
-                oMSG = Type.GetTypeFromProgID(sProgID, null, true);
-
-                // Get instance of MCSLIb component.
-                m_oMCS = (MsgSrv)Activator.CreateInstance(oMSG);
+                // Get instance of MCSLIb component by its ProgID; a missing server throws, so the
+                // failure is logged and rethrown below.
+                m_oMCS = (MsgSrv)Microsoft.VisualBasic.Interaction.CreateObject(sProgID, "");
 
                 // Create a connection to MCS.
                 m_oCookie = (LogOnCookie)m_oMCS.LogOn(LogOnName, this);

@@ -252,6 +252,38 @@ namespace Garlario.At.Common.Results
 			#endregion
 		}
 
+		// The action names the result output compares the first key with; each is the ActionTag
+		// the measurement server sends.
+		public const string ACTION_CYCLE_START = ActionTag.CYCLE_START;
+		public const string ACTION_CYCLE_WAIT_FOR_DURATION = ActionTag.CYCLE_WAIT;
+		public const string ACTION_WAIT_FOR_DURATION = ActionTag.WAIT;
+		public const string ACTION_WAIT_FOR_TEMPERATURE = ActionTag.TEMPERATURE_WAIT;
+		public const string ACTION_LABEL_START = ActionTag.LABEL_START;
+		public const string ACTION_MEAS_SHAKING = ActionTag.SHAKING;
+		public const string ACTION_DISPENSE = ActionTag.DISPENSE;
+		public const string ACTION_INJECT = ActionTag.INJECT;
+		public const string ACTION_REFILL = ActionTag.REFILL;
+		public const string ACTION_GFACTOR_MEASUREMENT_START = ActionTag.GFACTOR_MEASUREMENT_START;
+		public const string ACTION_GFACTOR_OPTIMIZING_START = ActionTag.GFACTOR_OPTIMIZING_START;
+		public const string ACTION_BARCODE = ActionTag.BARCODE;
+		public const string ACTION_BARCODE_READER = ActionTag.BARCODE_READER;
+		public const string ACTION_BARCODE_STACKER = ActionTag.BARCODE_STACKER;
+		public const string ACTION_INCUBATION_STARTED = ActionTag.INCUBATION_STARTED;
+		public const string ACTION_MEASUREMENT_FINISHED = ActionTag.MEASUREMENT_FINISHED;
+		public const string ACTION_CUVETTE_START = ActionTag.CUVETTE_START;
+		public const string ACTION_CUVETTE_RUN = ActionTag.CUVETTE_RUN;
+		public const string ACTION_CUVETTE_END = ActionTag.CUVETTE_END;
+		public const string ACTION_CUVETTE_CURRENT_FINISHED = ActionTag.CUVETTE_CURRENT_FINISHED;
+		public const string ACTION_PLATE_MEASUREMENT_START_CYCLE = ActionTag.PLATEMEASUREMENT_STARTCYCLE;
+		public const string ACTION_CUSTOM_ACTION = ActionTag.CUSTOM_ACTION;
+		public const string ACTION_MOVEMENT = ActionTag.MOVEMENT;
+		public const string ACTION_TEMPERATURE = ActionTag.TEMPERATURE;
+		public const string ACTION_Z_OPTIMIZING_START = ActionTag.ZOPTIMIZING_START;
+		public const string ACTION_Z_OPTIMIZING_SCAN_START = ActionTag.ZOPTIMIZING_SCAN_START;
+		public const string ACTION_Z_OPTIMIZING_SCAN_END = ActionTag.ZOPTIMIZING_SCAN_END;
+		public const string ACTION_GAIN_OPTIMIZING_START = ActionTag.GAIN_OPTIMIZING_START;
+		public const string ACTION_MIRROR_PREPARED = ActionTag.MIRROR_PREPARED;
+
 		/// <summary>
 		/// Different type tags used 
 		/// </summary>
@@ -1200,7 +1232,13 @@ namespace Garlario.At.Common.Results
 			/// <summary>
 			/// Sent when cuvette measurement data is available
 			/// </summary>
-			Cuvette
+			Cuvette,
+			// Spellings the result output uses.
+			SectionStart = Action,
+			MeasurementActivity = Action,
+			MeasurementAction = Action,
+			InitialSample = Data,
+			NewValue = Data
 		}
 
 		#endregion // End of Public types

@@ -57,6 +57,29 @@ namespace Garlario.At.Common.Results
 		/// Dispensed volume
 		/// </summary>
 		Dispense = 9,
+
+		/// <summary>
+		/// Background of a polarization measurement
+		/// </summary>
+		FP_BACKGROUND = 10,
+		FP_BACKGROUNDTOTAL = 11,
+		/// <summary>
+		/// Extinction minimum / maximum of a scan
+		/// </summary>
+		DATATYPEINFO_EXTINCTIONMINIMUM = 12,
+		DATATYPEINFO_EXTINCTIONMAXIMUM = 13,
+
+		// Spellings of the labels and the outputs for the values above.
+		DATATYPEINFO_SINGLEDATA = None,
+		P_MP = Polarization, FP_VALUE = Polarization, DATATYPEINFO_POLARIZATION = Polarization,
+		R_MR = Anisotropy, FP_ANISOTROPY = Anisotropy, DATATYPEINFO_ANISOTROPY = Anisotropy,
+		IT_IMP = Intensity_Total, FP_INTENSITY_TOTAL = Intensity_Total, DATATYPEINFO_INTENSITY_TOTAL = Intensity_Total,
+		I_IPS = Intensity_Parallel, FP_INTENSITY_PARALLEL = Intensity_Parallel, DATATYPEINFO_INTENSITY_PARALLEL = Intensity_Parallel,
+		I_IPD = Intensity_Perpendicular, FP_INTENSITY_PERPENDICULAR = Intensity_Perpendicular, DATATYPEINFO_INTENSITY_PERPENDICULAR = Intensity_Perpendicular,
+		RD_RDIPS = RawData_Parallel, DATATYPEINFO_RAWDATA_PARALLEL = RawData_Parallel,
+		RD_RDIPD = RawData_Perpendicular, DATATYPEINFO_RAWDATA_PERPENDICULAR = RawData_Perpendicular,
+		CUSTOM3 = Inject,
+		CUSTOM4 = Dispense,
 	}
 
 	/// <summary>
@@ -113,7 +136,26 @@ namespace Garlario.At.Common.Results
 		/// <summary>
 		/// Z-Position setting
 		/// </summary>
-		ZPosition = 11
+		ZPosition = 11,
+
+		/// <summary>
+		/// Marks the end of the corrected values
+		/// </summary>
+		DATAMEANING_AFTERCORRECTIONTERMINATOR = 12,
+
+		// Spellings of the result collector and the outputs for the values above.
+		STANDARD = Sample, MeasurementData = Sample, DATAMEANING_NONE = Sample,
+		BLANK = MeasurementBlank, Blank = MeasurementBlank, DATAMEANING_MEASUREMENTBLANK = MeasurementBlank,
+		REFERENCE = GFactorReference, DATAMEANING_GFACTORREFERENCE = GFactorReference,
+		REFERENCE_BLANK = GFactorBlank, DATAMEANING_GFACTORBLANK = GFactorBlank,
+		GFactorBlankAndBlank = GFactorBlankAndMeasBlank, DATAMEANING_GFACTORBLANKANDMEASBLANK = GFactorBlankAndMeasBlank,
+		INJECTION_PREPARING = Prepare,
+		INJECTION = Inject,
+		DISPENSE = Dispense,
+		CuvetteData = CuvetteSample, DATAMEANING_CORRECTEDDATA = CuvetteSample,
+		DATAMEANING_BLANKMEASUREMENT = CuvetteBlank,
+		CuvetteBlankDataCorrected = CuvetteDiff, DATAMEANING_BLANKCORRECTEDDATA = CuvetteDiff,
+		Z_OPTIMIZATION = ZPosition
 	}
 
 	/// <summary>
@@ -558,6 +600,11 @@ namespace Garlario.At.Common.Results
 		/// Returns the mean time of all GetDataLength() wells
 		/// </summary>
 		double GetMeanTime();
+
+		/// <summary>
+		/// Returns the mean flash time of all GetDataLength() wells (time-resolved measurements)
+		/// </summary>
+		double GetMeanFlashTime();
 
 
 		/// <summary>

@@ -33,6 +33,16 @@ namespace Garlario.At.Common.Results
             Scan3D   = 1,
             Scan     = 2,
             Multilabel = 3,
+            // Spellings of the result collector and the outputs.
+            Well = Single,
+            Wavelength = Multilabel,
+            Emission = Scan, WLScan = Scan, SPECTRAL = Scan,
+            F3d = Scan3D,
+            Lines = 4,
+            Laser = 5,
+            Matrix = 6,
+            Time = 7,
+            TIMERESOLVED = 8,
         }
 
         public Kinetics Kinetic
@@ -47,6 +57,11 @@ namespace Garlario.At.Common.Results
             Endpoint = 0,
             Kinetic = 1,
             WellKinetic = 2,
+            Simple = 3,
+            // Spellings of the result collector and the outputs.
+            Cycle = Endpoint,
+            Time = Kinetic, MEASKINETIC_AUTOMATIC = Kinetic,
+            Well = WellKinetic,
         }
 
         public Views View
@@ -62,6 +77,13 @@ namespace Garlario.At.Common.Results
             List = 1,
             MultipleReadsPerWell = 2,
             Cuvette = 3,
+            Chains = 4,
+            Barcode = 5,
+            // Spellings of the result collector and the outputs ("Graph" has no mapper of its own
+            // and is shown as a matrix).
+            Numeric = Matrix, ExcelSheet = Matrix, ExcelChart = Matrix,
+            ExcelSheetPlateGraph = MultipleReadsPerWell, MULTIPLEREADS = MultipleReadsPerWell, SlowMultiple = MultipleReadsPerWell,
+            Lines = List,
         }
 
         public Shows Show
@@ -75,6 +97,9 @@ namespace Garlario.At.Common.Results
         {
             Measured = 0,
             All = 1,
+            Blanks = 2,
+            Value = All,
+            Samples = Measured,
         }
 
         public Sortings Sorting
@@ -88,6 +113,10 @@ namespace Garlario.At.Common.Results
         {
             ColsOverRows = 0,
             RowsOverCols = 1,
+            Well = 2,
+            Time = 3,
+            UpDown = ColsOverRows,
+            Rowwise = RowsOverCols,
         }
 
         public Rotations Rotation
@@ -101,6 +130,8 @@ namespace Garlario.At.Common.Results
         {
             Row = 0,
             Col = 1,
+            None = Row, Horizontal = Row,
+            Vertical = Col, Rot90 = Col, Rotate90CW = Col,
         }
 
         public DisplayTimes DisplayTime
@@ -115,6 +146,11 @@ namespace Garlario.At.Common.Results
             TimePerCycle = 0,
             TimePerWell = 1,
             NoTime = 2,
+            Absolut = 3,
+            Relative = 4,
+            Equidistant = 5,
+            TimePerMeasurement = TimePerCycle, PerMeasurement = TimePerCycle,
+            PerWell = TimePerWell,
         }
 
         public DisplayCycles DisplayCycle
@@ -128,6 +164,10 @@ namespace Garlario.At.Common.Results
         {
             AllCycles = 0,
             SpecifiedCycles = 1,
+            MeanIntensity = 2,
+            First = 3,
+            All = AllCycles, DISPLAYCYCLE_ALL = AllCycles,
+            FromTo = SpecifiedCycles,
         }
 
         public int FromCycle
@@ -155,6 +195,57 @@ namespace Garlario.At.Common.Results
         {
             None = 0,
             ExValue = 1,
+            MeanValues = ExValue, Wellmean = ExValue, YES = ExValue, Yes = ExValue,
+            NOEXTENDEDVALUE = None,
+        }
+
+        public TriggerModes TrgMode
+        {
+            get { return m_eTrgMode; }
+            set { m_eTrgMode = value; }
+        }
+        private TriggerModes m_eTrgMode = TriggerModes.TRG_PULSE;
+
+        public enum TriggerModes
+        {
+            TRG_PULSE = 0,
+        }
+
+        /// <summary>
+        /// Data series of a time-resolved measurement: its mode and the time intervals per label.
+        /// </summary>
+        public DataSeriesParameters DataSeries
+        {
+            get { return m_oDataSeries; }
+        }
+        private DataSeriesParameters m_oDataSeries = new DataSeriesParameters();
+
+        public class DataSeriesParameters
+        {
+            public enum Modes
+            {
+                ENDPOINT = 0,
+                KINETIC = 1,
+            }
+
+            public Modes Mode = Modes.ENDPOINT;
+            public DataSeriesArea Area = new DataSeriesArea();
+        }
+
+        public class DataSeriesArea
+        {
+            /// <summary>
+            /// One interval per label.
+            /// </summary>
+            public System.Collections.Generic.List<DataSeriesInterval> Intervalls = new System.Collections.Generic.List<DataSeriesInterval>();
+        }
+
+        public class DataSeriesInterval
+        {
+            /// <summary>
+            /// Milliseconds; NaN or not positive: to the end.
+            /// </summary>
+            public double StopTime = double.NaN;
         }
     }
 

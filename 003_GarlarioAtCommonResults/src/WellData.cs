@@ -20,11 +20,11 @@ namespace Garlario.At.Common.Results
     /// m_sTagVALIDATION
     /// ###################################################################
     /// </summary>
-    public class WellData : Garlario.At.Common.IMcsSendable, ICloneable, IDisposable
+    public class WellData : IMcsSendable, ICloneable, IDisposable
     {
         #region constructor
 
-        private WellData ()
+        public WellData ()
         {
         }
 

@@ -8,6 +8,11 @@ namespace Garlario.At.Communication {
         NotWatching,
         Watching,
         StopPending,
-        StartPending
+        StartPending,
+        // The names the state channel manager uses for the same values.
+        Detached = NotWatching,
+        Connected = Watching,
+        Connecting = StopPending,
+        Promote = StartPending
     }
 }

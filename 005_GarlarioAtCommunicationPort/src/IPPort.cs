@@ -154,9 +154,11 @@ namespace Garlario.At.Communication.Port
             udpClient.EnableBroadcast = true;
 
             // Prepare the broadcast "FIND_DEVICES" message. Look for all replies comming back from all subnets for timeout seconds.
-            string sBroadcastAddress = IPAddress.Broadcast.ToString();
-            // Every device answers on UDP port 8000 to the limited broadcast address, so only the
-            // local subnet is reached.
+            // The address comes from the setting IPPortDetectionAddress (the limited broadcast address
+            // 255.255.255.255 reaches the local subnet); without the setting only this machine is asked.
+            string sBroadcastAddress = System.Configuration.ConfigurationManager.AppSettings["IPPortDetectionAddress"]
+                                       ?? IPAddress.Loopback.ToString();
+            // Every device listens on UDP port 8000.
             IPEndPoint endPointBroadCast = new IPEndPoint(IPAddress.Parse(sBroadcastAddress), 8000);
 
             if (endPointBroadCast == null)

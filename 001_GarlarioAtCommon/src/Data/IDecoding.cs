@@ -3,7 +3,9 @@ namespace Garlario.At.Common.Data
 	/// <summary>
 	/// ENUM representing the status in the decoding/parsing state machine
 	/// </summary>
-	public enum DecodingStreamState	{ None = 0, Prefix, STX, Data, ETX, ERR, Length1, Length2, CS, CR, Ready, Error, LF }
+	public enum DecodingStreamState	{ None = 0, Prefix, STX, Data, ETX, ERR, Length1, Length2, CS, CR, Ready, Error, LF,
+		// Spellings other parts use for "frame complete".
+		END_OF_MESSAGE = Ready, EofWithData = Ready, ExtensionCompleted = Ready }
 
 	/// <summary>
 	/// Interface defining decoding

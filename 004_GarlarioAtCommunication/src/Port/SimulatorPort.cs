@@ -136,7 +136,7 @@ namespace Garlario.At.Communication.Port
                 foreach (SimulatorDevice simDevice in m_oDevices)
                 {
                     DeviceOnPort deviceOnPort = new DeviceOnPort();
-                    if (simDevice.GetDeviceOnPort(validator, out deviceOnPort))
+                    if (simDevice.GetDeviceOnPort(validator, ref deviceOnPort))
                     {
                         deviceOnPort.m_sPortType = this.PortType;
                         deviceOnPortList.Add(deviceOnPort);

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using Garlario.At.Common;
+using Garlario.At.Common.Results;
+using Xunit;
+
+namespace Garlario.At.Common.Tests
+{
+	public class ResultsTests
+	{
+		[Fact]
+		public void WellDataXmlRoundTrip()
+		{
+			Guid guid = Guid.NewGuid();
+			WellData well = new WellData(guid);
+			well.WellIdentifiers = new[] { "B3" };
+			well.Rows = new uint[] { 1 };
+			well.Columns = new uint[] { 2 };
+			well.CycleInfo = "2";
+			well.LabelId = 1;
+			well.MeasurementNumber = 5;
+			well.DataName = "Label1";
+			well.DataDictionary.Add(WellData.m_sTagVALUE, new[] { 1234, -5 });
+			well.DataDictionary.Add(WellData.m_sTagVALIDATION, new[] { "", "Err" });
+
+			WellData back = WellData.ParseXml(well.GetXml());
+
+			Assert.Equal(guid, back.Guid);
+			Assert.Equal(new[] { "B3" }, back.WellIdentifiers);
+			Assert.Equal(new uint[] { 1 }, back.Rows);
+			Assert.Equal(new uint[] { 2 }, back.Columns);
+			Assert.Equal("2", back.CycleInfo);
+			Assert.Equal(1, back.LabelId);
+			Assert.Equal(5u, back.MeasurementNumber);
+			Assert.Equal("Label1", back.DataName);
+			Assert.Equal(new[] { 1234, -5 }, back.DataArray);
+			Assert.Equal(new[] { "", "Err" }, back.ValidationArray);
+			Assert.Equal(well.SequenceNumber, back.SequenceNumber);
+		}
+
+		[Fact]
+		public void MeasurementDataXmlRoundTrip()
+		{
+			Guid guid = Guid.NewGuid();
+			MeasurementData data = new MeasurementData(guid);
+			data.Label = "Label1";
+			data.Number = 3;
+			data.Cycles = 2;
+			data.Unit = "OD";
+			data.Temperature = 250;
+			DateTime start = data.StartTime;
+
+			MeasurementData back = MeasurementData.ParseXml(data.GetXml());
+
+			Assert.Equal(guid, back.Guid);
+			Assert.Equal("Label1", back.Label);
+			Assert.Equal(3u, back.Number);
+			Assert.Equal(2, back.Cycles);
+			Assert.Equal("OD", back.Unit);
+			Assert.Equal(250, back.Temperature);
+			Assert.Equal(start.ToUniversalTime().Ticks / TimeSpan.TicksPerSecond, back.StartTime.ToUniversalTime().Ticks / TimeSpan.TicksPerSecond);
+		}
+
+		[Fact]
+		public void MessageSentThroughMcsReachesSubscriberInOrder()
+		{
+			MCS receiver = new MCS();
+			Assert.True(receiver.LogOn("Receiver_" + Guid.NewGuid()));
+			Assert.True(receiver.Subscribe("ReaderData", "", "", "", "", "", 0));
+			List<string> received = new List<string>();
+			receiver.MessageReceivedEvent += (sender, e) => received.Add(e.MsgType + ":" + e.MsgValue);
+
+			MCS sender1 = new MCS();
+			Assert.True(sender1.LogOn("Sender_" + Guid.NewGuid()));
+			List<MCS.AckResult> acks = new List<MCS.AckResult>();
+			sender1.AcknowledgeEvent += (sender, e) => acks.Add(e.AckResult);
+
+			sender1.SendMessage("", "ReaderData", "<first/>", "", "", 0, 2);
+			sender1.PostMessage("", "OtherType", "<ignored/>", "", "", false, 0, 2);
+			sender1.PostMessage("", "ReaderData", "<second/>", "", "", true, 0, 2);
+			sender1.PostMessage(receiver.LogOnName, "ReaderData", "<third/>", "", "", false, 0, 2);
+			sender1.PostMessage("Nobody", "ReaderData", "<not for us/>", "", "", false, 0, 2);
+
+			Assert.Equal(new[] { "ReaderData:<first/>", "ReaderData:<second/>", "ReaderData:<third/>" }, received);
+			Assert.Equal(MCS.AckResult.OK, Assert.Single(acks));
+			sender1.Dispose();
+			receiver.Dispose();
+		}
+	}
+}
