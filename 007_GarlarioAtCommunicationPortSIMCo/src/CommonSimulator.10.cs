@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using Microsoft.VisualBasic;
 using Garlario.At.Common;
 using Garlario.At.Common.Data;
-using Garlario.At.Communication.CommunicationHelp;
 
-using InstrumentStatus = Garlario.At.Instrument.Common.InstrumentStatus;
 
 
 
@@ -327,7 +325,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                             //Mark the selected channels as primed and emulate the prime busy time
                             sa1 = sParams[0].Split(new char[] { '=' });
                             string[] scChannels = sa1[1].Split(Convert.ToChar("|"));
-                            string[] scParams = scChannels[0].Split(Convert.ToChar("&"),StringSplitOptions.RemoveEmptyEntries);
+                            string[] scParams = scChannels[0].Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
                             foreach (string s in scParams)
                             {
                                 var ic = m_InjectorConfiguration.getInjectorChannel(Convert.ToInt32(s));

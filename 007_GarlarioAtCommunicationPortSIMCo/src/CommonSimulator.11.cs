@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Garlario.At.Communication.Common;
 using Garlario.At.Common;
-using Garlario.At.Common.Controls.Dialog;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Instrument.Common;
 using Microsoft.VisualBasic;
@@ -1010,10 +1009,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
             // 3. line
             SetAnswer(sStatus);
             // The device returns to standby between the two abort answers, so the status answer
-            // and the final "TT" line come out in that order.
+            // and the final standby line come out in that order.
             SetStatus(InstrumentStatus.Status.StandyBy);
             // 5. line
-            SetAnswer("TT");
+            SetAnswer(StatusAsString());
         }
 
         private void ProcessCommandSerialRequest(object param)

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using log4net;
 using Garlario.At.Common;
-using Garlario.At.Communication.Port.Common;
-using Garlario.At.Communication.Port.Interface;
 using Garlario.At.Instrument.Common;
 
 namespace Garlario.At.Communication.Port.SIM.Common

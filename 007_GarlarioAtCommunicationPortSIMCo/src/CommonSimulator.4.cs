@@ -491,7 +491,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
 			// One mirror entry per reading setting, all starting as AUTOMATIC.
 			m_sMirror = new string[m_iMaxReadingSettings];
-			Arrays.Generic.Utils.Fill(m_sMirror, "AUTOMATIC");
+			Garlario.At.Common.Arrays.Generic.Utils.Fill(m_sMirror, "AUTOMATIC");
 		}
  
 		/// <summary>

@@ -14,9 +14,6 @@ using Garlario.At.Instrument;
 using Garlario.At.Communication;
 using Garlario.At.FileManagement;
 using Garlario.At.DocumentManagement;
-using Garlario.At.Common.Injector;
-using Garlario.At.Instrument.Common.Auxiliary;
-using Garlario.At.Instrument.Common.Operation;
 
 
 namespace Garlario.At.Communication.Port.SIM.Common

@@ -5,17 +5,12 @@ using System.IO.Ports;
 using log4net;
 using Garlario.At.Common;
 using Garlario.At.Communication.Common;
-using Garlario.At.Communication.Common.Ascii;
-using Garlario.At.Instrument.Common.SIM;
 using Garlario.At.Common.Controls;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Instrument.Common;
 using Microsoft.Win32;
 using Garlario.At.FileManagement;
 using Garlario.At.Communication.Port.SIM.Common;
-using Garlario.At.Common.Result;
-using Garlario.At.Instrument.Common.Vali;
-using Garlario.At.Communication.Common.Data;
 
 namespace Garlario.At.Communication.Port.SIM.Common
 {

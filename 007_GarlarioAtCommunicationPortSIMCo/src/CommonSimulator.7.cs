@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Garlario.At.Common;
 using Garlario.At.FileManagement;
-using Garlario.At.Communication.CommChannel;
 using Garlario.At.Communication.Port.SIM.Common.Properties;
 using Microsoft.VisualBasic;
 using Garlario.At.DocumentManagement;
@@ -251,7 +250,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                         // Keeps only the file name without its folder or ".xml".
                                         // SaveFilterToFile reads this name and the EX/EM type from
                                         // m_sFiltername and its argument.
-                                        m_sFiltername = m_sFiltername.Substring(m_sFiltername.LastIndexOf(@"\") + 1);
+                                        m_sFiltername = Path.GetFileName(m_sFiltername);
                                         m_sFiltername = m_sFiltername.Replace(".xml", "");
                                         SaveFilterToFile(strParams[2]);
                                     }

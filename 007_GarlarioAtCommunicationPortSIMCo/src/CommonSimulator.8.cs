@@ -6,17 +6,10 @@ using System.Xml.XPath;
 using System.IO.Ports;
 using Microsoft.VisualBasic;
 using Garlario.At.Common;
-using Garlario.At.Common.CCSKeyValue_0000400D;
 using Garlario.At.Common.Data;
-using Garlario.At.Common.Trace;
-using Garlario.At.Common.TransferData;
 using Garlario.At.Communication.Common;
 using Garlario.At.FileManagement;
 using Garlario.At.Instrument.Common;
-using Garlario.At.Instrument.Common.Util;
-using Garlario.At.DocumentManagement.Document;
-using Garlario.At.DocumentManagement.Control.Save.Properties;
-using Garlario.At.Communication.InstrumentClocks;
 using log4net;
 
 namespace Garlario.At.Communication.Port.SIM.Common
@@ -39,7 +32,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
             /// <summary>
             /// Waits for command and counts transmitted bytes
             /// </summary>
-            Binary
+            Binary,
+
+            eStringCommand = Text,
+            eBinaryCommand = Binary
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using Garlario.At.Common;
 using Garlario.At.Communication.Common;
 
 using Garlario.At.Communication.Port.SIM.Common.Properties;
-using Garlario.At.Communication.Port.SIM.Common.XML;
 
 namespace Garlario.At.Communication.Port.SIM.Common
 {

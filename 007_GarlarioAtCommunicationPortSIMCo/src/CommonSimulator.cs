@@ -661,9 +661,7 @@ string sKey;
         {
             FormFilterSelection formFilterSelection = new FormFilterSelection(GetFilterList());
             
-            // The selected filter is loaded only when the dialog result is not OK; any other
-            // result, such as closing the dialog, takes the load branch.
-            if (DialogResult.OK != formFilterSelection.ShowDialog())
+            if (DialogResult.OK == formFilterSelection.ShowDialog())
             {
                 m_sFiltername = formFilterSelection.SelectedFilter;
                 

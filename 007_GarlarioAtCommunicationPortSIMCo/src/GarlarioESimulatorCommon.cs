@@ -1012,7 +1012,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
         /// Undefined is the starting value. The values after StandyBy count up from 0, so
         /// PowerDown=1 through BusyInBackground=5, and Message is set to 6 explicitly.
         /// </summary>
-        public enum Status { Undefined = -65535, Cancel = -2, Error = -1, StandyBy = 0, PowerDown, PowerUp, Parked, Busy, BusyInBackground, Message = 6 };
+        public enum Status { Undefined = -65535, Cancel = -2, Error = -1, StandyBy = 0, PowerDown, PowerUp, Parked, Busy, BusyInBackground, Message = 6, eIdle = StandyBy, Ok = StandyBy, eAbsorbanceMeasurement = Busy };
         #endregion public nested types
 
         #region private members

@@ -153,6 +153,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
         case "QQ":
         case "#FUNCTIONS":
         case "?VERSION":
+        case "?SERIAL":
         case "#EXCITATION":
         case "#SHAKING":
         case "EXCITATION":

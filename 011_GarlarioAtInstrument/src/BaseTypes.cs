@@ -13,6 +13,19 @@ namespace Garlario.At.Instrument
     /// </summary>
     public class Error
     {
+        #region Error numbers
+
+        /// <summary>
+        /// Error numbers an instrument (or the simulator) reports as "ERRnnn: text".
+        /// </summary>
+        public const int Communication = 1;
+        public const int InvalidParameter = 3;
+        public const int SimSimuUIErrorGeneralException = 500;
+        public const int SimSimuUIErrorGeneralAbortExternal = 501;
+        public const int SimSimuUIErrorGeneralExceptionExternal = 502;
+
+        #endregion
+
         #region MemberVariables
 
         /// <summary>

@@ -45,3 +45,13 @@ namespace Garlario.At.Instrument
     }
   }
 }
+
+namespace Garlario.At.Instrument
+{
+  /// <summary>
+  /// The instruments of one connection.
+  /// </summary>
+  public class InstrumentsOnPort : System.Collections.Generic.List<InstrumentOnPort>
+  {
+  }
+}

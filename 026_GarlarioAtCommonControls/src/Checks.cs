@@ -71,6 +71,9 @@ namespace Garlario.At.Common.Controls
             m_oGrid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             m_oGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             m_oGrid.BackgroundColor = SystemColors.Window;
+            // A list to look at: the current row is not highlighted.
+            m_oGrid.DefaultCellStyle.SelectionBackColor = SystemColors.Window;
+            m_oGrid.DefaultCellStyle.SelectionForeColor = SystemColors.WindowText;
             Controls.Add(m_oGrid);
         }
 
@@ -142,7 +145,6 @@ namespace Garlario.At.Common.Controls
             {
                 m_oGrid.Rows.Add(m_aSymbols[(int)oItem.ActionSymbol], oItem.m_sKey, oItem.Status, oItem.m_sMessage);
             }
-            m_oGrid.ClearSelection();
         }
 
         protected override void OnLoad(System.EventArgs e)

@@ -705,19 +705,33 @@ namespace Garlario.At.Common.Controls
                 if (m_eColumnCaption != eCaptionType.None)
                 {
                     oFormat.Alignment = StringAlignment.Center;
+                    // A caption that would overlap the one before it is left out.
+                    float fRight = float.MinValue;
                     for (int iColumn = 0; iColumn < m_iColumns; iColumn++)
                     {
+                        string sCaption = Caption(m_eColumnCaption, false, iColumn);
                         float fX = m_oOrigin.X + (m_fFirstX + iColumn * m_fPitchX) * m_fScale;
-                        oGraphics.DrawString(Caption(m_eColumnCaption, false, iColumn), oFont, oBrush, fX, m_oOrigin.Y / 2, oFormat);
+                        float fHalf = oGraphics.MeasureString(sCaption, oFont).Width / 2;
+                        if (fX - fHalf >= fRight + 3f)
+                        {
+                            oGraphics.DrawString(sCaption, oFont, oBrush, fX, m_oOrigin.Y / 2, oFormat);
+                            fRight = fX + fHalf;
+                        }
                     }
                 }
                 if (m_eRowCaption != eCaptionType.None)
                 {
                     oFormat.Alignment = StringAlignment.Far;
+                    float fBottom = float.MinValue;
+                    float fHalf = oFont.GetHeight(oGraphics) / 2;
                     for (int iRow = 0; iRow < m_iRows; iRow++)
                     {
                         float fY = m_oOrigin.Y + (m_fFirstY + iRow * m_fPitchY) * m_fScale;
-                        oGraphics.DrawString(Caption(m_eRowCaption, true, iRow), oFont, oBrush, m_oOrigin.X - 1f, fY, oFormat);
+                        if (fY - fHalf >= fBottom)
+                        {
+                            oGraphics.DrawString(Caption(m_eRowCaption, true, iRow), oFont, oBrush, m_oOrigin.X - 1f, fY, oFormat);
+                            fBottom = fY + fHalf;
+                        }
                     }
                 }
             }

@@ -86,23 +86,6 @@ namespace Garlario.At.Instrument.Common
     #endregion
     #region Exported types
 
-    /// <summary>
-    /// Defines when a synchronized value is read or written: only on request, every time, after a
-    /// timeout, or only when it has changed.
-    /// </summary>
-    public enum ValueSynchronization {
-        Explicit,
-        Always,
-        Timeout,
-        ChangesOnly,
-    }
-    /// <summary>
-    /// The result reports whether the read or write succeeded; on a read, value is updated through
-    /// ref.
-    /// </summary>
-    public delegate bool ReadSynchronizedValue<T>(ref T value);
-    public delegate bool WriteSynchronizedValue<T>(T value);
-
     [Flags]
     public enum ControlMode
     {
@@ -401,6 +384,14 @@ namespace Garlario.At.Instrument.Common
         DownloadBootMode = 4,
         UserControl = 5,
         Aliasname = 6,
+        // Names used by the instrument server for the same methods.
+        FullManual = UserDialog,
+        SearchAndConnect = Manually,
+        LastSettings = LastConnection,
+        DetectMinimal = UserDialogMinimalConnect,
+        DownloadProcess = DownloadBootMode,
+        DetectAuto = UserControl,
+        TypeAndAlias = Aliasname,
     }
 
     /// <summary>
@@ -411,7 +402,9 @@ namespace Garlario.At.Instrument.Common
     public enum MovementFlags : int
     {
         LeftOut = 0, // if device has only one PlateOut function then LeftOut = PlateOut or Out
-        RightOut = 0x0001 // following others for future calls
+        RightOut = 0x0001, // following others for future calls
+        None = LeftOut,
+        ExtRight = RightOut
     }
 
     #endregion

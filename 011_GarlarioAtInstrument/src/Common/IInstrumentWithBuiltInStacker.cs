@@ -2,7 +2,6 @@ using log4net;
 using Garlario.At.Communication.Port;
 using Garlario.At.Common;
 using Garlario.At.Common.Data;
-using Garlario.At.Communication.Common.States;
 
 namespace Garlario.At.Instrument.Common
 {

@@ -7,7 +7,6 @@ using log4net;
 // memo: namespace is different from assembly name
 using Garlario.At.Communication.Port;
 using Garlario.At.Common;
-using Garlario.At.Common.xsd.Generated;
 using data = Garlario.At.Common.Data;
 using Garlario.At.FileManagement;
 using Garlario.At.Win32;
@@ -226,6 +225,13 @@ namespace Garlario.At.Instrument
         BeforeConnect,
         AfterConnect,
         Finish,
+        // Step names used by the instrument server; same order and values as above.
+        Part1_Prepare = Prepare,
+        Part2_PowerDown = BeforeDisconnect,
+        Part3_Wait = AfterDisconnect,
+        Part4_PowerUp = BeforeConnect,
+        Part5_ReInit = AfterConnect,
+        Part6_Finish = Finish,
     }
 
     public enum InstrumentMessageType
@@ -236,7 +242,17 @@ namespace Garlario.At.Instrument
         Status_StartInit,
         Status_EndInit,
         Status_PlateOut,
-        Status_PlateIn
+        Status_PlateIn,
+        // Names used by the drivers (producers) and by the server and measurement parts
+        // (consumers) for the same four notifications.
+        InitializationBegin = Status_StartInit,
+        StartInitializeInstrument = Status_StartInit,
+        InitializationEnd = Status_EndInit,
+        EndInitializeInstrument = Status_EndInit,
+        PlateOut = Status_PlateOut,
+        PlateOutPending = Status_PlateOut,
+        PlateIn = Status_PlateIn,
+        PlateInPending = Status_PlateIn
     }
 
     /// <summary>
@@ -246,7 +262,8 @@ namespace Garlario.At.Instrument
     {
         Minimal = 0,
         Default = 1,
-        Maximal = 2
+        Maximal = 2,
+        Normal = Default
     }
 
     public delegate void MessageArrivedDelegate(object sender, MessageEventArgs args);
