@@ -755,7 +755,6 @@ namespace Garlario.At.Instrument.Reader
             // 
             // errorProvider
             // 
-            this.errorProvider.BlinkRate = 0;
             this.errorProvider.BlinkStyle = System.Windows.Forms.ErrorBlinkStyle.NeverBlink;
             this.errorProvider.ContainerControl = this;
             // 

@@ -3,21 +3,15 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using log4net;
 using Garlario.At.Communication;
-using Garlario.At.Communication.GenericV2;
 using Garlario.At.Instrument.Common.Stacker;
 using Garlario.At.Common.Data;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Common;
 using Garlario.At.Communication.Common;
 using Garlario.At.Instrument.Common;
-using Garlario.At.Instrument.Plate;
 using Garlario.At.Instrument.Common.Reader;
 using Garlario.At.Instrument.Reader.Properties;
-using Garlario.At.Instrument.Reader.QMath;
 using Garlario.At.FileManagement;
-using Garlario.At.Instrument.Reader.Transform;
-using Garlario.At.Instrument.Common.ReaderLib;
-using Garlario.At.Instrument.Common.Reader.Slider;
 
 
 namespace Garlario.At.Instrument.Reader

@@ -319,7 +319,7 @@ namespace Garlario.At.Instrument.Reader
                         break;
 
                     default: // error - address does not exist
-                        Error error = new Error("Unknown command string");
+                        Error error = new Error(0, "Unknown command string");
                         String command = String.Format("#TIME {0}", cacheItem);
                         ThrowDeviceException(command, error);
                         break;
@@ -879,7 +879,7 @@ namespace Garlario.At.Instrument.Reader
         {
             Prepare("REF", null);
         }
-        public IMovementReader Movement
+        public override IMovementReader Movement
         {
             get { return this; }
         }

@@ -1131,7 +1131,7 @@ namespace Garlario.At.Instrument.Reader
                         break;
 
                     default:
-                        Error e = new Error("Unknown command string");
+                        Error e = new Error(0, "Unknown command string");
                         string sCmd = string.Format("#READS {0}", sPrefix);
                         ThrowDeviceException(sCmd, e);
                         break;

@@ -86,7 +86,7 @@ namespace Garlario.At.Instrument
         private UserControlConnect m_userControlConnect;
         private DataGridViewTextBoxColumn PortName;
         private DataGridViewTextBoxColumn InstrumentName;
-        private Common.Controls.FooterPanel footerPanel1;
+        private Garlario.At.Common.Controls.FooterPanel footerPanel1;
         /// <summary>
         /// Both stay null until connectToInstrument succeeds.
         /// </summary>

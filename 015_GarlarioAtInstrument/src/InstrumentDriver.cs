@@ -68,7 +68,7 @@ namespace Garlario.At.Instrument
             Assembly InstrumentAssembly = Assembly.GetAssembly(GetType());
             // The path given is taken relative to the folder of the assembly holding this class,
             // not to the working directory, so drivers must sit next to it.
-            m_sPath = Path.GetDirectoryName(InstrumentAssembly.Location) + @"\" + sPath;
+            m_sPath = Path.Combine(Path.GetDirectoryName(InstrumentAssembly.Location), sPath);
 
             // Load instrument driver DLL       
             if (File.Exists(m_sPath))

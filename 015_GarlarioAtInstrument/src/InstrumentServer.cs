@@ -12,10 +12,9 @@ using Garlario.At.Instrument.Server;
 using Garlario.At.Communication;
 using Garlario.At.Communication.Port;
 using Garlario.At.Settings;
-using Garlario.At.Common.ExceptionMessageBox;
 using Garlario.At.Common;
 using Garlario.At.Common.Controls;
-using Garlario.At.Common.Controls.Checks;
+using static Garlario.At.Common.Controls.Checks;
 using Garlario.At.Common.Dialogs;
 
 namespace Garlario.At.Instrument

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Garlario.At.Communication.Port;
 using Garlario.At.Communication.Common;
 using Garlario.At.Instrument.Common;
-using Garlario.At.Communication.Server;
 using Garlario.At.Instrument.Server;
 #endregion
 
@@ -354,6 +353,16 @@ namespace Garlario.At.Instrument
             {
                 // "TRUE" is compared without case. A missing key leaves the visibility as it was.
                 checkBoxReconnect.Visible = sValue.ToUpper() == "TRUE";
+            }
+
+            // The server hands in the user's last choice of both views.
+            if (m_oDictFilters.TryGetValue(FILTER_SHOWSIMULATOR, out sValue))
+            {
+                checkBoxShowSimulatedInstruments.Checked = sValue.ToUpper() == "TRUE";
+            }
+            if (m_oDictFilters.TryGetValue(FILTER_SHOWTECANINSTRUMENTS, out sValue))
+            {
+                checkBoxShowAllGarlarioInstruments.Checked = sValue.ToUpper() == "TRUE";
             }
 
             if (m_oDictFilters.TryGetValue(FILTER_OPTION, out sValue))

@@ -152,7 +152,7 @@ namespace Garlario.At.Instrument.Reader {
                 || reader.MeasurementFluoIntDefCol.DefCollection.ContainsKey("FI.BOTTOM.EXSCAN")
                 || reader.MeasurementFluoIntDefCol.DefCollection.ContainsKey("FI.BOTTOM.EMSCAN")
                 || reader.MeasurementFluoIntDefCol.DefCollection.ContainsKey("FI.BOTTOM.SYNCSCAN")
-                || reader.MeasurementFluoIntDefCol.DefCollection.ContainsKey("FI.BOOTOM.3DSCAN"));
+                || reader.MeasurementFluoIntDefCol.DefCollection.ContainsKey("FI.BOTTOM.3DSCAN"));
         }
 
         /// <summary>
