@@ -9,7 +9,6 @@ using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.FileManagement;
-using Garlario.At.XmlSettings;
 using Garlario.At.Instrument;
 using Garlario.At.Instrument.Common;
 using Garlario.At.Instrument.Common.Stacker;

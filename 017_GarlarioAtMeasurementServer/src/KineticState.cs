@@ -5,7 +5,6 @@ using System;
 using Garlario.At.Measurement;
 using Garlario.At.Common.Results;
 
-using Garlario.At.Measurement.Common.PluginInterface;
 
 #endregion
 

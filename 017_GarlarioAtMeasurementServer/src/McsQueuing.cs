@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Garlario.At.Common;
 using Garlario.At.Common.Results;
-using Garlario.At.Common.Results.Logging;
 
 namespace Garlario.At.Measurement.Server
 {

@@ -1,9 +1,6 @@
 using System;
-using Garlario.At.Common.XML;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
-using Garlario.At.DocumentManagement.Reader.XmlPersistency;
-using Garlario.At.DocumentManagement.XmlPersistency;
 using Garlario.At.FileManagement;
 using Garlario.At.Instrument.Common;
 
@@ -41,11 +38,21 @@ namespace Garlario.At.Measurement.Server
             }
             // A later call replaces the info passed earlier.
             m_oInfo = info;
+            m_oDefinitions = null;
         }
 
         //---------------------------------
+        /// <summary>
+        /// Reads the definitions from the reader again.
+        /// </summary>
         public void RefreshAll()
         {
+            if (m_oInfo != null)
+            {
+                m_oInfo.InvalidateInstrumentDefinitions();
+                GarlarioFile oFile = m_oInfo.GetInstrumentDefinitions();
+                m_oDefinitions = (oFile != null) ? oFile.DocumentContent as GarlarioReaderDefinition : null;
+            }
         }
 
 
@@ -54,6 +61,11 @@ namespace Garlario.At.Measurement.Server
         {
             get
             {
+                // Read from the reader on first use after Initialize.
+                if (m_oDefinitions == null)
+                {
+                    RefreshAll();
+                }
                 return m_oDefinitions;
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garlario.At.Common;
-using Garlario.At.Common.MCS;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.FileManagement;
@@ -12,7 +11,6 @@ using Garlario.At.Measurement.Grid;
 using Garlario.At.Measurement.Server.Actions;
 using Garlario.At.Measurement.Server.Actions.Data;
 using Garlario.At.Stacker.Server;
-using Garlario.At.XmlSettings;
 
 namespace Garlario.At.Measurement.Server
 {

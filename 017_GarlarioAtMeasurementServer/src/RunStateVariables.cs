@@ -6,7 +6,6 @@ using Garlario.At.Measurement.Common;
 using Garlario.At.Measurement.Server;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Measurement.Grid;
-using Garlario.At.Instrument.ServerModules;
 using Garlario.At.Instrument.Common.Reader;
 using Garlario.At.Instrument.Common;
 using Garlario.At.Instrument.Common.Stacker;

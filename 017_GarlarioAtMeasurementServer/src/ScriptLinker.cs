@@ -1,4 +1,5 @@
 using System;
+using Garlario.At.Common;
 using Garlario.At.Measurement.Server.Actions;
 
 namespace Garlario.At.Measurement.Server
@@ -29,8 +30,7 @@ namespace Garlario.At.Measurement.Server
         }
 
         /// <summary>
-        /// Messages returned by each action's own LinkItem are not gathered, so the returned list
-        /// is always empty.
+        /// Links each action and gathers the messages of their LinkItem.
         /// </summary>
         public ValidationMessages LinkActions(IParseState oParseState, IActionList actions)
         {
@@ -39,7 +39,7 @@ namespace Garlario.At.Measurement.Server
             // invalid cast here.
             foreach (Actions.Action o in actions)
             {
-                o.LinkItem(oParseState);
+                oMessages.AddRange(o.LinkItem(oParseState));
             }
             return oMessages;
         }

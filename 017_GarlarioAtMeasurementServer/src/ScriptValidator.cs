@@ -653,7 +653,7 @@ namespace Garlario.At.Measurement.Server
             foreach (Garlario.At.Measurement.Server.Actions.Action oAction in actions)
             {
                 // A null entry in the list throws a NullReferenceException here.
-                oAction.ValidateItem(oValidateState);
+                oValidationMessages.AddRange(oAction.ValidateItem(oValidateState));
             }
             return oValidationMessages;
         }

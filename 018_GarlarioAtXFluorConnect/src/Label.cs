@@ -82,7 +82,7 @@ namespace Garlario.At.XFluor.Connect
         private int m_nLabelId;
 
         /// <summary>Variable to Data Type Info of dynamic well data.</summary>
-        private DataTypeInfo m_eTypeInfo = null;
+        private DataTypeInfo m_eTypeInfo = DataTypeInfo.None;
 
         private Dictionary<int, MRWPoint> m_oMRWPointDict = new Dictionary<int, MRWPoint>();
 

@@ -11,7 +11,6 @@ using Garlario.At.Common.MathLib;
 using Garlario.At.FileManagement;
 using Garlario.At.Common.Xml;
 using Garlario.At.XFluor.Core;
-using Garlario.At.Measurement.BuiltInTest.Common;
 using System.Globalization;
 
 namespace Garlario.At.XFluor.Connect

@@ -4,7 +4,6 @@ namespace Garlario.At.XFluor.Connect
 	using System.IO;
 	using System.Windows.Forms;
 	using System.Threading;
-	using Garlario.At.Measurement.BuiltInTest.Common;
 	using Garlario.At.Measurement.Grid;
 	using Garlario.At.Measurement.Common;
 	using Garlario.At.Common.Results;
@@ -12,8 +11,6 @@ namespace Garlario.At.XFluor.Connect
 	using Garlario.At.DocumentManagement;
 	using Garlario.At.DocumentManagement.Reader;
 	using Garlario.At.XFluor.Core;
-	using Garlario.At.XmlSettings;
-	using Garlario.At.Win32.ExcelLib;
 
 	using Garlario.At.Common.MathLib.Statistic;
 

@@ -7,8 +7,12 @@ namespace Garlario.At.XFluor.Core {
     /// The zero-based values are fixed explicitly, so reordering members changes any stored or
     /// compared integers.
     /// </summary>
-    public enum StripeAction : int { Added = 0, Modified, Deleted, Moved }
-    public enum StripesState : int { Valid = 0, Warning, Error, Action }
+    public enum StripeAction : int { Added = 0, Modified, Deleted, Moved,
+        // other spellings of the callers; DragDropCopy, Released and ActionUpdate are raised by nobody
+        Delete = Deleted, Removed = Deleted, DragDropCopy = 4, Released = 5, ActionUpdate = 6 }
+    public enum StripesState : int { Valid = 0, Warning, Error, Action,
+        // other spellings of the callers
+        Invalid = Error, error = Error, StripeError = Error, eRed = Error, ERROR = Error, IsWarning = Warning, Warn = Warning }
 	#endregion
 
 

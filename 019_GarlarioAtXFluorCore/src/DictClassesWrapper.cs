@@ -10,7 +10,8 @@ namespace Garlario.At.XFluor.Core {
     /// Unknown is zero, so it is the value of a new wrapper and of any action the constructor
     /// cannot classify.
     /// </summary>
-    public enum ActionType: int { Unknown = 0, Comment, UserRequest, CuvetteCondition, KineticPause }
+    public enum ActionType: int { Unknown = 0, Comment, UserRequest, CuvetteCondition, KineticPause,
+        LabelMinute = Comment, UserRequired = UserRequest }
 
     public class ActionWrapper {
         #region public members

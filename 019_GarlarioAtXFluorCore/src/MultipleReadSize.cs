@@ -1,5 +1,4 @@
 using System;
-using Garlario.At.XmlSettings;
 
 namespace Garlario.At.XFluor.Core
 {

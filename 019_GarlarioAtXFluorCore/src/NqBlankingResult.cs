@@ -41,6 +41,7 @@ namespace Garlario.At.XFluor.Core
 
     private ApplicationConfig m_oNqKey;
     private bool m_bIsMonochromator;
+    private IMeasurementDataProvider m_oProvider;
 
     public event NqBlankingFinishedHandler OnFinishedBlanking;
     public delegate void NqBlankingFinishedHandler(NqBlankingResult sender);
@@ -875,7 +876,7 @@ namespace Garlario.At.XFluor.Core
 
     public int CycleStart(uint cyclenr)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int CycleStartTimeChanged(uint cyclenr, int nSubSection)
@@ -890,12 +891,12 @@ namespace Garlario.At.XFluor.Core
 
     public int Error(int errindex)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public IMeasurementDataProvider GetProvider()
     {
-      throw new Exception("The method or operation is not implemented.");
+      return m_oProvider;
     }
 
     public int GetQueueLength()
@@ -910,7 +911,7 @@ namespace Garlario.At.XFluor.Core
 
     public void Init(IMeasurementDataProvider provider)
     {
-      throw new Exception("The method or operation is not implemented.");
+      m_oProvider = provider;
     }
 
     public bool OutputBlocked
@@ -921,23 +922,22 @@ namespace Garlario.At.XFluor.Core
       }
       set
       {
-        throw new Exception("The method or operation is not implemented.");
       }
     }
 
     public int SectionCuvetteContinue()
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int SectionCuvetteEnd()
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int SectionCuvetteStart(IMeasurementSection section)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int SectionEnd()
@@ -952,32 +952,32 @@ namespace Garlario.At.XFluor.Core
 
     public int SetBarcode(string sBarcode, string sFrom)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int SetGFactorValue(double fGFactor, int nLabel)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int SetGainValue(int nGain, int nLabel)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int SetMirrorValue(string sMirrorValue, int nLabel)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public void SetProvider(IMeasurementDataProvider provider)
     {
-      throw new Exception("The method or operation is not implemented.");
+      m_oProvider = provider;
     }
 
     public int SetZPositionValue(int nZPosition, int nLabel)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public void StartOutput()
@@ -995,22 +995,22 @@ namespace Garlario.At.XFluor.Core
 
     public int WellTemperatureChanged(IMeasurementCell cell)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int ZOptimizationScanEnd(int nLabel)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int ZOptimizationScanStart(int nLabel, int nFromZPos, int nToZPos, int nSteps)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     public int ZOptimizationStart(int nLabel, string strWell)
     {
-      throw new Exception("The method or operation is not implemented.");
+      return 0;
     }
 
     #endregion

@@ -65,7 +65,7 @@ namespace Garlario.At.XFluor.Core
 			var fileHandling = new FileHandling();
 			// The name is resolved inside the plate definition folder with the extension appended;
 			// platePathName is given without it.
-			GarlarioFile tf = FileHandling.Load(fileHandling.PlateDefinitionFolder + "\\" + platePathName + cPlateEnding);
+			GarlarioFile tf = FileHandling.Load(System.IO.Path.Combine(fileHandling.PlateDefinitionFolder, platePathName + cPlateEnding));
 			if (tf.DocumentContent is GarlarioPlateDefinition plateDef)
 			{
 				m_oColor = plateDef.Color;

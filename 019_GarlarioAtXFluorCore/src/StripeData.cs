@@ -767,6 +767,14 @@ namespace Garlario.At.XFluor.Core
 			return nNodeID;
         }
 
+        /// <summary>
+        /// get the next unique node index and remember it as the node of this stripe
+        /// </summary>
+        protected int GetNextNodeID()
+        {
+            return GetNextNodeID(true);
+        }
+
 		/// <summary>
 		/// get a new label id, and let is remember if needed
 		/// </summary>

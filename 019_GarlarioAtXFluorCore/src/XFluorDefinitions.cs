@@ -3,7 +3,8 @@ namespace Garlario.At.XFluor.Core {
         /// <summary>
         /// Zero is the only event value defined here.
         /// </summary>
-        NqBlanking = 0
+        NqBlanking = 0,
+        OnNqBlanking = NqBlanking
     }
 
     public delegate void StartBlankingHandler();

@@ -66,6 +66,14 @@ namespace Garlario.At.XFluor.Core
 			get { return ""; }
 		}
 
+		/// <summary>
+		/// true when the device selects wavelengths by a monochromator instead of filters
+		/// </summary>
+		public virtual bool IsMonochromator
+		{
+			get { return false; }
+		}
+
         /// <summary>
         /// device definitions e.g. actions and microtiter plates.
         /// These definitions come from the actual sepc file.

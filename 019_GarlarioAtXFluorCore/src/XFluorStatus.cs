@@ -1,7 +1,5 @@
 namespace Garlario.At.XFluor.Core
 {
-    using StripeData = Garlario.At.XFluor.Core.StripeProvider.StripeData;
-
     /// <summary>
     /// Holds the state of the last measurement as plain settable fields; nothing here validates or
     /// synchronises access, so callers decide when values are reset.
@@ -23,7 +21,7 @@ namespace Garlario.At.XFluor.Core
 		/// <summary>
 		/// First ratio strip of last measuremnt in the XFluor application
 		/// </summary>
-		protected XFluor.Core.StripeProvider.StripeData m_objFirstRatioStrip;
+		protected StripeData m_objFirstRatioStrip;
 
         /// <summary>
         /// Active measurement in the XFluor application
@@ -58,7 +56,7 @@ namespace Garlario.At.XFluor.Core
 		/// <summary>
 		/// First ratio strip of last measuremnt in the XFluor application
 		/// </summary>
-		public XFluor.Core.StripeProvider.StripeData FirstRatioStrip
+		public StripeData FirstRatioStrip
 		{
 			// May stay null until a ratio strip has been assigned after a measurement.
 			get { return m_objFirstRatioStrip; }

@@ -7,13 +7,9 @@ using Garlario.At.Measurement.Common;
 using Garlario.At.Measurement.Grid;
 using Garlario.At.XFluor.Device.Properties;
 
-using Garlario.At.Connect.Common;
-using Garlario.At.Connect.Common.Instrument.Stacker;
 using Garlario.At.Measurement.Server;
 using Garlario.At.XFluor.Connect;
 using Garlario.At.Common;
-using Garlario.At.XFluor.Connect.XFluor;
-using Garlario.At.Measurement.Common.Sequencer;
 using Garlario.At.XFluor.Connect.Reader;
 
 namespace Garlario.At.XFluor.Device {

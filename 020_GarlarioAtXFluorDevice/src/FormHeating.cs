@@ -16,7 +16,7 @@ namespace Garlario.At.XFluor.Device
     /// </summary>
     public class FormHeating : Form
     {
-        private Garlario.At.XFluor.Core.DeviceBase m_objDevice;
+        private Garlario.At.XFluor.Core.XFluorDeviceBase m_objDevice;
         private MeasurementServer m_oMeasServer;
 
         private System.ComponentModel.IContainer components;
@@ -52,7 +52,7 @@ namespace Garlario.At.XFluor.Device
         /// <summary>
         /// Property of the Device
         /// </summary>
-        public Garlario.At.XFluor.Core.DeviceBase Device
+        public Garlario.At.XFluor.Core.XFluorDeviceBase Device
         {
             get
             {

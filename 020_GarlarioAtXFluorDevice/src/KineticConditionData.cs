@@ -10,12 +10,9 @@ using Garlario.At.Common;
 using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
-using Garlario.At.DocumentManagement.Reader.Extensions;
 using Garlario.At.XFluor.Core;
 using Garlario.At.XFluor.Connect.Reader;
-using Garlario.At.XFluor.Connect.Reader.ReaderConfigExpander;
 using MC = Garlario.At.Measurement.Common;
-using OldAssay = Garlario.At.FileManagement.Assay;
 
 #endregion using
 

@@ -8,11 +8,9 @@ using System.Xml.Serialization;
 using Garlario.At.Common;
 using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement.Reader;
-using Garlario.At.DocumentManagement.Reader.Extensions;
 using Garlario.At.XFluor.Core;
 using Garlario.At.XFluor.Connect.Reader;
 using MC = Garlario.At.Measurement.Common;
-using OldAssay = Garlario.At.FileManagement.Assay;
 #endregion using
 
 namespace Garlario.At.XFluor.Device

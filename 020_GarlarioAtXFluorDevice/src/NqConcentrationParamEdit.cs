@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using System.Collections.Generic;
 
 using Garlario.At.Common;

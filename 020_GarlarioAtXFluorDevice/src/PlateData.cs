@@ -1,7 +1,6 @@
 using Garlario.At.FileManagement;
 using System;
 using Garlario.At.XFluor.Core;
-using Garlario.At.XFluor.Device.Display;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
@@ -14,8 +13,6 @@ using Garlario.At.Common.Controls;
 using Garlario.At.Instrument.Common;
 using Garlario.At.XFluor.Connect;
 using Garlario.At.XFluor.Connect.Reader;
-using Garlario.At.XFluor.Core.Server;
-using Garlario.At.XFluor.Core.Reader;
 using Garlario.At.DocumentManagement.Reader;
 
 

@@ -7,12 +7,10 @@ using System.Drawing;
 using System.Resources;
 using Garlario.At.Common;
 using Garlario.At.Common.Controls;
-using Garlario.At.Common.Controls.Common;
 using Garlario.At.Common.Results;
 using Garlario.At.XFluor.Core;
 using Garlario.At.FileManagement;
 using Garlario.At.XFluor.Device.Properties;
-using Garlario.At.Instrument.Common.PlateDefinition;
 
 namespace Garlario.At.XFluor.Device
 {

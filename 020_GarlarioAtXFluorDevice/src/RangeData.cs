@@ -535,9 +535,9 @@ namespace Garlario.At.XFluor.Device
 			{
 				FileHandling objFh = new FileHandling();
 				string sPath = objFh.PlateDefinitionFolder;
-				// The plate name is combined into "<folder>\<name>.pdfx" inside the plate
+				// The plate name is combined into "<folder>/<name>.pdfx" inside the plate
 				// definition folder.
-				string sFilename = string.Format("{0}\\{1}.{2}", sPath, objPlate.PlateName, "pdfx");
+				string sFilename = Path.Combine(sPath, objPlate.PlateName + ".pdfx");
 				if (File.Exists(sFilename))
 				{
 					// Load plate

@@ -214,7 +214,7 @@ namespace Garlario.At.XFluor.Device
         /// </summary>
         protected override StripesBar MakeNewStripe()
         {
-            return new WaitTimerStripe();
+            return new RemainingWaitTimerStripe();
         }
 
         /// <summary>

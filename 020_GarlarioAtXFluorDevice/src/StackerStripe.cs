@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Garlario.At.Common;
 using Garlario.At.Instrument.Common;
 using Garlario.At.XFluor.Core;
-using Garlario.At.XFluor.Core.Stripes;
 
 namespace Garlario.At.XFluor.Device
 {

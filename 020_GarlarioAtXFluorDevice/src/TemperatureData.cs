@@ -8,12 +8,9 @@ using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.XFluor.Device.Properties;
 
-using Garlario.At.Connect.Common;
-using Garlario.At.Connect.Common.Instrument.Stacker;
 using Garlario.At.Measurement.Server;
 using Garlario.At.XFluor.Connect;
 using System.Windows.Forms;
-using Garlario.At.XFluor.Connect.XFluor;
 
 namespace Garlario.At.XFluor.Device
 {

@@ -3,7 +3,6 @@ using Garlario.At.Common.Controls;
 using Garlario.At.Common;
 using Garlario.At.DocumentManagement;
 using Garlario.At.XFluor.Core;
-using Garlario.At.XFluor.Core.Stripes;
 using Garlario.At.XFluor.Connect;
 using Garlario.At.Instrument.Common;
 using Garlario.At.XFluor.Device.Properties;

@@ -265,7 +265,7 @@ namespace Garlario.At.XFluor.Device
 			}
 		}
 
-		public virtual bool IsMonochromator
+		public override bool IsMonochromator
 		{
 			get
 			{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 using Garlario.At.XFluor.Core;
-using Garlario.At.Measurement.Sunrise;
 using Garlario.At.FileManagement;
 
 namespace Garlario.At.XFluor.Device.SunriseMini

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Garlario.At.XFluor.Device;
 using Garlario.At.XFluor.Core;
-using Garlario.At.Measurement.Sunrise;
 
 namespace Garlario.At.XFluor.Device.SunriseMini
 {

@@ -549,6 +549,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             // Both lists are cleared on each init, before the base init runs.
             m_oDataPoints.Clear();
             m_oInvalidCells.Clear();
+            m_bInitialized = true;
 			base.SpecificInit();
 		}
 

@@ -92,7 +92,7 @@ namespace Garlario.At.XFluor.ExcelOutput
                     // headers).
                     retval.Col = point.Scan % this.GetColCount() + 1;
                     retval.Row = point.Scan / this.GetColCount() + 1;
-                    int nSortingType = this.Section.GetSettings().Sorting;
+                    int nSortingType = (int)this.Section.GetSettings().Sorting;
                     int nMergedRow = ToIndex(point.Col, point.Row);                                       
                     // Each well's block is the excitation rows plus 3 rows of spacing. With 5
                     // excitation rows, the third well (index 2) starts 16 rows lower.

@@ -2,7 +2,6 @@ using System.Globalization;
 using System;
 
 using Garlario.At.Common.Controls;
-using Garlario.At.Common.Results.Reduction;
 using Garlario.At.Common.Results;
 
 namespace Garlario.At.XFluor.ExcelOutput

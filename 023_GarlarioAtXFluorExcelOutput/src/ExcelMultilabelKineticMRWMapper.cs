@@ -3,7 +3,6 @@ namespace Garlario.At.XFluor.ExcelOutput
   using System.Collections.Generic;
 
   using Garlario.At.Common.Results;
-  using Garlario.At.Excel;
 
   /// <summary>
   /// Maps a multi-label kinetic section into sub-sections: one per label, or one per well

@@ -33,13 +33,39 @@ namespace Garlario.At.XFluor.ExcelOutput
         public const int BARCODE    = 18;
         public const int CELL_START = 19; // Kinetic All Cells start time
 
-        private int messagetype;
+        /// <summary>
+        /// The message types by name; each has the value of the constant above.
+        /// </summary>
+        public enum ExcelOutputMessageTypes
+        {
+            EXCELOUT_SECTIONSTART = STARTSEC,
+            EXCELOUT_SECTIONEND = ENDSEC,
+            EXCELOUT_VALUE = CELL,
+            EXCELOUT_WARNING = WARNING,
+            EXCELOUT_ERROR = ERROR,
+            EXCELOUT_CYCLESTART = STARTCYCLE,
+            EXCELOUT_GAINSET = GAIN,
+            EXCELOUT_CYCLETEMPCHANGED = CYCLE_TEMP,
+            EXCELOUT_CYCLETIMECHANGED = CYCLE_TIME,
+            EXCELOUT_ACTIONSTART = STARTACT,
+            EXCELOUT_ACTIONEND = ENDACT,
+            EXCELOUT_WELLTEMPERATURE = WELLTEMP,
+            EXCELOUT_GFACTOR = GFACTOR,
+            EXCELOUT_INFO = INFO,
+            EXCELOUT_SECTIONCONTINUE = CONTSEC,
+            EXCELOUT_ZPOSITIONSET = ZPOSITION,
+            EXCELOUT_MIRRORSET = MIRROR,
+            EXCELOUT_BARCODESET = BARCODE,
+            EXCELOUT_CELLSTART = CELL_START
+        }
+
+        private ExcelOutputMessageTypes messagetype;
         private int index;
         private int subindex;
 		private IMeasurementSection section;
 		private IMeasurementCell cell;
 
-		public int MessageType
+		public ExcelOutputMessageTypes MessageType
 		{
 			get{return messagetype;}
 			set{messagetype = value;}
@@ -69,17 +95,17 @@ namespace Garlario.At.XFluor.ExcelOutput
 			set{subindex = value;}
 		}
 
-		public ExcelOutputMessage(int type)
+		public ExcelOutputMessage(ExcelOutputMessageTypes type)
 		{
 			messagetype = type;
 
 		}
-		public ExcelOutputMessage(int type, IMeasurementCell cell)
+		public ExcelOutputMessage(ExcelOutputMessageTypes type, IMeasurementCell cell)
 		{
 			messagetype = type;
 			this.cell = cell;
 		}
-		public ExcelOutputMessage(int type,IMeasurementSection section)
+		public ExcelOutputMessage(ExcelOutputMessageTypes type,IMeasurementSection section)
 		{
 			messagetype = type;
 			this.section = section;
@@ -91,7 +117,7 @@ namespace Garlario.At.XFluor.ExcelOutput
 		/// Used for messages identified by a number, such as error, warning, info, and cycle
 		/// indexes. The cell and section stay null.
 		/// </summary>
-		public ExcelOutputMessage(int type, int index)
+		public ExcelOutputMessage(ExcelOutputMessageTypes type, int index)
 		{
 			messagetype = type;
 			this.index = index;
@@ -102,7 +128,7 @@ namespace Garlario.At.XFluor.ExcelOutput
 		/// The sub-index adds a second number to the main index, as the cycle notifications pass a
 		/// cycle number together with a subsection.
 		/// </summary>
-		public ExcelOutputMessage(int type, int index, int nSubIndex)
+		public ExcelOutputMessage(ExcelOutputMessageTypes type, int index, int nSubIndex)
 		{
 			messagetype = type;
 			this.index = index;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Garlario.At.Common.Gui;
-using Garlario.At.Common.i18n;
 using Garlario.At.Common.Results;
 
 namespace Garlario.At.XFluor.ExcelOutput

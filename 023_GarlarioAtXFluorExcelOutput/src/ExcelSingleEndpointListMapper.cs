@@ -1,7 +1,6 @@
 namespace Garlario.At.XFluor.ExcelOutput
 {
   using Garlario.At.Common.Results;
-  using Garlario.At.Excel;
 
   /// <summary>
   /// Flat endpoint list: one row per well, with the endpoint value and optionally the well time as

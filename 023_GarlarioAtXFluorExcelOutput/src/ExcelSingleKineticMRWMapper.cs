@@ -1,7 +1,6 @@
 namespace Garlario.At.XFluor.ExcelOutput
 {
   using Garlario.At.Common.Results;
-  using Garlario.At.Excel;
 
   /// <summary>
   /// Single-label kinetic section with multiple reads per well: one sub-section per well, with

@@ -28,7 +28,7 @@ namespace Garlario.At.XFluor.ExcelOutput
         /// </summary>
         private class ExcelMask
         {
-            public const String sFilePrefix = "\\ResultTemplates";
+            public const String sFilePrefix = "ResultTemplates";
             public const String sFileSuffix = ".xls";
 
             public const String sSheetQuantify = "Quantify";
@@ -258,7 +258,7 @@ namespace Garlario.At.XFluor.ExcelOutput
                     // Template path is the common folder, the template prefix and the plate name;
                     // for non-English UI cultures the two-letter language code is appended, e.g.
                     // "_de", before ".xls".
-                    String fileName = fileHandler.CommonAppGarlarioFolder + ExcelMask.sFilePrefix + Core.XFluorSettings.NqPlate;
+                    String fileName = System.IO.Path.Combine(fileHandler.CommonAppGarlarioFolder, ExcelMask.sFilePrefix + Core.XFluorSettings.NqPlate);
 
                     String sCurrentCultureLang = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
                     if (sCurrentCultureLang != "en")

@@ -130,7 +130,12 @@ namespace Garlario.At.Measurement.Server
     public enum ValidationMessageType {
         Error,
         Warning,
-        Info
+        Info,
+        Fatal,
+        ERR = Error,
+        WRN = Warning,
+        MSG = Info,
+        errorAbortAbsolute = Fatal
     }
     #endregion
 
@@ -151,7 +156,19 @@ namespace Garlario.At.Measurement.Server
         Naive, 
         Confidential, 
         Strict,
-        Paranoic
+        Paranoic,
+        // phases of a run
+        svlNone,
+        svlBeginRun,
+        svlStartRun,
+        svlStopRun,
+        svlEndRun,
+        // message type of the validator's messages: Info gives MSG, Warning WRN, Error ERR
+        Info,
+        Warning,
+        Error,
+        Medium = Warning,
+        ErrorsOnly = Error
     }
     #endregion
 

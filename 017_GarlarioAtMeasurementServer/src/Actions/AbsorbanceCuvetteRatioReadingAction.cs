@@ -9,7 +9,6 @@ using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.Instrument.Common;
 using Garlario.At.Instrument.Common.Reader;
 using Garlario.At.Common.Results;
-using Garlario.At.Common.Results.Logging;
 using Garlario.At.Measurement.Grid;
 
 

@@ -83,7 +83,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 {
                     ReferenceReadingAction = ratioReadingAction;
                 }
-                messages.AddRange(ratioReadingAction.Parse(parseState, this, parent, classFactory, oReading));
+                messages.AddRange(ratioReadingAction.Parse(parseState, this, parent, classFactory, oReading, null, null, null));
 
                 AbsorbanceRatioLabel label = ratioReadingAction[0] as AbsorbanceRatioLabel;
                 m_RefExcitationFilter = label.ExFilter;

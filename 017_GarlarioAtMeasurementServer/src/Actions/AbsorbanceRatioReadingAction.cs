@@ -8,9 +8,7 @@ using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.Instrument.Common;
 using Garlario.At.Instrument.Common.Reader;
-using Garlario.At.Instrument.Common.Reader.Zoning;
 using Garlario.At.Common.Results;
-using Garlario.At.Common.Results.Logging;
 using Garlario.At.Measurement.Grid;
 
 

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using Garlario.At.Measurement.Server;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Instrument.Common.Reader;
-using Garlario.At.Common.Results.Logging;
 using Garlario.At.Common.MathLib;
 using Garlario.At.Common;
 using Garlario.At.Measurement.Grid;
@@ -18,7 +17,7 @@ namespace Garlario.At.Measurement.Server.Actions
     /// Ordered list of script actions that parses, links, validates and runs them; nested actions
     /// live in the Actions lists of ISubActionable elements, so the list forms a tree.
     /// </summary>
-    public class ActionList : List<Action>, Garlario.At.Measurement.Server.IActionList
+    public class ActionList : List<Action>, IActionList
     {
         /// <summary>
         /// parse a given action list/subactionlist based on the given parse state into runable class objects
@@ -58,7 +57,7 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             // Validation is delegated to the validate state's script validator, so validation
             // rules live there and not in this list.
-            return oValidateState.ScriptValidator.ValidateActions(oValidateState, (Measurement.Server.IActionList)this);
+            return oValidateState.ScriptValidator.ValidateActions(oValidateState, (IActionList)this);
         }
         /// <summary>
         /// method to run the script. The simply runs through all its actions.

@@ -3,7 +3,6 @@ using Garlario.At.Measurement.Grid;
 using Garlario.At.Common;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
-using Garlario.At.Measurement.Server.Communication;
 using Garlario.At.Common.Results;
 using Garlario.At.Instrument;
 using Garlario.At.Instrument.Common.Reader;

@@ -8,7 +8,6 @@ namespace Garlario.At.Measurement.Server.Actions
     using Garlario.At.DocumentManagement;
     using Garlario.At.Measurement.Grid;
     using Garlario.At.Instrument.Common.Reader;
-    using Garlario.At.Instrument.Common.Path;
     using Garlario.At.Common.Results;
     using System.Diagnostics.Contracts;
 

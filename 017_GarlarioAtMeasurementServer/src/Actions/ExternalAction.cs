@@ -4,7 +4,6 @@ using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.Measurement.Server;
 using Garlario.At.Measurement.Server.Actions;
-using Garlario.At.Measurement.Server.Instructions;
 using Garlario.At.Common.Results;
 
 

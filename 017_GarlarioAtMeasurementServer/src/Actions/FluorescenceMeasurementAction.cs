@@ -8,7 +8,6 @@ namespace Garlario.At.Measurement.Server.Actions {
   using Garlario.At.Instrument.Common;
   using Garlario.At.Instrument.Common.Reader;
   using Garlario.At.Measurement.Common;
-  using Garlario.At.Measurement.Calibration;
   using Garlario.At.Measurement.Server;
   using Garlario.At.Measurement.Server.Actions.Data;
 

@@ -8,7 +8,6 @@ namespace Garlario.At.Measurement.Server.Actions
     using System.Windows.Forms;
     using System.Diagnostics;
     using Garlario.At.Common;
-    using Garlario.At.Common.MathLib.Matrix;
     using Garlario.At.Common.MathLib.Statistic;
     using Garlario.At.Common.Results;
     using Garlario.At.Communication.Common;
@@ -19,7 +18,6 @@ namespace Garlario.At.Measurement.Server.Actions
     using Garlario.At.Measurement.Server.Actions.Data;
     using Garlario.At.Instrument.Common;
     using Garlario.At.Instrument.Common.Reader;
-    using Garlario.At.XmlSettings;
     
     internal class FluorescencePolarizationGFactorMeasurement : MeasurementCommon, IHandleMeasurementData 
     { 
@@ -482,7 +480,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
                         double gf = 0.0;
 
-                        foreach (Garlario.At.DocumentManagement.Reader.Action action in actionList)
+                        foreach (Action action in actionList)
                         {
                             oSubActionable = action as ISubActionable;
                             if (action.GetType() == typeof(WellwiseAction))
@@ -554,7 +552,7 @@ namespace Garlario.At.Measurement.Server.Actions
         /// <param name="gFactor">The calculated G factor</param>
         private void SaveGFactorForRange(IRunState oState, IList actionList, double gFactor)
         {
-            foreach (Garlario.At.DocumentManagement.Reader.Action action in actionList)
+            foreach (Action action in actionList)
             {
                 ISubActionable oSubActionable = action as ISubActionable;
                 if (action.GetType() == typeof(FluorescenceRatioReadingAction))
@@ -631,7 +629,7 @@ namespace Garlario.At.Measurement.Server.Actions
         protected int RunMeasurementOverRange(IRunState oState, int iStartRow, int iStartColumn, int iEndRow, int iEndColumn, string dataName, IList actionList)
         {
             // find requested measurement label
-            foreach (Garlario.At.DocumentManagement.Reader.Action action in actionList)
+            foreach (Action action in actionList)
             {
                 ISubActionable oSubActionable = action as ISubActionable;
                 if (action.GetType() == typeof(FluorescenceRatioReadingAction))

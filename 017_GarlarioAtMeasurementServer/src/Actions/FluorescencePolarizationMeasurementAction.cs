@@ -11,7 +11,6 @@ using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.Instrument.Common;
 using Garlario.At.Instrument.Common.Reader;
 using Garlario.At.Measurement.Common;
-using Garlario.At.Measurement.Common.Results;
 using Garlario.At.Measurement.Grid;
 using Garlario.At.Measurement.Server.Actions.Data;
 
@@ -226,7 +225,7 @@ namespace Garlario.At.Measurement.Server.Actions
             IMeasurement oMeasurement = oState.Reader.Measurement;
 
             IFlash oFlash = oState.Reader.Flash;
-            MeasurementParameter oParam = oState.Reader.Reading;
+            IReading oParam = oState.Reader.Reading;
 
             oMeasurement.ResetScanSettings();
 
@@ -1423,8 +1422,8 @@ namespace Garlario.At.Measurement.Server.Actions
             if (m_collectedDataArrays.ContainsKey(sKeyCollectedScanDataForLabelPAR) && 
                 m_collectedDataArrays.ContainsKey(sKeyCollectedScanDataForLabelPERP))
             {
-                IDictionary<string, object> dictPAR = m_collectedDataArrays[sKeyCollectedScanDataForLabelPAR];
-                IDictionary<string, object> dictPERP = m_collectedDataArrays[sKeyCollectedScanDataForLabelPERP];
+                Dictionary<string, object> dictPAR = m_collectedDataArrays[sKeyCollectedScanDataForLabelPAR];
+                Dictionary<string, object> dictPERP = m_collectedDataArrays[sKeyCollectedScanDataForLabelPERP];
 
                 if (m_bAutomaticGain)
                 {

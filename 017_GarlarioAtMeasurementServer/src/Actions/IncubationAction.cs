@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garlario.At.Common;
-using Garlario.At.Common.MCS;
 using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;

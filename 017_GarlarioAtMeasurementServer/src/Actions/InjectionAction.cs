@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using Garlario.At.Common;
-using Garlario.At.Common.MCS;
 using Garlario.At.Common.Results;
 using Garlario.At.Common.MathLib;
 using Garlario.At.Instrument.Common.Reader;

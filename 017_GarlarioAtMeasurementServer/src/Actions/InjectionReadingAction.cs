@@ -517,7 +517,7 @@ namespace Garlario.At.Measurement.Server.Actions
 						ActionList actionList = new ActionList();
 						for (int largeACounter = iFirstID; largeACounter < combinatedScanTAction.CombinatedInjectionPosition; largeACounter++)
 						{
-							actionList.Add(Actions[largeACounter]);
+							actionList.Add(m_Actions[largeACounter]);
 						}
 						m_oParentMeasurement.RunActionListOverGridPosition(oState, item, actionList);
 					}
@@ -529,7 +529,7 @@ namespace Garlario.At.Measurement.Server.Actions
 							ActionList actionList = new ActionList();
 							for (int largeACounter = iFirstID; largeACounter < combinatedScanTAction.CombinatedConditionPosition; largeACounter++)
 							{
-								actionList.Add(Actions[largeACounter]);
+								actionList.Add(m_Actions[largeACounter]);
 							}
 							m_oParentMeasurement.RunActionListOverGridPosition(oState, item, actionList);
 						}
@@ -546,7 +546,7 @@ namespace Garlario.At.Measurement.Server.Actions
 									ActionList actionList = new ActionList();
 									for (int i = 0; i < condition.Actions.Count - 1; i++)
 									{
-										actionList.Add(condition.Actions[i]);
+										actionList.Add((Action)condition.Actions[i]);
 									}
 									m_oParentMeasurement.RunActionListOverGridPosition(oState, item, actionList);
 								}
@@ -580,7 +580,7 @@ namespace Garlario.At.Measurement.Server.Actions
 					ActionList actionList = new ActionList();
 					for (int largeACounter = iFirstID; largeACounter < Actions.Count; largeACounter++)
 					{
-						actionList.Add(Actions[largeACounter]);
+						actionList.Add(m_Actions[largeACounter]);
 					}
 					m_oParentMeasurement.RunActionListOverGridPosition(oState, item, actionList);
 				}

@@ -5,18 +5,10 @@ using Garlario.At.Common;
 using Garlario.At.Common.Results;
 using Garlario.At.Instrument.Common.Reader;
 using Garlario.At.Instrument.Common.Stacker;
-using Garlario.At.Instrument.Common.Reader.Resolving;
-using Garlario.At.Instrument.Common.Reader.Sensors;
-using Garlario.At.Instrument.Common.Discovery;
-using Garlario.At.Instrument.Common.Stacker.Sensors;
-using Garlario.At.Instrument.Common.Services.SensorMonitorService;
 using Garlario.At.Measurement.Common;
 using Garlario.At.Communication.Common;
 using Garlario.At.Measurement.Server.Actions.Data;
-using Garlario.At.Measurement.Common.ReaderProtocol;
-using Garlario.At.Measurement.Server.WarningHandling;
 using Garlario.At.Measurement.Grid;
-using Garlario.At.Communication.Gateway.StackerProtocol;
 
 namespace Garlario.At.Measurement.Server.Actions
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Garlario.At.Common;
-using Garlario.At.Common.MCS;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.Instrument.Common;
@@ -34,6 +33,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
 		public MeasurementCommon(string measType)
 		{
+			m_MeasurementType = measType;
 		}
 
 		public abstract MeasurementWellData NewWellData();

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Garlario.At.Common;
 using Garlario.At.Common.Results;
 using Garlario.At.Measurement.Common;
-using Garlario.At.Measurement.Server.Communication;
 using Garlario.At.Measurement.Grid;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;

@@ -509,7 +509,7 @@ namespace Garlario.At.Measurement.Server.Actions
               {
                 // Milliseconds are converted to TimeSpan ticks (1 ms is 10000 ticks), e.g. an
                 // elapsed time of 150 ms is stored as 1,500,000 ticks.
-                TimeSpan currentTimingOffset = new TimeSpan( 10000 * (RunTickerBase.SystemTickCountInMilliSeconds - prevTicker.SystemMilliSeconds));
+                TimeSpan currentTimingOffset = new TimeSpan( 10000 * (long)(RunTickerBase.SystemTickCountInMilliSeconds - prevTicker.SystemMilliSeconds));
                 scriptItem.ActionRunData.Set(keyString, currentTimingOffset);
               }
               else if (scriptItem.ActionRunData.Contains(keyString))
@@ -519,8 +519,8 @@ namespace Garlario.At.Measurement.Server.Actions
                 // Ticks divided by 10 gives microseconds. The target is the reference ticker time
                 // plus the stored offset.
                 Int64 iMicroSeconds = (previousTimingOffset.Ticks /10);
-                Int64 iTargetTicks = prevTicker.SystemMicroSeconds + iMicroSeconds;
-                Int64 iWaitTicks = iTargetTicks - RunTickerBase.SystemTickCountInMicroSeconds;
+                Int64 iTargetTicks = (long)prevTicker.SystemMicroSeconds + iMicroSeconds;
+                Int64 iWaitTicks = iTargetTicks - (long)RunTickerBase.SystemTickCountInMicroSeconds;
 
                 if (this.Logging.Log.IsDebugEnabled)
                 {

@@ -5,7 +5,6 @@ namespace Garlario.At.Measurement.Server.Actions
 	using System.Windows.Forms;
 
 	using Garlario.At.Common;
-	using Garlario.At.Common.MCS;
 	using Garlario.At.Common.Results;
 	using Garlario.At.DocumentManagement;
 	using Garlario.At.Instrument.Common;

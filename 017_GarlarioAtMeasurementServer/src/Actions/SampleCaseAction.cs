@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garlario.At.Common;
-using Garlario.At.Common.MCS;
 using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Measurement.Common;
@@ -53,13 +52,11 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             ValidationMessages messages = base.Parse(oParseState, oParsingParent, oParent, oScriptBase, classFactory);
             #region Fix for missing Plate Definition
-            // A missing definition is loaded from "<PlateDefinitionFolder>\<case name>.pdfx". The
-            // trailing backslash is trimmed so the path never has a doubled separator.
+            // A missing definition is loaded from "<PlateDefinitionFolder>/<case name>.pdfx".
             if (ScriptBase.PlateDefinition == null)
             {
                 Garlario.At.FileManagement.FileHandling fileHandler = new Garlario.At.FileManagement.FileHandling();
-                string path = fileHandler.PlateDefinitionFolder.TrimEnd('\\');
-                String name = path + "\\" + ScriptBase.Name + "." + "pdfx";
+                String name = System.IO.Path.Combine(fileHandler.PlateDefinitionFolder, ScriptBase.Name + "." + "pdfx");
                 GarlarioFile garlarioPlateDefinitionFile = Garlario.At.FileManagement.FileHandling.Load(name);
                 // If the loaded document is not an GarlarioPlateDefinition, the property stays null.
                 ScriptBase.PlateDefinition = garlarioPlateDefinitionFile.DocumentContent as GarlarioPlateDefinition;

@@ -9,7 +9,6 @@ namespace Garlario.At.Measurement.Server.Actions
     using Garlario.At.Measurement.Common;
     using Garlario.At.DocumentManagement.Reader;
     using Garlario.At.Instrument.Server;
-    using Garlario.At.Instrument.Common.Path;
     using Garlario.At.Common.Results;
 
     #endregion

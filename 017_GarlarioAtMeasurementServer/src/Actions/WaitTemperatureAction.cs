@@ -4,7 +4,6 @@ using System;
 using Garlario.At.DocumentManagement;
 using System.Xml.Schema;
 using Garlario.At.Measurement.Server;
-using Garlario.At.XmlSettings;
 using Garlario.At.Common;
 using System.Threading;
 using Garlario.At.Instrument.Common.Reader;

@@ -5,10 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Garlario.At.Common;
 using Garlario.At.DocumentManagement;
-using Garlario.At.XFluor.Connect;
 using Garlario.At.Common.Controls;
-using Garlario.At.Common.Tools;
-using Garlario.At.Common.ControlFunctions;
 
 namespace Garlario.At.XFluor.Device.ControlFunctions
 {

@@ -7,7 +7,6 @@ namespace Garlario.At.XFluor.Device.ControlFunctions
     using System.ComponentModel;
     using Garlario.At.Common.Controls;
     using Garlario.At.Instrument.Common;
-    using Garlario.At.Instrument.Common.Controls.Final;
 
     /// <summary>
     /// Settings panel for the polarization G-factor, either entered by hand or calibrated from a

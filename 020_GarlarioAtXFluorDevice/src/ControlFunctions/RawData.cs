@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Garlario.At.Common;
-using Garlario.At.Common.AppSequence.Plugin;
 using Garlario.At.Instrument.Common;
 using Garlario.At.DocumentManagement;
 using Garlario.At.Instrument.Common.Reader;

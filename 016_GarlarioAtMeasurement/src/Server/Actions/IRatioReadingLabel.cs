@@ -1,6 +1,5 @@
 using System;
 using Garlario.At.DocumentManagement.Reader;
-using Garlario.At.Measurement.Instrument.Reader;
 
 namespace Garlario.At.Measurement.Server.Actions
 {

@@ -13,11 +13,19 @@ namespace Garlario.At.Measurement.Server.Actions
     /// </summary>
     public enum ActionListCountType {
         Flat,
-        Depth
+        Depth,
+        Recursive = Depth,
+        CountAll = Depth,
+        Dirty = Depth,
+        ActionOnly = Flat,
+        Type = Flat
     }
     public enum ActionListSearchType {
         Flat,
-        Depth
+        Depth,
+        Recursive = Depth,
+        First = Flat,
+        SubList = Flat
     }
 
     /// <summary>

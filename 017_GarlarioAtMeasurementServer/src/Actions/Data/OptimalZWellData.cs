@@ -1,7 +1,5 @@
 using System;
-using Garlario.At.XmlSettings;
 using Garlario.At.Measurement.Server;
-using Garlario.At.Measurement.Server.GenericException;
 using Garlario.At.Measurement.Grid;
 
 namespace Garlario.At.Measurement.Server.Actions.Data
