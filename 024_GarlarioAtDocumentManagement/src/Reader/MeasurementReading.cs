@@ -60,7 +60,8 @@ namespace Garlario.At.DocumentManagement.Reader
 
 		public int BeamDiameter { get; set; }
 
-		public BeamGridType BeamGridType { get; set; }
+		/// <summary>A reading is a single read per well unless a grid is set: the server finds no grid pattern for none.</summary>
+		public BeamGridType BeamGridType { get; set; } = BeamGridType.Single;
 
 		public int BeamGridSize { get; set; }
 

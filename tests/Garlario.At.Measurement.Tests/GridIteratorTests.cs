@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using Garlario.At.DocumentManagement;
+using Garlario.At.Measurement.Common;
+using Garlario.At.Measurement.Grid;
+using Xunit;
+
+namespace Garlario.At.Measurement.Tests
+{
+    /// <summary>
+    /// Walk order of the plate iterators, with the enum spellings the measurements pass.
+    /// </summary>
+    public class GridIteratorTests
+    {
+        // 96-well plate: 9 mm pitch
+        private static DefinitionRectanglePlateBaseDimensions Plate96()
+        {
+            DefinitionRectanglePlateBaseDimensions oPlate = new DefinitionRectanglePlateBaseDimensions();
+            oPlate.NROfRows = 8;
+            oPlate.NROfColumns = 12;
+            oPlate.FirstColumnDistanceX = 14380;
+            oPlate.LastColumnDistanceX = 113380;
+            oPlate.FirstRowDistanceY = 11240;
+            oPlate.LastRowDistanceY = 74240;
+            return oPlate;
+        }
+
+        private static List<string> Walk(IIterator oIterator, GridPathItem oItem)
+        {
+            List<string> oItems = new List<string>();
+            for (; oItem != null; oItem = oIterator.Next())
+            {
+                List<string> oWells = new List<string>();
+                foreach (GridPosition oPosition in oItem.GridPositions)
+                {
+                    oWells.Add(oPosition.GridPosName);
+                }
+                oItems.Add(string.Join(",", oWells));
+            }
+            return oItems;
+        }
+
+        [Theory]
+        // the plate measurements (MeasurementCommon): row by row, serpentine, one well or one row per item
+        [InlineData(IterationStart.TopLeft, IterationDirection.XFastest, IterationStepping.WellLoop, IterationOptimization.ToBottom, "A1:B3", "A1|A2|A3|B3|B2|B1")]
+        [InlineData(IterationStart.TopLeft, IterationDirection.XFastest, IterationStepping.OnTheFlyLoop, IterationOptimization.ToBottom, "A1:B3", "A1,A2,A3|B3,B2,B1")]
+        // absorbance with injections: column by column, snake
+        [InlineData(IterationStart.TOP_LEFT, IterationDirection.VERTICAL, IterationStepping.SINGLE, IterationOptimization.SNAKE, "A1:B2", "A1|B1|B2|A2")]
+        // dispensing: every row from the left, blocks in the given order
+        [InlineData(IterationStart.StartTopLeftCorner, IterationDirection.RightDown, IterationStepping.Product, IterationOptimization.MultiSelect, "B1:C2|A5:A5", "B1|B2|C1|C2|A5")]
+        [InlineData(IterationStart.RightBottom, IterationDirection.Rowwise, IterationStepping.Position, IterationOptimization.Unidirectional, "A1:B2", "B2|B1|A2|A1")]
+        public void WalksTheSelectionInOrder(IterationStart eStart, IterationDirection eDirection, IterationStepping eStepping, IterationOptimization eOptimization, string sRange, string sExpected)
+        {
+            MultiSelectionGridIterator oIterator = new MultiSelectionGridIterator(Plate96());
+            List<string> oItems = Walk(oIterator, oIterator.First(eStart, eDirection, eStepping, eOptimization, sRange));
+
+            Assert.Equal(sExpected, string.Join("|", oItems));
+        }
+
+        [Fact]
+        public void PositionsAreInterpolatedBetweenTheOuterWells()
+        {
+            RectangularGridIterator oIterator = new RectangularGridIterator(Plate96());
+            GridPathItem oItem = oIterator.First(IterationStart.LeftTop, IterationDirection.Rowwise, IterationStepping.Line, IterationOptimization.Bidirectional, 7, 10, 7, 11);
+
+            Assert.Equal(2, oItem.Points);
+            Assert.Equal("H11", oItem.From.GridPosName);
+            Assert.Equal(104380, oItem.From.CoordinateX);
+            Assert.Equal(74240, oItem.From.CoordinateY);
+            Assert.Equal(113380, oItem.To.CoordinateX);
+            Assert.Null(oIterator.Next());
+        }
+
+        [Fact]
+        public void WellOutsideThePlateOrEmptySelection()
+        {
+            MultiSelectionGridIterator oIterator = new MultiSelectionGridIterator(Plate96());
+
+            Assert.Throws<MeasurementException>(() => oIterator.First(IterationStart.TopLeft, IterationDirection.XFastest, IterationStepping.WellLoop, IterationOptimization.ToBottom, "A1:I3"));
+            Assert.Throws<MeasurementException>(() => oIterator.First(IterationStart.TopLeft, IterationDirection.XFastest, IterationStepping.WellLoop, IterationOptimization.ToBottom, "A13"));
+            // an empty selection walks nothing
+            Assert.Null(oIterator.First(IterationStart.TopLeft, IterationDirection.XFastest, IterationStepping.WellLoop, IterationOptimization.ToBottom, ""));
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Garlario.At.Common;
+using Garlario.At.Common.Results;
+using Garlario.At.DocumentManagement;
+using Garlario.At.DocumentManagement.Reader;
+using Garlario.At.Instrument.Common;
+using Garlario.At.Measurement.Server;
+using Xunit;
+
+namespace Garlario.At.Measurement.Tests
+{
+    /// <summary>
+    /// A Sunrise Mini script run on the simulated reader through the measurement server; the
+    /// results are taken off the message bus as the result output takes them.
+    /// </summary>
+    public class MeasurementRunTests
+    {
+        private static Well ReadingWell(int iID, int iKineticID, string sWavelength, int iRefNumber, string sLabel)
+        {
+            ReadingLabel oLabel = new ReadingLabel();
+            oLabel.ID = iID + 2;
+            oLabel.Name = iRefNumber == 0 ? sLabel : "Ref1_" + sLabel;
+            oLabel.ScanType = ScanMode.None;
+            oLabel.RefID = iRefNumber;
+            oLabel.Settings = new ReadingSettings();
+            oLabel.Settings.Number = 1;
+            oLabel.Timing = new ReadingTime();
+            oLabel.ExFilter = new ReadingFilter();
+            oLabel.ExFilter.ID = iID + 3;
+            oLabel.ExFilter.Wavelength = sWavelength;
+            oLabel.ExFilter.Bandwidth = "0";
+            oLabel.ExFilter.Attenuation = "0";
+            oLabel.ExFilter.Usage = "ABS";
+
+            MeasurementReading oReading = new MeasurementReading();
+            oReading.ID = iID + 1;
+            oReading.RefID = iKineticID;
+            oReading.RefName = "KINETIC.RUN.CYCLE";
+            // one read per well; the steps leave it to the document default, which must not be
+            // 'none' (the reading's parse refuses that as fatal)
+            oReading.Actions.Add(oLabel);
+
+            Well oWell = new Well();
+            oWell.ID = iID;
+            oWell.Auto = true;
+            oWell.Actions.Add(oReading);
+            return oWell;
+        }
+
+        /// <summary>
+        /// Plate, range A1:B3, a kinetic cycle of 2 with a shaking and an absorbance at one
+        /// wavelength with a reference wavelength, built as the Sunrise Mini steps build it.
+        /// </summary>
+        private static GarlarioFile Script(string sMeasurement, string sReference, string sShakingMode, int iAmplitude)
+        {
+            Shaking oShaking = new Shaking();
+            oShaking.ID = 4;
+            oShaking.Mode = (ShakingMode)Enum.Parse(typeof(ShakingMode), sShakingMode, true);
+            oShaking.Time = TimeSpan.FromSeconds(1);
+            oShaking.Amplitude = iAmplitude;
+
+            MeasurementAbsorbance oAbsorbance = new MeasurementAbsorbance();
+            oAbsorbance.ID = 6;
+            oAbsorbance.Name = "ABS";
+            oAbsorbance.Description = "";
+            oAbsorbance.Actions.Add(ReadingWell(7, 5, sMeasurement, 0, "Label1"));
+            oAbsorbance.Actions.Add(ReadingWell(11, 5, sReference, 1, "Label1"));
+
+            MeasurementKinetic oKinetic = new MeasurementKinetic();
+            oKinetic.ID = 5;
+            oKinetic.NrOfLoops = 2;
+            oKinetic.Actions.Add(oShaking);
+            oKinetic.Actions.Add(oAbsorbance);
+
+            PlateRange oRange = new PlateRange();
+            oRange.ID = 3;
+            oRange.Range = "A1:B3";
+            oRange.Actions.Add(oKinetic);
+
+            CyclePlate oPlate = new CyclePlate();
+            oPlate.ID = 2;
+            oPlate.PlateName = "Standard96ft";
+            oPlate.Actions.Add(oRange);
+
+            MeasurementManualCycle oCycle = new MeasurementManualCycle();
+            oCycle.ID = 1;
+            oCycle.CycleType = CycleType.Manual;
+            oCycle.Number = 1;
+            oCycle.Actions.Add(oPlate);
+
+            GarlarioMeasurement oMeasurement = new GarlarioMeasurement();
+            oMeasurement.Actions.Add(oCycle);
+            GarlarioFile oFile = new GarlarioFile();
+            oFile.DocumentContent = oMeasurement;
+            return oFile;
+        }
+
+        [Fact]
+        public void SunriseMiniScriptRunsOnTheSimulatedReader()
+        {
+            List<string> oMessages = new List<string>();
+            MCS oMcs = new MCS();
+            oMcs.LogOn("Garlario.At.Measurement.Tests_" + Guid.NewGuid());
+            oMcs.Subscribe("ReaderData", "", "", "", "", "", 0);
+            oMcs.MessageReceivedEvent += (sender, e) => { lock (oMessages) oMessages.Add(e.MsgValue); };
+
+            MeasurementServer oServer = new MeasurementServer();
+            Assert.True(oServer.Connect(InstrumentConnectionMethod.SearchAndConnect, "PORTTYPE=SIM, NAME=SU"));
+            try
+            {
+                // the first two filters of the reader: measurement and reference wavelength
+                List<int> oWavelengths = new List<int>();
+                foreach (NumRange oFilter in oServer.ConnectedReader.Excitation.GetExcitationWavelengthRange())
+                {
+                    if (oFilter.First > 0)
+                    {
+                        oWavelengths.Add(oFilter.First);
+                    }
+                }
+                string sMode = oServer.ConnectedReader.Shaking.GetShakingModeRange().First;
+                int iAmplitude = oServer.ConnectedReader.Shaking.GetShakingAmplitudeRange(sMode).First;
+
+                oServer.ActionsAsObjects = Script(oWavelengths[0].ToString(), oWavelengths[1].ToString(), sMode, iAmplitude);
+                Assert.True(oServer.IsValid(ValidationLevel.Error), string.Join("\n", oServer.Validate(ValidationLevel.Error)));
+                Guid oRun = Guid.NewGuid();
+                oServer.Run(oRun);
+
+                // the kinetic cycle's end is the last message of the run
+                List<string> oAll = new List<string>();
+                for (int i = 0; i < 100 && !oAll.Any(m => m.Contains("Plate_Measurement_End_Cycle")); i++)
+                {
+                    Thread.Sleep(50);
+                    lock (oMessages)
+                    {
+                        oAll = new List<string>(oMessages);
+                    }
+                }
+
+                // the start record and the end notice of the absorbance measurement
+                List<MeasurementData> oStarts = oAll.Where(m => m.StartsWith("<MeasurementData")).Select(MeasurementData.ParseXml).ToList();
+                Assert.Single(oStarts);
+                Assert.Equal(6, oStarts[0].ID);
+                Assert.Equal(oRun, oStarts[0].Guid);
+                ActivityNotification oEnd = oAll.Where(m => m.Contains("Measurement_Finished")).Select(ActivityNotification.ParseXml).Single();
+                Assert.Equal(6, oEnd.ID);
+                Assert.Equal(oRun, oEnd.Guid);
+
+                // per cycle and wavelength each well once, with its optical density from the transmission
+                Dictionary<string, int> oReads = new Dictionary<string, int>();
+                foreach (WellData oData in oAll.Where(m => m.StartsWith("<WellData")).Select(WellData.ParseXml))
+                {
+                    Assert.Equal(oRun, oData.Guid);
+                    if (!oData.DataDictionary.ContainsKey("SCAN.SIGNAL.VALUE.OD"))
+                    {
+                        continue;
+                    }
+                    double[] adOD = (double[])oData.DataDictionary["SCAN.SIGNAL.VALUE.OD"];
+                    double[][] adTransmission = (double[][])oData.DataDictionary["SCAN.SIGNAL.VALUE.TRANSMISSION"];
+                    for (int i = 0; i < oData.WellIdentifiers.Length; i++)
+                    {
+                        if (oData.WellIdentifiers[i].EndsWith("_NOT_SELECTED"))
+                        {
+                            continue;
+                        }
+                        Assert.InRange(adTransmission[i][0], 0.01, 1.0);
+                        Assert.Equal(-Math.Log10(adTransmission[i][0]), adOD[i], 9);
+                        string sKey = oData.CycleInfo + "|" + oData.DataDictionary["SCAN.HEADER.EXFILTER"] + "|" + oData.WellIdentifiers[i];
+                        oReads[sKey] = oReads.ContainsKey(sKey) ? oReads[sKey] + 1 : 1;
+                    }
+                }
+                List<string> oExpected = new List<string>();
+                foreach (string sCycle in new[] { "5=1:2", "5=2:2" })
+                {
+                    foreach (int iWavelength in new[] { oWavelengths[0], oWavelengths[1] })
+                    {
+                        foreach (string sWell in new[] { "A1", "A2", "A3", "B1", "B2", "B3" })
+                        {
+                            oExpected.Add(sCycle + "|" + iWavelength + "|" + sWell);
+                        }
+                    }
+                }
+                Assert.Equal(oExpected.OrderBy(k => k), oReads.Keys.OrderBy(k => k));
+                Assert.All(oReads.Values, n => Assert.Equal(1, n));
+            }
+            finally
+            {
+                oServer.Disconnect(false);
+                oMcs.Dispose();
+            }
+        }
+    }
+}
