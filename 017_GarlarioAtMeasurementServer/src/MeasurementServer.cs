@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Garlario.At.Common;
+using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.FileManagement;
@@ -339,6 +340,21 @@ namespace Garlario.At.Measurement
                 oState.Reader = ConnectedReader;
                 oState.Stacker = ConnectedStacker;
                 oState.ExtActionListeners = m_oExternalActionListeners;
+
+                // the run header: the result output starts on it (application, instrument, date)
+                if (ConnectedReader != null)
+                {
+                    GarlarioMeasurement oMeasurement = m_oScript != null ? m_oScript.DocumentContent as GarlarioMeasurement : null;
+                    MeasurementResults oHeader = new MeasurementResults(uid);
+                    oHeader.Initiator = Environment.UserName;
+                    oHeader.Description = oMeasurement != null && oMeasurement.MeasurementInfo != null ? oMeasurement.MeasurementInfo.Description : "";
+                    oHeader.VersionInfo = ConnectedReader.Information.GetInstrumentVersion();
+                    oHeader.TimeStamp = DateTime.Now;
+                    oHeader.SystemName = MeasurementResults.HostName;
+                    oHeader.Device = ConnectedReader.Information.GetInstrumentName() + "/" + ConnectedReader.Information.GetInstrumentSerial();
+                    oHeader.SerialNumber = ConnectedReader.Information.GetInstrumentSerial();
+                    McsManager.GetMcs().SendMessage(oHeader);
+                }
 
                 m_oRunThread = new Thread(delegate()
                 {

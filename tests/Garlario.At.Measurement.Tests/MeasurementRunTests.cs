@@ -139,6 +139,13 @@ namespace Garlario.At.Measurement.Tests
                     }
                 }
 
+                // the run header comes first: the result output starts on it and takes the device
+                // name before the '/' as the instrument type
+                Assert.StartsWith("<MeasurementResult ", oAll[0]);
+                MeasurementResults oHeader = MeasurementResults.ParseXml(oAll[0]);
+                Assert.Equal(oRun, oHeader.Guid);
+                Assert.Equal("SU", oHeader.Device.Split('/')[0]);
+
                 // the start record and the end notice of the absorbance measurement
                 List<MeasurementData> oStarts = oAll.Where(m => m.StartsWith("<MeasurementData")).Select(MeasurementData.ParseXml).ToList();
                 Assert.Single(oStarts);
