@@ -18,6 +18,7 @@ using Garlario.At.Instrument.Server;
 using Garlario.At.Measurement.Common;
 using Garlario.At.Measurement.Server;
 using Garlario.At.Measurement.Server.Actions;
+using Garlario.At.Settings;
 using Garlario.At.Stacker.Server;
 
 namespace Garlario.At.Measurement
@@ -91,9 +92,27 @@ namespace Garlario.At.Measurement
         private readonly ExceptionListeners m_oExceptionListeners = new ExceptionListeners();
         private readonly ExternalActionListeners m_oExternalActionListeners = new ExternalActionListeners();
         private Thread m_oRunThread;
+        private AppSettings m_oAppSettings;
+        private AppSettings m_oUserSettings;
 
         public MeasurementServer()
         {
+        }
+
+        /// <summary>
+        /// Application and user settings the instrument server reads and writes (the last
+        /// connection, the choices of the connect dialog); the caller loads and saves them.
+        /// </summary>
+        public AppSettings AppSettings
+        {
+            get { return m_oAppSettings; }
+            set { m_oAppSettings = value; }
+        }
+
+        public AppSettings UserSettings
+        {
+            get { return m_oUserSettings; }
+            set { m_oUserSettings = value; }
         }
 
         #region connection
@@ -103,6 +122,8 @@ namespace Garlario.At.Measurement
             {
                 m_oInstrumentServer = new InstrumentServer();
             }
+            m_oInstrumentServer.AppSettings = m_oAppSettings;
+            m_oInstrumentServer.UserSettings = m_oUserSettings;
             m_oConnectedInstruments = new InstrumentsOnPort();
             List<InstrumentOnPort> oInstruments = m_oInstrumentServer.Connect(method, sFilter, parent);
             if (oInstruments != null)

@@ -9,6 +9,7 @@ using Garlario.At.DocumentManagement;
 using Garlario.At.FileManagement;
 using Garlario.At.Instrument.Common;
 using Garlario.At.Measurement.Server;
+using Garlario.At.Settings;
 using Garlario.At.XFluor.Connect.Reader;
 using Garlario.At.XFluor.Core;
 using Garlario.At.XFluor.Device;
@@ -70,6 +71,13 @@ namespace Garlario.At.XFluor
 			UpdateState();
 		}
 
+		/// <summary>the window whose connection keeps its settings (the last connection, the choices of the connect dialog) in the start's stores</summary>
+		public MainForm(AppSettings objAppl, AppSettings objUser) : this()
+		{
+			m_objReader.Server.AppSettings = objAppl;
+			m_objReader.Server.UserSettings = objUser;
+		}
+
 		#region layout and menu
 		private void BuildLayout()
 		{
@@ -127,7 +135,7 @@ namespace Garlario.At.XFluor
 			objEdit.DropDownItems.Add(Item("&Outdent", Keys.Control | Keys.Left, delegate { WithSelection(d => m_objPane.ChangeIndent(d, -1)); }));
 
 			m_objMenuInstrument = new ToolStripMenuItem("&Instrument");
-			ToolStripMenuItem objConnect = Item("&Connect...", Keys.None, delegate { Connect("", InstrumentConnectionMethod.UserDialog); });
+			ToolStripMenuItem objConnect = Item("&Connect...", Keys.None, delegate { Connect(ConnectFilter, InstrumentConnectionMethod.UserDialog); });
 			ToolStripMenuItem objMovements = Item("&Movements...", Keys.None, delegate { ((XFluorDeviceReaderBase)m_objDevice).ShowMovementDialog(this); });
 			ToolStripMenuItem objFilters = Item("&Filter definitions...", Keys.None, delegate { ((XFluorDeviceReaderBase)m_objDevice).ShowFilterDefinitionDialog(this); });
 			ToolStripMenuItem objUser = Item("&User settings...", Keys.None, delegate { ((XFluorDeviceReaderBase)m_objDevice).ShowPropertiesDialog(this); });
@@ -239,8 +247,12 @@ namespace Garlario.At.XFluor
 		{
 			base.OnShown(e);
 			m_objSplit.SplitterDistance = 230;
-			Connect("", InstrumentConnectionMethod.UserDialog);
+			// "connect automatically at start": the last connection; the instrument server falls back to the dialog
+			Connect(ConnectFilter, XFluorSettings.AutoReconnect ? InstrumentConnectionMethod.LastConnection : InstrumentConnectionMethod.UserDialog);
 		}
+
+		/// <summary>the connect dialog offers the choice to connect automatically at start</summary>
+		private const string ConnectFilter = "SHOWRECONNECT=TRUE";
 
 		/// <summary>
 		/// connects the reader (the connect dialog for UserDialog), then loads the device plug-in of

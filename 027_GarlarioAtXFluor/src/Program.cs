@@ -48,7 +48,7 @@ namespace Garlario.At.XFluor
 			// customization (errors are swallowed by Load)
 			CoreHelperClass.Customization.Load(Path.Combine(Application.StartupPath, "customization.ini"), XFluorSettings.Language);
 
-			using (MainForm objForm = new MainForm())
+			using (MainForm objForm = new MainForm(objAppl, objUser))
 			{
 				Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e)
 				{
@@ -58,6 +58,8 @@ namespace Garlario.At.XFluor
 				Application.Run(objForm);
 			}
 
+			// the connect dialog keeps its "connect automatically" choice in the user store
+			XFluorSettings.AutoReconnect = (bool)objUser.GetVal("General", "AutoReconnect", false);
 			XFluorSettings.SaveSettings(objAppl, objUser);
 			objAppl.Save(strApplFile);
 			objUser.Save(strUserFile);

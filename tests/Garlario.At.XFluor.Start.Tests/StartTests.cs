@@ -36,7 +36,8 @@ namespace Garlario.At.XFluor.Start.Tests
 			string strText = null;
 			try
 			{
-				using (MainForm objForm = new MainForm())
+				AppSettings objAppl = new AppSettings();
+				using (MainForm objForm = new MainForm(objAppl, new AppSettings()))
 				{
 					IntPtr hWnd = objForm.Handle;
 					Assert.True(objForm.Connect("PORTTYPE=SIM, NAME=SU", InstrumentConnectionMethod.SearchAndConnect), objForm.Messages);
@@ -76,6 +77,10 @@ namespace Garlario.At.XFluor.Start.Tests
 					Assert.Equal(96, Regex.Matches(File.ReadAllText(strWorkbook), "T=\"n\">0\\.\\d+<").Count);
 					Assert.Equal(96, Regex.Matches(File.ReadAllText(strXml), "<Well Pos=\"[A-H]\\d+\"").Count);
 					Assert.Equal(96, Regex.Matches(File.ReadAllText(strText), "\t0\\.\\d+").Count);
+
+					// the disconnect keeps the connection in the start's store; the last connection connects it again
+					Assert.True(objForm.Connect("PORTTYPE=SIM, NAME=SU", InstrumentConnectionMethod.LastConnection), objForm.Messages);
+					Assert.Equal(1, (int)objAppl.GetVal("Connection", "Instrument.Count", 0));
 				}
 			}
 			finally
