@@ -12,4 +12,18 @@ namespace Garlario.At.DocumentManagement
 		/// </summary>
 		IList Actions { get; }
 	}
+
+	/// <summary>
+	/// A script item that holds child items.
+	/// </summary>
+	public abstract class ItemListBase : Base, IItemList
+	{
+		protected readonly ArrayList m_oActions = new ArrayList();
+
+		/// <summary>Child items.</summary>
+		public IList Actions
+		{
+			get { return m_oActions; }
+		}
+	}
 }

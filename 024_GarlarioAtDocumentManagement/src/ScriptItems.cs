@@ -33,16 +33,8 @@ namespace Garlario.At.DocumentManagement
 	/// <summary>
 	/// Runs its child items when the expression holds.
 	/// </summary>
-	public class Condition : Base, IItemList
+	public class Condition : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		/// <summary>Child items.</summary>
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		/// <summary>Condition text evaluated by the server.</summary>
 		public string Expression { get; set; }
 	}
@@ -50,16 +42,8 @@ namespace Garlario.At.DocumentManagement
 	/// <summary>
 	/// Runs its child items a number of times.
 	/// </summary>
-	public class Loop : Base, IItemList
+	public class Loop : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		/// <summary>Child items.</summary>
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		/// <summary>Number of runs.</summary>
 		public int NrOfLoops { get; set; }
 	}
@@ -76,16 +60,8 @@ namespace Garlario.At.DocumentManagement
 	/// <summary>
 	/// Incubation: waits a time while running its child items (Shaking, WaitTime, RemainingWaitTime).
 	/// </summary>
-	public class Incubation : Base, IItemList
+	public class Incubation : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		/// <summary>Child items.</summary>
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		/// <summary>Incubation time.</summary>
 		public TimeSpan TimeSpan { get; set; }
 
@@ -203,16 +179,8 @@ namespace Garlario.At.DocumentManagement
 	/// <summary>
 	/// A sample carrier (plate or cuvette) and the items run on it. Name is the file name of its plate definition.
 	/// </summary>
-	public abstract class CycleSampleCase : Base, IItemList
+	public abstract class CycleSampleCase : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		/// <summary>Child items.</summary>
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		/// <summary>Name of the plate definition (file name without extension).</summary>
 		public string Name { get; set; }
 
@@ -255,16 +223,8 @@ namespace Garlario.At.DocumentManagement
 	/// Wells of a sample carrier and the items run on them. Range: "" or "*" whole plate, else blocks
 	/// "A1~H12" / "A1:C3" separated by '|'.
 	/// </summary>
-	public abstract class SampleCaseRange : Base, IItemList
+	public abstract class SampleCaseRange : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		/// <summary>Child items.</summary>
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		/// <summary>Range text.</summary>
 		public string Range { get; set; }
 
@@ -294,16 +254,8 @@ namespace Garlario.At.DocumentManagement
 	/// <summary>
 	/// A measurement over a range (absorbance, fluorescence, luminescence, injection); its items are in Actions.
 	/// </summary>
-	public abstract class RangeMeasurement : Base, IItemList
+	public abstract class RangeMeasurement : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		/// <summary>Child items.</summary>
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		/// <summary>The child items (same list as Actions).</summary>
 		[NotPersisted]
 		public IList MeasurementActions

@@ -6,15 +6,8 @@ namespace Garlario.At.DocumentManagement.Reader
 	/// <summary>
 	/// Root of a measurement script (GarlarioFile.FileFormat "Garlario.At.Measurement"); its items run in the order of Actions.
 	/// </summary>
-	public class GarlarioMeasurement : Base, IItemList
+	public class GarlarioMeasurement : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public string MeasurementClass { get; set; }
 
 		public MeasurementInfo MeasurementInfo { get; set; }
@@ -31,15 +24,8 @@ namespace Garlario.At.DocumentManagement.Reader
 	/// <summary>
 	/// A cycle the user starts by hand (one plate per run).
 	/// </summary>
-	public class MeasurementManualCycle : Base, IItemList
+	public class MeasurementManualCycle : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public CycleType CycleType { get; set; }
 
 		public int Number { get; set; }
@@ -48,15 +34,8 @@ namespace Garlario.At.DocumentManagement.Reader
 	/// <summary>
 	/// A manual cycle over cuvettes, repeated while / until the expressions hold.
 	/// </summary>
-	public class MeasurementCuvetteManualCycle : Base, IItemList
+	public class MeasurementCuvetteManualCycle : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public int Number { get; set; }
 
 		public string WhileExpression { get; set; }
@@ -67,30 +46,16 @@ namespace Garlario.At.DocumentManagement.Reader
 	/// <summary>
 	/// A cycle over the plates of the stacker.
 	/// </summary>
-	public class MeasurementStackerCycle : Base, IItemList
+	public class MeasurementStackerCycle : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public int Number { get; set; }
 	}
 
 	/// <summary>
 	/// A kinetic cycle over the whole range: NrOfLoops runs (or runs during Duration when UseDuration), one per TimeSpan.
 	/// </summary>
-	public class MeasurementKinetic : Base, IItemList
+	public class MeasurementKinetic : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public int NrOfLoops { get; set; }
 
 		public bool UseDuration { get; set; }
@@ -105,15 +70,8 @@ namespace Garlario.At.DocumentManagement.Reader
 	/// <summary>
 	/// A kinetic cycle run well by well.
 	/// </summary>
-	public class MeasurementWellKinetic : Base, IItemList
+	public class MeasurementWellKinetic : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public int NrOfLoops { get; set; }
 
 		public bool UseDuration { get; set; }

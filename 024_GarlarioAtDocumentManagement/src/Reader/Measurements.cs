@@ -102,44 +102,24 @@ namespace Garlario.At.DocumentManagement.Reader
 	/// <summary>
 	/// Readings run together with injections.
 	/// </summary>
-	public class InjectionReading : Base, IItemList
+	public class InjectionReading : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public string Name { get; set; }
 	}
 
 	/// <summary>
 	/// Injections run one after the other.
 	/// </summary>
-	public class InjectionCollection : Base, IItemList
+	public class InjectionCollection : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
 	}
 
 	/// <summary>
 	/// The items run in each well of a range. Selected and the colours are display state of the plate
 	/// views and are not written.
 	/// </summary>
-	public class Well : Base, IItemList
+	public class Well : ItemListBase
 	{
-		private readonly ArrayList m_oActions = new ArrayList();
-
-		public IList Actions
-		{
-			get { return m_oActions; }
-		}
-
 		public bool Auto { get; set; }
 
 		[NotPersisted]
