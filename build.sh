@@ -11,7 +11,7 @@ tests=$(ls bin/*.Tests.dll 2>/dev/null || true)
 if [ -z "$tests" ]; then echo "no test assembly built yet"; echo "0 passed, 0 failed"; exit 0; fi
 export MONO_IOMAP=all
 run=(mono "$runner")
-if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then run=(xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner"); fi
+if command -v xvfb-run >/dev/null; then run=(xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner"); fi
 total=0; failed=0; rc=0
 for t in $tests; do   # one runner process per test assembly: WinForms and simulator threads stay apart
   out=$("${run[@]}" "$t" -parallel none -noshadow 2>&1) || rc=1
