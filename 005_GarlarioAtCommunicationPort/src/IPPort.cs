@@ -377,12 +377,12 @@ namespace Garlario.At.Communication.Port
         #endregion
 
         /// <summary>
-        /// Always returns a fresh, unopened instance. The port name and parameters are passed to
-        /// Open later, not used here.
+        /// Returns a fresh instance, opened with the port name and parameters.
         /// </summary>
         public override IPortCom CreatePort(string portName, string portParams)
         {
             IPPort portI = new IPPort();
+            portI.Open(portName, portParams);
             return portI;
         }
 

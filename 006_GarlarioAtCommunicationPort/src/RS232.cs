@@ -328,13 +328,16 @@ namespace Garlario.At.Communication.Port
                 oDevice.BaudRate = Convert.ToInt32(DeviceParams.GetValue("baud"));
                 oDevice.DataBits = Convert.ToInt32(DeviceParams.GetValue("bits"));
                 oDevice.Parity = parity;
-                // DataReceived fires as soon as a single byte has arrived.
-                oDevice.ReceivedBytesThreshold = 1;
+                // DataReceived fires as soon as a single byte has arrived. Mono implements neither
+                // this setter nor DiscardNull's (both throw), so both are skipped there.
+                if (Type.GetType("Mono.Runtime") == null)
+                    oDevice.ReceivedBytesThreshold = 1;
                 oDevice.WriteTimeout = m_iWriteTimeout;
                 oDevice.ReadTimeout = m_iReadTimeout;
                 oDevice.Handshake = Handshake.None;
                 // Zero bytes are kept, because instrument answers are raw binary.
-                oDevice.DiscardNull = false;
+                if (Type.GetType("Mono.Runtime") == null)
+                    oDevice.DiscardNull = false;
                 oDevice.DtrEnable = true;
 
                 oDevice.Open();

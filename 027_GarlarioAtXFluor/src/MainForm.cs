@@ -292,7 +292,7 @@ namespace Garlario.At.XFluor
 
 		/// <summary>
 		/// wires the device to the connection and rebuilds the toolbox; the open script stays when
-		/// the device stays (its steps reload the reader's definitions), else a new script begins
+		/// the device stays (connected, its steps reload the reader's definitions), else a new script begins
 		/// </summary>
 		private void SetDevice(XFluorDeviceBase objDevice)
 		{
@@ -318,7 +318,10 @@ namespace Garlario.At.XFluor
 			if (objDevice == m_objDevice)
 			{
 				bool bChanged = m_objDevice.ScriptChanged;
-				m_objPane.List.RefreshStripeDefs();
+				if (m_bConnected)
+				{
+					m_objPane.List.RefreshStripeDefs();
+				}
 				m_objPane.ValidateAll();
 				m_objDevice.ScriptChanged = bChanged;
 			}

@@ -66,6 +66,24 @@ namespace Garlario.At.Communication.Tests
         }
 
         [Fact]
+        public void CreatePort_ReturnsThePortOpenedToTheDetectedAddress()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            IPortCom port = new CommServer().CreatePort("IP", "IP", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "@hidx=0");
+            try
+            {
+                Assert.True(port.IsOpen);
+                Assert.True(listener.Pending());
+            }
+            finally
+            {
+                port.Close();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void Open_FramedCommandReachesTheInstrument_AnswerInPartsAndBinaryArePutTogether()
         {
             RDNetEncoding encoder = new RDNetEncoding();
