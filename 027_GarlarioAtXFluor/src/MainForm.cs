@@ -532,6 +532,10 @@ namespace Garlario.At.XFluor
 				{
 					lstErrors.Add((objData.StripeIndex + 1) + " " + objData.StripeTitle + ": " + objData.GetErrorString());
 				}
+				else if (objData.NumWarnings > 0)
+				{
+					AddMessage("Warning: " + (objData.StripeIndex + 1) + " " + objData.StripeTitle + ": " + objData.GetErrorString());
+				}
 			}
 			if (m_objPane.List.Count == 0)
 			{

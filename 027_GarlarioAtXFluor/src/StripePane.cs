@@ -173,7 +173,8 @@ namespace Garlario.At.XFluor
 		#region validation and layout
 		/// <summary>
 		/// keeps every indent within the limits of its stripe and at most one deeper than the stripe
-		/// before, validates every stripe and lays out the panels
+		/// before when that one can have children (else at most at its level), validates every stripe
+		/// and lays out the panels
 		/// </summary>
 		public void ValidateAll()
 		{
@@ -198,18 +199,18 @@ namespace Garlario.At.XFluor
 		{
 			// the limits are set through setters that mark the script changed: only a moved indent changes it
 			bool bChanged = m_objDevice != null && m_objDevice.ScriptChanged;
-			int nPrevIndent = -1;
+			int nMaxIndent = 0;
 			foreach (StripeData objData in m_objList.Items)
 			{
 				objData.ValidateMinMaxHandler();
 				int nIndent = Math.Max(objData.MinIndent, Math.Min(objData.MaxIndent, objData.Indent));
-				nIndent = Math.Min(nIndent, nPrevIndent + 1);
+				nIndent = Math.Min(nIndent, nMaxIndent);
 				if (nIndent != objData.Indent)
 				{
 					objData.Indent = nIndent;
 					bChanged = true;
 				}
-				nPrevIndent = nIndent;
+				nMaxIndent = objData.ChildStripes ? nIndent + 1 : nIndent;
 			}
 			m_nErrors = 0;
 			m_nWarnings = 0;

@@ -93,6 +93,28 @@ namespace Garlario.At.XFluor.Start.Tests
 			}
 		}
 
+		/// <summary>
+		/// A step is nested only under a step that takes children: the wait after an incubation moved
+		/// up to the top level stays at the incubation's level.
+		/// </summary>
+		[Fact]
+		public void StepIsNeverNestedUnderAStepWithoutChildren()
+		{
+			XFluorSettings.LoadSettings(new AppSettings(), new AppSettings());
+			XFluorSettings.DefaultPlate = "Standard96ft";
+			using (MainForm objForm = new MainForm(new AppSettings(), new AppSettings()))
+			{
+				IntPtr hWnd = objForm.Handle;
+				Assert.True(objForm.Connect("PORTTYPE=SIM, NAME=SU", InstrumentConnectionMethod.SearchAndConnect), objForm.Messages);
+				foreach (string strKey in new[] { "idPlate", "idPlateRange", "idAbsorbanceSingle", "idIncubation", "idWaitTimer" })
+				{
+					objForm.Pane.AddStripe(objForm.ToolboxEntries.First(d => d.StripeKey == strKey));
+				}
+				objForm.Pane.ChangeIndent(objForm.Pane.List.Items[3], -2);
+				Assert.Equal("idPlate:0 idPlateRange:1 idAbsorbanceSingle:2 idIncubation:0 idWaitTimer:0", Layout(objForm.Pane.List));
+			}
+		}
+
 		private static string Layout(StripeList objList)
 		{
 			return string.Join(" ", objList.Items.Select(d => d.StripeKey + ":" + d.Indent));
