@@ -163,6 +163,7 @@ namespace Garlario.At.XFluor
 			objOutput.DropDownItems.Add(OutputItem("&Excel workbook", XFluorSettings.OutputDestination.Excel));
 			objOutput.DropDownItems.Add(OutputItem("&XML file", XFluorSettings.OutputDestination.Xml));
 			objOutput.DropDownItems.Add(OutputItem("&Text file", XFluorSettings.OutputDestination.TextFile));
+			objOutput.DropDownItems.Add(OutputItem("&Compare workbook with XML", XFluorSettings.OutputDestination.Compare));
 			objMeasurement.DropDownItems.Add(objOutput);
 
 			objMenu.Items.AddRange(new ToolStripItem[] { objFile, objEdit, m_objMenuInstrument, objMeasurement });

@@ -15,6 +15,8 @@ namespace Garlario.At.XFluor
 	/// MultipleOutput), and where its results went. Result files are named after the script and
 	/// the start of the run and lie beside the script: the Excel workbook (saved when the run
 	/// ends) and the XML result; the text output writes its own file into the documents folder.
+	/// Compare needs the workbook and the XML result of the run, which it checks against each
+	/// other when the run ends, and writes the cells that differ to a file beside them.
 	/// </summary>
 	public class RunOutput
 	{
@@ -23,7 +25,33 @@ namespace Garlario.At.XFluor
 		private bool m_bText;
 		private string m_strWorkbookFile;
 		private string m_strXmlFile;
+		private SavedExcelOutput m_objExcel;
+		private CompareOutput m_objCompare;
 		private DateTime m_dtStart = DateTime.Now;
+
+		/// <summary>
+		/// The Excel output that saves its workbook when it closes (a CompareOutput closed after it
+		/// quits Excel).
+		/// </summary>
+		private class SavedExcelOutput : global::Garlario.At.XFluor.ExcelOutput.ExcelOutput
+		{
+			private string m_strFile;
+
+			/// <summary>the sheet the results were written to</summary>
+			public string Sheet;
+
+			public SavedExcelOutput(IWin32Window wndParent, string strFile) : base(wndParent)
+			{
+				m_strFile = strFile;
+			}
+
+			protected override void SpecificClose()
+			{
+				base.SpecificClose();
+				Sheet = GetActiveSheet();
+				excelapp.SaveWorkbook(m_strFile);
+			}
+		}
 
 		public RunOutput(XFluorSettings.OutputDestination eDestination, IWin32Window wndParent, string strScriptFile)
 		{
@@ -31,15 +59,17 @@ namespace Garlario.At.XFluor
 				+ "_" + m_dtStart.ToString("yyyyMMdd_HHmmss");
 			m_strWorkbookFile = strBase + ".xls";
 			m_strXmlFile = strBase + ".xml";
-			m_bExcel = (eDestination & XFluorSettings.OutputDestination.Excel) != 0;
+			bool bCompare = (eDestination & XFluorSettings.OutputDestination.Compare) != 0;
+			m_bExcel = bCompare || (eDestination & XFluorSettings.OutputDestination.Excel) != 0;
 			m_bText = (eDestination & XFluorSettings.OutputDestination.TextFile) != 0;
 
 			List<IMeasurementDataOutput> lstOutputs = new List<IMeasurementDataOutput>();
 			if (m_bExcel)
 			{
-				lstOutputs.Add(new global::Garlario.At.XFluor.ExcelOutput.ExcelOutput(wndParent));
+				m_objExcel = new SavedExcelOutput(wndParent, m_strWorkbookFile);
+				lstOutputs.Add(m_objExcel);
 			}
-			if ((eDestination & XFluorSettings.OutputDestination.Xml) != 0)
+			if (bCompare || (eDestination & XFluorSettings.OutputDestination.Xml) != 0)
 			{
 				lstOutputs.Add(new XmlOutput(m_strXmlFile));
 			}
@@ -50,6 +80,11 @@ namespace Garlario.At.XFluor
 			if (m_bText)
 			{
 				lstOutputs.Add(new TextfileOutput());
+			}
+			if (bCompare)
+			{
+				m_objCompare = new CompareOutput();
+				lstOutputs.Add(m_objCompare);
 			}
 			if (lstOutputs.Count == 0)
 			{
@@ -74,25 +109,25 @@ namespace Garlario.At.XFluor
 		}
 
 		/// <summary>
-		/// after the run: saves the Excel workbook and tells where the results went
+		/// after the run: compares the saved workbook with the XML results and tells where the results went
 		/// </summary>
 		/// <returns>one line per result file</returns>
 		public List<string> Finish()
 		{
 			List<string> lstLines = new List<string>();
-			if (m_bExcel)
+			if (m_bExcel && File.Exists(m_strWorkbookFile))
 			{
-				ExcelApplication objExcel = new ExcelApplication(true, false);
-				if (objExcel.OpenActiveWorkbook())
-				{
-					objExcel.SaveWorkbook(m_strWorkbookFile);
-					lstLines.Add("Excel workbook: " + m_strWorkbookFile);
-				}
-				objExcel.Dispose();
+				lstLines.Add("Excel workbook: " + m_strWorkbookFile);
 			}
 			if (m_strXmlFile != null && File.Exists(m_strXmlFile))
 			{
 				lstLines.Add("XML results: " + m_strXmlFile);
+			}
+			if (m_objCompare != null)
+			{
+				string strResult = Path.ChangeExtension(m_strXmlFile, null) + "_compare.txt";
+				bool bSame = m_objCompare.Compare(m_strWorkbookFile, m_objExcel.Sheet, m_strXmlFile, strResult);
+				lstLines.Add("Compare: the workbook " + (bSame ? "matches" : "differs from") + " the XML results, result file: " + strResult);
 			}
 			if (m_bText)
 			{

@@ -28,7 +28,7 @@ namespace Garlario.At.XFluor.Start.Tests
 		{
 			XFluorSettings.LoadSettings(new AppSettings(), new AppSettings());
 			XFluorSettings.DefaultPlate = "Standard96ft";
-			XFluorSettings.OutputDest = XFluorSettings.OutputDestination.Excel | XFluorSettings.OutputDestination.Xml | XFluorSettings.OutputDestination.TextFile;
+			XFluorSettings.OutputDest = XFluorSettings.OutputDestination.Excel | XFluorSettings.OutputDestination.Xml | XFluorSettings.OutputDestination.TextFile | XFluorSettings.OutputDestination.Compare;
 			string strFolder = Path.Combine(Path.GetTempPath(), "xfluor-start-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(strFolder);
 			string strScript = Path.Combine(strFolder, "Plate" + ScriptFile.Extension);
@@ -77,6 +77,7 @@ namespace Garlario.At.XFluor.Start.Tests
 					Assert.Equal(96, Regex.Matches(File.ReadAllText(strWorkbook), "T=\"n\">0\\.\\d+<").Count);
 					Assert.Equal(96, Regex.Matches(File.ReadAllText(strXml), "<Well Pos=\"[A-H]\\d+\"").Count);
 					Assert.Equal(96, Regex.Matches(File.ReadAllText(strText), "\t0\\.\\d+").Count);
+					Assert.Contains("Compare: the workbook matches", objForm.Messages);
 
 					// the disconnect keeps the connection in the start's store; the last connection connects it again
 					Assert.True(objForm.Connect("PORTTYPE=SIM, NAME=SU", InstrumentConnectionMethod.LastConnection), objForm.Messages);
