@@ -16,7 +16,9 @@ namespace Garlario.At.Instrument.Reader
 		OUT_RIGHT,
 		FLOATING,
 		INIT,
-		HOME
+		HOME,
+		HEATING,
+		SHAKING
 	}
 
 	/// <summary>

@@ -565,6 +565,10 @@ namespace Garlario.At.XFluor
 				if (m_bConnected && !m_objReader.ValidateScript(objFile))
 				{
 					lstErrors.Add("The measurement server refuses the script.");
+					foreach (ValidationMessage objMessage in m_objReader.Server.Validate(ValidationLevel.Error))
+					{
+						lstErrors.Add(objMessage.ToString());
+					}
 					objFile = null;
 				}
 			}

@@ -51,8 +51,9 @@ namespace Garlario.At.Measurement.Tests
         }
 
         /// <summary>
-        /// Plate, range A1:B3, a kinetic cycle of 2 with a shaking and an absorbance at one
-        /// wavelength with a reference wavelength, built as the Sunrise Mini steps build it.
+        /// Plate, range A1:B3, a kinetic cycle of 2 with a shaking, an incubation of 6 s (the plate
+        /// goes to the heating position) and an absorbance at one wavelength with a reference
+        /// wavelength, built as the Sunrise Mini steps build it.
         /// </summary>
         private static GarlarioFile Script(string sMeasurement, string sReference, string sShakingMode, int iAmplitude)
         {
@@ -69,10 +70,19 @@ namespace Garlario.At.Measurement.Tests
             oAbsorbance.Actions.Add(ReadingWell(7, 5, sMeasurement, 0, "Label1"));
             oAbsorbance.Actions.Add(ReadingWell(11, 5, sReference, 1, "Label1"));
 
+            Incubation oIncubation = new Incubation();
+            oIncubation.ID = 15;
+            oIncubation.TimeSpan = TimeSpan.FromSeconds(6);
+            oIncubation.MinTimeSpan = TimeSpan.FromSeconds(5);
+            RemainingWaitTime oRemaining = new RemainingWaitTime();
+            oRemaining.ID = 16;
+            oIncubation.Actions.Add(oRemaining);
+
             MeasurementKinetic oKinetic = new MeasurementKinetic();
             oKinetic.ID = 5;
             oKinetic.NrOfLoops = 2;
             oKinetic.Actions.Add(oShaking);
+            oKinetic.Actions.Add(oIncubation);
             oKinetic.Actions.Add(oAbsorbance);
 
             PlateRange oRange = new PlateRange();
@@ -130,7 +140,7 @@ namespace Garlario.At.Measurement.Tests
 
                 // the kinetic cycle's end is the last message of the run
                 List<string> oAll = new List<string>();
-                for (int i = 0; i < 100 && !oAll.Any(m => m.Contains("Plate_Measurement_End_Cycle")); i++)
+                for (int i = 0; i < 300 && !oAll.Any(m => m.Contains("Plate_Measurement_End_Cycle")); i++)
                 {
                     Thread.Sleep(50);
                     lock (oMessages)

@@ -77,6 +77,7 @@ namespace Garlario.At.DocumentManagement.Reader
 		public ResultPresentationSettings()
 		{
 			GeneralViewMode = ResultViewMode.Tables;
+			GeneralRotation = ResultRotation.OneSheetForAll;
 			GeneralTemplate = "";
 			GeneralWorksheet = "";
 			GeneralLastUsedWorksheet = "";
