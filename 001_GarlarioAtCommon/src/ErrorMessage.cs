@@ -8,7 +8,8 @@ namespace Garlario.At.Common
 	/// Error text of a <see cref="GarlarioException"/>. The message is a resource key, a key with
 	/// arguments separated by '|' ("ERR_READ_FROM_QUEUE|COM1") or plain text. The key is looked up
 	/// in the resource manager and formatted with the '|' arguments followed by the given ones;
-	/// where no resource text is found the message itself is used. It never throws, as it is
+	/// where no resource text is found the message itself is formatted with the given arguments
+	/// (or, without placeholders, shown with them behind it). It never throws, as it is
 	/// built inside exception constructors.
 	/// </summary>
 	public class ErrorMessage
@@ -56,8 +57,16 @@ namespace Garlario.At.Common
 				}
 			}
 			if (sText == null) {
-				// No resource text: the message as given, with the arguments behind it.
+				// No resource text: the message itself, formatted with the arguments where it has
+				// placeholders (an already looked-up text), else with the arguments behind it.
 				sText = message;
+				if (message.IndexOf('{') >= 0) {
+					try {
+						return string.Format(message, args);
+					} catch (FormatException) {
+						return message;
+					}
+				}
 				if (args.Length > 0) {
 					sText += " (" + string.Join(", ", args) + ")";
 				}

@@ -1,13 +1,15 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Garlario.At.Common;
 using Garlario.At.Instrument.Common.Reader;
 
 namespace Garlario.At.Instrument.Reader
 {
     /// <summary>
-    /// After filters were exchanged in the filter wheel: runs the filter check of the reader
-    /// (PREPARE FIL) and reports the result.
+    /// After filters were exchanged in the filter wheel: defines the filters in use as the colours
+    /// of a measurement, as the reader needs them for a prepare, then runs the filter check of the
+    /// reader (PREPARE FIL) and reports the result.
     /// </summary>
     public class FormFilterWheelSwitch : Form
     {
@@ -51,6 +53,15 @@ namespace Garlario.At.Instrument.Reader
             Cursor = Cursors.WaitCursor;
             try
             {
+                m_oReader.Measurement.ResetScanSettings();
+                int iColor = 0;
+                foreach (NumRange oFilter in m_oReader.Excitation.GetExcitationWavelengthRange())
+                {
+                    if (oFilter.First > 0)
+                    {
+                        m_oReader.Excitation.SetMeasurementExcitation(iColor++, oFilter.First, 0, 0, "ABS");
+                    }
+                }
                 ((SunriseMini)m_oReader).PrepareFilter();
                 Cursor = Cursors.Default;
                 MessageBox.Show(this, InstrumentReaderSunriseMiniLocalization.FILTER_SWITCH_DONE, Text,

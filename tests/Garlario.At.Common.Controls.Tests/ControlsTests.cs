@@ -130,10 +130,13 @@ namespace Garlario.At.Common.Controls.Tests
             oInput.ErrReference = oUnit;
             oInput.ErrProvider = oErrors;
 
-            oInput.Value = 900;
+            // An entry out of range reaches neither TValue nor Value: both keep the last value in range.
+            oInput.Value = 500;
+            oInput.Text = "300";
             Assert.True(oInput.OutOfRange);
             Assert.Equal(oInput.ErrorText, oErrors.GetError(oUnit));
-            Assert.Equal(900, oInput.TValue.IntValue);
+            Assert.Equal(500, oInput.TValue.IntValue);
+            Assert.Equal(500, oInput.Value);
 
             oInput.Value = 405;
             Assert.False(oInput.OutOfRange);

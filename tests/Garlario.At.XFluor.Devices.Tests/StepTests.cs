@@ -101,8 +101,9 @@ namespace Garlario.At.XFluor.Device.Tests
                 Edit = p => Find<Control>(p, "numericUpDownCycles").Text = "5",
                 Value = d => ((KineticCycleData)d).Cycles.IntValue, Expected = 5 } },
             { "idKineticCondition", new StepCase { Script = new[] { "idPlate", "idKineticCycle@1", "idKineticCondition@2" },
-                Edit = p => Find<Control>(p, "numericUpDownCycles").Text = "1",
-                Value = d => ((KineticConditionData)d).Cycle.IntValue, Expected = 1 } },
+                // a kinetic of 5 cycles: cycle 3 is in the range of the condition (2 .. 5)
+                Edit = p => { ((KineticCycleData)p.Data.List.Items[1]).Cycles = 5; Find<Control>(p, "numericUpDownCycles").Text = "3"; },
+                Value = d => ((KineticConditionData)d).Cycle.IntValue, Expected = 3 } },
             { "idComment", new StepCase { Script = new[] { "idPlate", "idComment@1" },
                 Edit = p => Find<TextBox>(p, "textBoxComment").Text = "plate 7",
                 Value = d => ((CommentData)d).Comment, Expected = "plate 7" } },
