@@ -165,6 +165,7 @@ namespace Garlario.At.Instrument.Tests
 
             Assert.Contains("INIT FORCE", ex.Message);
             Assert.DoesNotContain("{0}", ex.Message);
+            Assert.Contains("ERR042", ex.Message);
             Assert.Equal(new[] { "INIT FORCE" }, port.Commands);
             Assert.Equal(new[] { InstrumentMessageType.StartInitializeInstrument, InstrumentMessageType.Message, InstrumentMessageType.EndInitializeInstrument },
                 messages.ConvertAll(m => m.MessageType).ToArray());
