@@ -81,17 +81,11 @@ namespace Garlario.At.Common
 			// switch never sees an unknown type.
 			switch (m_eType) {
 				case NqConfigType.SampleType:
-				case NqConfigType.Standard:
-				case NqConfigType.FluorescenceIntensity:
-				case NqConfigType.FluorescenceConcentration:
-				case NqConfigType.NucleicAcidGeneral:
 					m_All = new Dictionary<NqValue, NqExtinctionCoefficient>(ItemsInSample);
 					break;
 				case NqConfigType.MarkerType1:
 				case NqConfigType.MarkerType2:
 				case NqConfigType.MarkerTypeAny:
-				case NqConfigType.Quench_Marker:
-				case NqConfigType.Dissoc_Marker:
 					m_All = new Dictionary<NqValue, NqExtinctionCoefficient>(ItemsInMarker);
 					break;
 				case NqConfigType.None:
@@ -110,10 +104,6 @@ namespace Garlario.At.Common
 		{
 			switch (type) {
 				case NqConfigType.SampleType:
-				case NqConfigType.Standard:
-				case NqConfigType.FluorescenceIntensity:
-				case NqConfigType.FluorescenceConcentration:
-				case NqConfigType.NucleicAcidGeneral:
 					if (extinctions.Length != ItemsInSample)
 						throw new ApplicationException("Wrong number of ExtinctionCoefficients in ConcentrationParameter (should be " + ItemsInSample.ToString() + ")");
 					m_All = new Dictionary<NqValue, NqExtinctionCoefficient>(ItemsInSample);
@@ -126,8 +116,6 @@ namespace Garlario.At.Common
 				case NqConfigType.MarkerType1:
 				case NqConfigType.MarkerType2:
 				case NqConfigType.MarkerTypeAny:
-				case NqConfigType.Quench_Marker:
-				case NqConfigType.Dissoc_Marker:
 					if (extinctions.Length != ItemsInMarker)
 						throw new ApplicationException("Wrong number of ExtinctionCoefficients in ConcentrationParameter (should be " + ItemsInMarker.ToString() + ")");
 					m_All = new Dictionary<NqValue, NqExtinctionCoefficient>(ItemsInMarker);

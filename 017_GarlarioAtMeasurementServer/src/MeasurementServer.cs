@@ -50,7 +50,6 @@ namespace Garlario.At.Measurement
         public static bool AllowLogLevelAdjustment
         {
             get { return m_bAllowLogLevelAdjustment; }
-            set { m_bAllowLogLevelAdjustment = value; }
         }
 
         /// <summary>
@@ -105,13 +104,11 @@ namespace Garlario.At.Measurement
         /// </summary>
         public AppSettings AppSettings
         {
-            get { return m_oAppSettings; }
             set { m_oAppSettings = value; }
         }
 
         public AppSettings UserSettings
         {
-            get { return m_oUserSettings; }
             set { m_oUserSettings = value; }
         }
 

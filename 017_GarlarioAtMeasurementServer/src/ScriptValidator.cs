@@ -643,8 +643,8 @@ namespace Garlario.At.Measurement.Server
         }
 
         /// <summary>
-        /// Calls each action's own ValidateItem with the shared state. The list returned is created
-        /// here and nothing is added to it in this method.
+        /// Calls each action's own ValidateItem with the shared state and gathers the messages each
+        /// returns into the list returned.
         /// </summary>
         public ValidationMessages ValidateActions(IValidateState oValidateState, IActionList actions)
         {

@@ -41,7 +41,6 @@ namespace Garlario.At.XFluor.Core
 
     private ApplicationConfig m_oNqKey;
     private bool m_bIsMonochromator;
-    private IMeasurementDataProvider m_oProvider;
 
     public event NqBlankingFinishedHandler OnFinishedBlanking;
     public delegate void NqBlankingFinishedHandler(NqBlankingResult sender);
@@ -876,7 +875,7 @@ namespace Garlario.At.XFluor.Core
 
     public int CycleStart(uint cyclenr)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int CycleStartTimeChanged(uint cyclenr, int nSubSection)
@@ -891,12 +890,12 @@ namespace Garlario.At.XFluor.Core
 
     public int Error(int errindex)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public IMeasurementDataProvider GetProvider()
     {
-      return m_oProvider;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int GetQueueLength()
@@ -911,7 +910,7 @@ namespace Garlario.At.XFluor.Core
 
     public void Init(IMeasurementDataProvider provider)
     {
-      m_oProvider = provider;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public bool OutputBlocked
@@ -922,22 +921,23 @@ namespace Garlario.At.XFluor.Core
       }
       set
       {
+        throw new Exception("The method or operation is not implemented.");
       }
     }
 
     public int SectionCuvetteContinue()
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SectionCuvetteEnd()
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SectionCuvetteStart(IMeasurementSection section)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SectionEnd()
@@ -952,32 +952,32 @@ namespace Garlario.At.XFluor.Core
 
     public int SetBarcode(string sBarcode, string sFrom)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SetGFactorValue(double fGFactor, int nLabel)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SetGainValue(int nGain, int nLabel)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SetMirrorValue(string sMirrorValue, int nLabel)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public void SetProvider(IMeasurementDataProvider provider)
     {
-      m_oProvider = provider;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int SetZPositionValue(int nZPosition, int nLabel)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public void StartOutput()
@@ -995,22 +995,22 @@ namespace Garlario.At.XFluor.Core
 
     public int WellTemperatureChanged(IMeasurementCell cell)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int ZOptimizationScanEnd(int nLabel)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int ZOptimizationScanStart(int nLabel, int nFromZPos, int nToZPos, int nSteps)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     public int ZOptimizationStart(int nLabel, string strWell)
     {
-      return 0;
+      throw new Exception("The method or operation is not implemented.");
     }
 
     #endregion

@@ -33,7 +33,6 @@ namespace Garlario.At.XFluor.Core
 		private string			m_strParameter = "";		// one-line summary of the parameters
 		private bool			m_bExpanded = true;			// controls below the header are shown
 		private bool			m_bShowChildren = true;		// child stripes are shown
-		private bool			m_bDragStarted = false;
 		private Point			m_ptMouseDown = Point.Empty;
 		private Color			m_colBackgroundA = XFluorColors.StripesBackgroundA;
 		private Color			m_colBackgroundB = XFluorColors.StripesBackgroundB;
@@ -42,8 +41,6 @@ namespace Garlario.At.XFluor.Core
 
 		// handlers of the hosting pane
 		private CreateStripeHandlerType		m_fctnCreateStripeHandler = null;
-		private DragDropHandlerType			m_fctnDragDropHandler = null;
-		private SelectionChangedHandlerType	m_fctnSelectionChangedHandler = null;
 		private SelectionRequestHandlerType	m_fctnSelectionRequestHandler = null;
 		private ShowChildrenHandlerType		m_fctnShowChildrenHandler = null;
 		private ExpandHandlerType			m_fctnExpandHandler = null;
@@ -147,10 +144,6 @@ namespace Garlario.At.XFluor.Core
 					m_objData.Selected = value;
 				}
 				InvalidateHeader();
-				if (m_fctnSelectionChangedHandler != null)
-				{
-					m_fctnSelectionChangedHandler(this);
-				}
 			}
 		}
 
@@ -247,20 +240,6 @@ namespace Garlario.At.XFluor.Core
 		{
 			get { return m_fctnCreateStripeHandler; }
 			set { m_fctnCreateStripeHandler = value; }
-		}
-
-		/// <summary>called when the user starts to drag the stripe at its header (set by the pane)</summary>
-		public DragDropHandlerType DragDropHandler
-		{
-			get { return m_fctnDragDropHandler; }
-			set { m_fctnDragDropHandler = value; }
-		}
-
-		/// <summary>called after Selected has been set (set by the pane)</summary>
-		public SelectionChangedHandlerType SelectionChangedHandler
-		{
-			get { return m_fctnSelectionChangedHandler; }
-			set { m_fctnSelectionChangedHandler = value; }
 		}
 
 		/// <summary>called when the user clicks the stripe; the pane decides the selection</summary>
@@ -472,7 +451,6 @@ namespace Garlario.At.XFluor.Core
 		{
 			base.OnMouseDown(e);
 			m_ptMouseDown = e.Location;
-			m_bDragStarted = false;
 			if (e.Y < HeaderHeight && (ExpandButtonRect.Contains(e.Location) || (HasChildButton && ChildButtonRect.Contains(e.Location))))
 			{
 				return;
@@ -486,16 +464,7 @@ namespace Garlario.At.XFluor.Core
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
-			if (e.Button == MouseButtons.Left && !m_bDragStarted && m_ptMouseDown.Y < HeaderHeight && m_fctnDragDropHandler != null)
-			{
-				Size sizeDrag = SystemInformation.DragSize;
-				if (Math.Abs(e.X - m_ptMouseDown.X) > sizeDrag.Width || Math.Abs(e.Y - m_ptMouseDown.Y) > sizeDrag.Height)
-				{
-					m_bDragStarted = true;
-					m_fctnDragDropHandler(this);
-				}
-			}
-			else if (e.Button == MouseButtons.None && e.Y < HeaderHeight && m_objData != null)
+			if (e.Button == MouseButtons.None && e.Y < HeaderHeight && m_objData != null)
 			{
 				string strTip = m_objData.HasErrorString() ? m_objData.GetErrorString() : (m_objData.HasInfoString() ? m_objData.StripeInfo : "");
 				if (m_objToolTip.GetToolTip(this) != strTip)
@@ -508,7 +477,7 @@ namespace Garlario.At.XFluor.Core
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			if (e.Button != MouseButtons.Left || m_bDragStarted || e.Y >= HeaderHeight)
+			if (e.Button != MouseButtons.Left || e.Y >= HeaderHeight)
 			{
 				return;
 			}

@@ -55,8 +55,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             EXCELOUT_SECTIONCONTINUE = CONTSEC,
             EXCELOUT_ZPOSITIONSET = ZPOSITION,
             EXCELOUT_MIRRORSET = MIRROR,
-            EXCELOUT_BARCODESET = BARCODE,
-            EXCELOUT_CELLSTART = CELL_START
+            EXCELOUT_BARCODESET = BARCODE
         }
 
         private ExcelOutputMessageTypes messagetype;

@@ -156,9 +156,9 @@ namespace Garlario.At.XFluor.ExcelOutput
         /// this method is called from the provider when the data of a Cell is got from the device</summary>
         public int CellChanged(IMeasurementCell cell)
         {
-            // Only z-position data is forwarded, and only when a cell-changed handler is set; every
+            // Only cuvette data is forwarded, and only when a cell-changed handler is set; every
             // other cell is dropped without a callback.
-            if ((null != m_fctnCellChanged) && (cell.DataMeaning == DataTypeMeaning.ZPosition))
+            if ((null != m_fctnCellChanged) && (cell.DataMeaning == DataTypeMeaning.CuvetteData))
             {
                 object[] metadatas = cell.GetMetaData();
                 if (null != metadatas)

@@ -87,15 +87,6 @@ namespace Garlario.At.XFluor
 			m_objToolbox.Dock = DockStyle.Fill;
 			m_objToolbox.ImageList = new ImageList();
 			m_objToolbox.NodeMouseDoubleClick += delegate(object sender, TreeNodeMouseClickEventArgs e) { AddFromToolbox(e.Node); };
-			m_objToolbox.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Enter) AddFromToolbox(m_objToolbox.SelectedNode); };
-			m_objToolbox.ItemDrag += delegate(object sender, ItemDragEventArgs e)
-			{
-				StripeData objTemplate = ((TreeNode)e.Item).Tag as StripeData;
-				if (objTemplate != null)
-				{
-					DoDragDrop(StripePane.TemplateDragData(objTemplate), DragDropEffects.Copy);
-				}
-			};
 			objSplit.Panel1.Controls.Add(m_objToolbox);
 			m_objPane.Dock = DockStyle.Fill;
 			objSplit.Panel2.Controls.Add(m_objPane);
@@ -203,12 +194,6 @@ namespace Garlario.At.XFluor
 		public StripePane Pane
 		{
 			get { return m_objPane; }
-		}
-
-		/// <summary>the device that makes the steps (null before one is loaded)</summary>
-		public XFluorDeviceBase Device
-		{
-			get { return m_objDevice; }
 		}
 
 		/// <summary>the text of the message box below the pane</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 using Garlario.At.XFluor.Core;
@@ -9,14 +8,12 @@ namespace Garlario.At.XFluor
 	/// <summary>
 	/// The script pane: the StripeList of the open script shown as the StripesBar panels of its
 	/// stripes, one below the other, each shifted right by its indent. Hosts the panels' hooks
-	/// (create a linked stripe, select, drag, show children, expand) and keeps indents and the
+	/// (create a linked stripe, select, show children, expand) and keeps indents and the
 	/// validation state of all stripes up to date after every change.
 	/// </summary>
 	public class StripePane : Panel
 	{
 		private const int IndentWidth = 24;
-		private const string FormatStripe = "StripesBar";
-		private const string FormatTemplate = "StripeTemplate";
 
 		private StripeList m_objList = new StripeList();
 		private XFluorDeviceBase m_objDevice = null;
@@ -31,7 +28,6 @@ namespace Garlario.At.XFluor
 		public StripePane()
 		{
 			AutoScroll = true;
-			AllowDrop = true;
 			BackColor = XFluorColors.PaneBackgroundA;
 		}
 
@@ -45,7 +41,6 @@ namespace Garlario.At.XFluor
 		/// <summary>device that creates the stripes</summary>
 		public XFluorDeviceBase Device
 		{
-			get { return m_objDevice; }
 			set { m_objDevice = value; }
 		}
 
@@ -289,7 +284,6 @@ namespace Garlario.At.XFluor
 			StripesBar objBar = objData.CreateStripe();
 			objBar.CreateStripeHandler = CreateStripeFromKey;
 			objBar.SelectionRequestHandler = delegate(StripesBar objSender, bool bLeft) { SelectBar(objSender); };
-			objBar.DragDropHandler = delegate(StripesBar objSender) { DoDragDrop(new DataObject(FormatStripe, objSender), DragDropEffects.Move); };
 			objBar.ShowChildrenHandler = delegate(StripesBar objSender, bool bShow) { LayoutBars(); };
 			objBar.ExpandHandler = delegate(StripesBar objSender, bool bExpand) { LayoutBars(); };
 			objBar.SizeChanged += delegate { LayoutBars(); };
@@ -328,48 +322,6 @@ namespace Garlario.At.XFluor
 		{
 			base.OnMouseDown(e);
 			SelectBar(null);
-		}
-		#endregion
-
-		#region drag and drop (stripes moved in the pane, toolbox entries inserted)
-		/// <summary>data object of a toolbox entry dragged into the pane</summary>
-		public static DataObject TemplateDragData(StripeData objTemplate)
-		{
-			return new DataObject(FormatTemplate, objTemplate);
-		}
-
-		protected override void OnDragOver(DragEventArgs drgevent)
-		{
-			base.OnDragOver(drgevent);
-			drgevent.Effect = drgevent.Data.GetDataPresent(FormatStripe) ? DragDropEffects.Move :
-				(drgevent.Data.GetDataPresent(FormatTemplate) && m_objDevice != null ? DragDropEffects.Copy : DragDropEffects.None);
-		}
-
-		protected override void OnDragDrop(DragEventArgs drgevent)
-		{
-			base.OnDragDrop(drgevent);
-			int nPos = DropPosition(PointToClient(new Point(drgevent.X, drgevent.Y)).Y);
-			if (drgevent.Data.GetDataPresent(FormatStripe))
-			{
-				MoveStripe(((StripesBar)drgevent.Data.GetData(FormatStripe)).Data, nPos);
-			}
-			else if (drgevent.Data.GetDataPresent(FormatTemplate))
-			{
-				InsertStripe(m_objDevice.CreateStripeData(((StripeData)drgevent.Data.GetData(FormatTemplate)).StripeKey), nPos);
-			}
-		}
-
-		/// <summary>index of the first visible stripe whose middle is below y</summary>
-		private int DropPosition(int y)
-		{
-			foreach (StripeData objData in m_objList.Items)
-			{
-				if (objData.Stripe != null && objData.Stripe.Visible && y < objData.Stripe.Top + objData.Stripe.Height / 2)
-				{
-					return objData.StripeIndex;
-				}
-			}
-			return m_objList.Count;
 		}
 		#endregion
 	}

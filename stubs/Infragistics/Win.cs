@@ -32,8 +32,6 @@ namespace Infragistics.Win
         private readonly List<object> m_oItems = new List<object>();
 
         public void Add(object value) { m_oItems.Add(value); }
-        public int Count { get { return m_oItems.Count; } }
-        public object this[int index] { get { return m_oItems[index]; } }
         public IEnumerator GetEnumerator() { return m_oItems.GetEnumerator(); }
     }
 
@@ -42,8 +40,6 @@ namespace Infragistics.Win
     {
         private readonly ValueListItemsCollection m_oItems = new ValueListItemsCollection();
 
-        public ValueList(string key) { Key = key; }
-        public string Key { get; private set; }
         public ValueListItemsCollection ValueListItems { get { return m_oItems; } }
     }
 
@@ -54,7 +50,7 @@ namespace Infragistics.Win
 
         public ValueList Add(string key)
         {
-            ValueList list = new ValueList(key);
+            ValueList list = new ValueList();
             m_oLists.Add(key, list);
             return list;
         }

@@ -9,7 +9,6 @@ namespace Microsoft.Office.Interop.Excel
 {
   public enum XlInsertShiftDirection
   {
-    xlShiftToRight = -4161,
     xlShiftDown = -4121
   }
 
@@ -298,11 +297,6 @@ namespace Microsoft.Office.Interop.Excel
     /// </summary>
     public object Style
     {
-      get
-      {
-        Worksheet.Cell oCell = m_oSheet.GetCell(Row, Column, false);
-        return oCell == null ? null : oCell.Style;
-      }
       set
       {
         string sName = value is Style ? ((Style)value).Name : (string)value;

@@ -167,8 +167,7 @@ namespace Garlario.At.Measurement.Server
         Info,
         Warning,
         Error,
-        Medium = Warning,
-        ErrorsOnly = Error
+        Medium = Warning
     }
     #endregion
 

@@ -26,16 +26,6 @@ namespace Garlario.At.Measurement.Server.Reader
             m_oScriptType = scriptType;
             m_sName = sName;
         }
-
-        public Type ScriptType
-        {
-            get { return m_oScriptType; }
-        }
-
-        public string Name
-        {
-            get { return m_sName; }
-        }
     }
 
     /// <summary>
@@ -53,21 +43,6 @@ namespace Garlario.At.Measurement.Server.Reader
             m_bPerWell = bPerWell;
             m_bPerLabel = bPerLabel;
             m_eRunOrder = eRunOrder;
-        }
-
-        public bool PerWell
-        {
-            get { return m_bPerWell; }
-        }
-
-        public bool PerLabel
-        {
-            get { return m_bPerLabel; }
-        }
-
-        public ActionRunOrder RunOrder
-        {
-            get { return m_eRunOrder; }
         }
     }
 }
