@@ -7,9 +7,7 @@ namespace Garlario.At.Common.Controls
     /// NumericUpDown with an allowed range (MinValue .. MaxValue) that is checked, not enforced: the
     /// base Minimum / Maximum stay wide so that a value outside the range can be typed, and the error
     /// is shown through ErrProvider beside ErrReference (or the control itself) and read from ErrorText.
-    /// TValue is the value that counts: it follows every change of the text to an accepted number and
-    /// may be set on its own. A typed entry that is not accepted reaches neither TValue nor Value; both
-    /// keep the last accepted value while the entry and its error stay shown.
+    /// TValue is the value that counts: it follows every change of the text and may be set on its own.
     /// </summary>
     public class GarlarioNumericUpDown : NumericUpDown
     {
@@ -154,16 +152,8 @@ namespace Garlario.At.Common.Controls
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
+            m_oTValue = new GarlarioDecimal(Text);
             CheckValue();
-            if (OutOfRange)
-            {
-                // The entry is not accepted: the edit ends, so no update of the text parses it into Value.
-                UserEdit = false;
-            }
-            else
-            {
-                m_oTValue = new GarlarioDecimal(Text);
-            }
             if (GarlarioTextChanged != null)
             {
                 GarlarioTextChanged(this, e);
@@ -174,17 +164,6 @@ namespace Garlario.At.Common.Controls
         {
             base.OnEnabledChanged(e);
             CheckValue();
-        }
-
-        /// <summary>
-        /// A typed entry that is not accepted (see ErrorText) is not taken into Value.
-        /// </summary>
-        protected override void ValidateEditText()
-        {
-            if (!OutOfRange)
-            {
-                base.ValidateEditText();
-            }
         }
 
         public override void UpButton()

@@ -520,7 +520,7 @@ namespace Garlario.At.XFluor
 				}
 				else if (objData.NumWarnings > 0)
 				{
-					AddMessage("Warning: " + (objData.StripeIndex + 1) + " " + objData.StripeTitle + ": " + objData.GetErrorString());
+					AddMessage((objData.StripeIndex + 1) + " " + objData.StripeTitle + ": " + objData.GetErrorString());
 				}
 			}
 			if (m_objPane.List.Count == 0)

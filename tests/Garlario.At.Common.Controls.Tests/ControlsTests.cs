@@ -130,13 +130,12 @@ namespace Garlario.At.Common.Controls.Tests
             oInput.ErrReference = oUnit;
             oInput.ErrProvider = oErrors;
 
-            // An entry out of range reaches neither TValue nor Value: both keep the last value in range.
+            // A typed number out of range reaches TValue (the step panels take it from there) and is flagged.
             oInput.Value = 500;
             oInput.Text = "300";
             Assert.True(oInput.OutOfRange);
             Assert.Equal(oInput.ErrorText, oErrors.GetError(oUnit));
-            Assert.Equal(500, oInput.TValue.IntValue);
-            Assert.Equal(500, oInput.Value);
+            Assert.Equal(300, oInput.TValue.IntValue);
 
             oInput.Value = 405;
             Assert.False(oInput.OutOfRange);

@@ -231,7 +231,7 @@ namespace Garlario.At.XFluor.Device.Tests
             StripeData data = Script(bSelectPlate, script.Split(' ')).Items[index];
             Assert.Equal(errors.Length == 0 && warnings.Length == 0, data.ValidateHandler());
             List<string> expected = Texts(errors, "Err: ");
-            expected.AddRange(Texts(warnings, "-: "));
+            expected.AddRange(Texts(warnings, "Warning: "));
             expected.Sort();
             List<string> reported = new List<string>(data.GetErrorString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
             reported.Sort();
@@ -257,7 +257,7 @@ namespace Garlario.At.XFluor.Device.Tests
             incubation.IncubationTime = TimeSpan.FromSeconds(2);
             incubation.ValidateHandler();
             Assert.Equal(0, incubation.NumErrors);
-            Assert.Equal("-: " + string.Format(ReaderTexts.GetString("ErrorTextIncubationTimeToSmall"), 5), incubation.GetErrorString());
+            Assert.Equal("Warning: " + string.Format(ReaderTexts.GetString("ErrorTextIncubationTimeToSmall"), 5), incubation.GetErrorString());
         }
 
         private static List<string> Texts(string names, string prefix)
