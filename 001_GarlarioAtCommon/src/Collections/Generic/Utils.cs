@@ -47,13 +47,13 @@ namespace Garlario.At.Common.Collections.Generic
 
 		public static T Min(IEnumerable<T> collection, IComparer<T> comparer)
 		{
-			// T needs a public parameterless constructor, or GetConstructor returns null and
-			// Invoke throws.
+			// Without a public parameterless constructor, GetConstructor returns null and
+			// the default value of T is used.
 			Type ctor = typeof(T);
 			Type[] parameterTypes = new Type[] { };
 			ConstructorInfo objectCtor = ctor.GetConstructor(parameterTypes);
-			T minValue = (T)objectCtor.Invoke(null);
-			T maxValue = (T)objectCtor.Invoke(null);	/// I only need this to fullfill the interface requirements.
+			T minValue = objectCtor != null ? (T)objectCtor.Invoke(null) : default(T);
+			T maxValue = objectCtor != null ? (T)objectCtor.Invoke(null) : default(T);	/// I only need this to fullfill the interface requirements.
 			// An empty collection also lands here and throws.
 			if (MinMax(collection, comparer, ref minValue, ref maxValue) == false) {
 				throw new System.ArrayTypeMismatchException("Min couldn't calculate the minimum for the used array type.");
@@ -66,8 +66,8 @@ namespace Garlario.At.Common.Collections.Generic
 			Type ctor = typeof(T);
 			Type[] parameterTypes = new Type[] { };
 			ConstructorInfo objectCtor = ctor.GetConstructor(parameterTypes);
-			T minValue = (T)objectCtor.Invoke(null);
-			T maxValue = (T)objectCtor.Invoke(null);
+			T minValue = objectCtor != null ? (T)objectCtor.Invoke(null) : default(T);
+			T maxValue = objectCtor != null ? (T)objectCtor.Invoke(null) : default(T);
 			if (MinMax(collection, comparer, ref minValue, ref maxValue) == false) {
 				throw new System.ArrayTypeMismatchException("Max couldn't calculate the maximum for the used array type.");
 			}
