@@ -23,9 +23,10 @@ namespace Garlario.At.Common
 
 			// The logger object itself is the lock, with a wait of at most two seconds for other
 			// threads logging through it.
-			System.Threading.Monitor.TryEnter (m_oLogging, 2000);
+			bool bLocked = System.Threading.Monitor.TryEnter (m_oLogging, 2000);
 			m_oLogging.Error(Message);
-			System.Threading.Monitor.Exit (m_oLogging);
+			if (bLocked)
+				System.Threading.Monitor.Exit (m_oLogging);
         }
 
 		public void LogAdvancedInfo()
@@ -33,10 +34,11 @@ namespace Garlario.At.Common
 			if (m_oLogging == null)
 				return;
 
-			System.Threading.Monitor.TryEnter (m_oLogging, 2000);
+			bool bLocked = System.Threading.Monitor.TryEnter (m_oLogging, 2000);
 			string sMessage = CollectInformations.GetMessageText(this);
 			m_oLogging.Error(sMessage);
-			System.Threading.Monitor.Exit (m_oLogging);
+			if (bLocked)
+				System.Threading.Monitor.Exit (m_oLogging);
 		}
 
 		#region constructors
