@@ -52,10 +52,10 @@ namespace Garlario.At.Common.Data
 			// calculate necessary size of encoded bytes
 			int byteCount = GetByteCount(chars, charIndex, charCount);
 			// create new binary array
-			bytes = new byte[byteCount];
+			bytes = new byte[byteIndex + byteCount];
 
 			// get encoded data from wrapped encoding
-			int endOfStringIndex = _wrapperEncoding.GetBytes(chars, charIndex, charCount, bytes, byteIndex);
+			int endOfStringIndex = byteIndex + _wrapperEncoding.GetBytes(chars, charIndex, charCount, bytes, byteIndex);
 
 			// add CR
 			bytes[endOfStringIndex] = CR;
@@ -140,9 +140,9 @@ namespace Garlario.At.Common.Data
 		/// </summary>
 		public override int SizeOfBinaryOverhead
 		{
-			// Reports no overhead for binary data, although GetBytes on bytes also appends CR and
+			// GetBytes on bytes appends CR and
 			// LF.
-			get { return 0; }
+			get { return sizeofCR + sizeofLF; }
 		}
 	}
 }
