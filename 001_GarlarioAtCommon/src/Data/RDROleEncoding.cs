@@ -82,15 +82,13 @@ namespace Garlario.At.Common.Data {
         public override int GetBytes(byte[] bytes, int byteIndex, int byteCount, out byte[] outbytes, int outbyteIndex) {
             int count = GetByteCount(bytes, byteIndex, byteCount);
             outbytes = new byte[count];
-            // The whole source array is copied, not only byteCount bytes from byteIndex; the frame
-            // fits only when bytes.Length equals byteCount.
-            System.Buffer.BlockCopy(bytes, 0, outbytes, 1, bytes.Length);
+            // Only byteCount bytes starting at byteIndex are copied, right after STX.
+            System.Buffer.BlockCopy(bytes, byteIndex, outbytes, 1, byteCount);
             int dataCount = byteCount;
             // Arm bytes with overhead.
             outbytes[0] = STX;
             outbytes[dataCount + 1] = ETX;
-            // Offsets come from byteCount, so a larger source array would have its trailing bytes
-            // overwritten by ETX, checksum and CR.
+            // Offsets come from byteCount, so ETX, checksum and CR directly follow the copied data.
             outbytes[dataCount + 1 + sizeofETX] = RDChecksum.CalcCS(outbytes, 0, dataCount + 2);
             outbytes[dataCount + 1 + sizeofETX + sizeofCS] = System.Text.Encoding.ASCII.GetBytes("\r")[0];
             return count;
