@@ -331,7 +331,7 @@ namespace Garlario.At.Common
 		/// <summary>
 		/// The name is stored even if opening fails. A missing file gives a new blank workbook only
 		/// when createIfNotExist is set; otherwise oBook keeps its previous value. Errors are shown
-		/// in a message box and traced, not rethrown, and the result is always false.
+		/// in a message box and traced, not rethrown; the result is true only if a workbook was opened or added.
 		/// </summary>
 		public bool OpenWorkbook(string fileName, bool createIfNotExist, bool openVisible)
 		{
@@ -364,11 +364,13 @@ namespace Garlario.At.Common
 					Parameters[13] = Type.Missing;//Local
 					Parameters[14] = Type.Missing;//CorruptLoad	
 					oBook = InvokeMethod(oBooks, "Open", Parameters); //As Workbook  
+					bOldState = true;
 				}
 				else if (createIfNotExist)
 				{
 					Parameters = new Object[1]{System.Reflection.Missing.Value}; 
 					oBook = InvokeMethod(oBooks, "Add", Parameters); //As Workbook
+					bOldState = true;
 				}
 			} // try
 			catch (Exception ex)
