@@ -163,6 +163,8 @@ namespace Garlario.At.Common
 
 				if (match.Groups["step"].Length > 0) {
 					iStep = Convert.ToInt32(match.Groups["step"].ToString(), NumberFormatInfo.InvariantInfo);
+				} else if (iFrom == iTo) {
+					iStep = 0;
 				}
 
 				Init(iFrom, iTo, iStep);
@@ -178,9 +180,10 @@ namespace Garlario.At.Common
 				}
 				Int32[] arrFixedValues = new Int32[lstFixedValues.Count];
 				lstFixedValues.CopyTo(arrFixedValues);
-				// Parsing a fixed list leaves the range type as it was; only Init with a step sets
+				// Parsing a fixed list sets the range type to Unregular; only Init with a step sets
 				// it to Regular.
 				Init(arrFixedValues, RangeSortMode.Unsorted);
+				m_eRangeType = NumRangeType.Unregular;
 			}
 
 			return true;

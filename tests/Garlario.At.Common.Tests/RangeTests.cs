@@ -35,6 +35,21 @@ namespace Garlario.At.Common.Tests
 		}
 
 		[Fact]
+		public void SingleValueRangeAndListParsedOverRegularRange()
+		{
+			NumRange single = new NumRange("5~5");
+			Assert.Equal(new[] { 5 }, single.ToArray());
+			Assert.True(single.Exists(5));
+
+			NumRange range = new NumRange(0, 10, 2);
+			range.Parse("3|7");
+			Assert.Equal(new[] { 3, 7 }, range.ToArray());
+			Assert.Equal(2, range.Count);
+			Assert.False(range.Exists(4));
+			Assert.Equal("3|7", range.ToString());
+		}
+
+		[Fact]
 		public void StringRangeKeepsCornersAndIntervalChecksBounds()
 		{
 			StringRange wells = new StringRange("A1~C4");
