@@ -50,16 +50,15 @@ namespace Garlario.At.Common
 				System.Drawing.RectangleF rect = p_cGraphics.VisibleClipBounds;
 				// Three characters are dropped at first to leave room for the ellipsis.
 				int intIndex = text.Length - 3;
-				// Text shorter than three characters that does not fit drives the index negative
-				// and Substring throws.
-				while (objStringSize.Width > rect.Width) {
+				// Clipping stops once no characters are left to drop.
+				while (objStringSize.Width > rect.Width && intIndex >= 0) {
 					text = text.Substring(0, intIndex--) + "...";
 					objStringSize = p_cGraphics.MeasureString(text, ctrl.Font);
 				}
 				if (toolTip != null) {
-					// Compares against the control's current text, so the tooltip is cleared when
-					// nothing changes.
-					if (ctrl.Text == text) {
+					// Compares against the original text, so the tooltip is cleared when
+					// nothing was clipped.
+					if (strOldText == text) {
 						toolTip.SetToolTip(ctrl, "");
 					} else {
 						toolTip.SetToolTip(ctrl, strOldText);
