@@ -479,7 +479,14 @@ namespace Garlario.At.Common.Xml
 			XmlTextReader reader = new XmlTextReader(xmlFilename);
 			reader.XmlResolver = null;
 
-			return ValidateXml(reader, schemaFilename);
+			try
+			{
+				return ValidateXml(reader, schemaFilename);
+			}
+			finally
+			{
+				reader.Close();
+			}
 		}
 
 		/// <summary>
@@ -560,9 +567,13 @@ namespace Garlario.At.Common.Xml
 			string[] strPathTodisect = sChildPath.Split('/');
 
 			// Skips the last path segment. For "/A/B/C" the split gives "", "A", "B", "C"; the
-			// loop keeps "", "A", "B" and produces "//A/B".
+			// loop skips the leading "", keeps "A", "B" and produces "/A/B".
 			for (int i = 0; i < strPathTodisect.GetUpperBound(0); i++)
 			{
+				if (i == 0 && strPathTodisect[i].Length == 0)
+				{
+					continue;
+				}
 				sbBuilder.Append('/');
 				sbBuilder.Append(strPathTodisect[i]);
 			}
