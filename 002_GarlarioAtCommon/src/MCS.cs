@@ -443,9 +443,13 @@ namespace Garlario.At.Common
         /// </summary>
         public void LogOff()
         {
-            // Only the references are dropped here; unlike Dispose, the COM object is not released
-            // explicitly and is left to the garbage collector.
+            // As in Dispose, the COM object is released explicitly so the server connection
+            // ends straight away instead of waiting for the garbage collector.
             m_oCookie = null;
+            if (m_oMCS != null)
+            {
+                if (Marshal.IsComObject(m_oMCS)) Marshal.ReleaseComObject(m_oMCS);
+            }
             m_oMCS = null;
 
             m_oLog.Error("MCS: LogOff");
