@@ -18,6 +18,8 @@ namespace Garlario.At.Common.Results
 		{
 			// Warnings, errors and wells start as empty lists so a parsed object that lacks those
 			// elements still serializes without null checks failing.
+			Init();
+			m_oMeasurementParams = new MeasurementParams();
 			m_oWarnings = new ArrayList();
 			m_oErrors = new ArrayList();
 			m_oWellData = new List<WellData>();
@@ -42,8 +44,7 @@ namespace Garlario.At.Common.Results
 			m_nSequenceNumber = Sequence.GenerateSequenceNumber();
 
 			// Init must run before GetXml, because GetXml writes into the writer and builder
-			// created here; the private constructor skips it and relies on callers such as Clone
-			// to call it.
+			// created here; the private constructor calls it as well.
 			Init();
 
 			m_oMeasurementParams = new MeasurementParams();
@@ -438,6 +439,16 @@ namespace Garlario.At.Common.Results
 					else if (oXmlTextReader.Name == m_sTagEndTime)
 					{
 						oMeasurementData.EndTime = XmlConvert.ToDateTime(oXmlTextReader.ReadString(), XmlDateTimeSerializationMode.Local);
+					}
+					else if (oXmlTextReader.Name == m_sTagWarning && oXmlTextReader.HasAttributes)
+					{
+						while (oXmlTextReader.MoveToNextAttribute())
+							oMeasurementData.Warnings.Add(oXmlTextReader.Value);
+					}
+					else if (oXmlTextReader.Name == m_sTagError && oXmlTextReader.HasAttributes)
+					{
+						while (oXmlTextReader.MoveToNextAttribute())
+							oMeasurementData.Errors.Add(oXmlTextReader.Value);
 					}
 					else if (oXmlTextReader.Name == m_sTagWells)
 					{

@@ -86,5 +86,22 @@ namespace Garlario.At.Common.Tests
 			sender1.Dispose();
 			receiver.Dispose();
 		}
+
+		[Fact]
+		public void ParsedMeasurementDataKeepsWarningsAndErrorsAndCanBeWrittenAgain()
+		{
+			MeasurementData data = new MeasurementData(Guid.NewGuid());
+			data.Warnings.Add("Plate too warm");
+			data.Warnings.Add("Lid open");
+			data.Errors.Add("Lamp failure");
+
+			MeasurementData back = MeasurementData.ParseXml(data.GetXml());
+
+			Assert.Equal(new object[] { "Plate too warm", "Lid open" }, back.Warnings.ToArray());
+			Assert.Equal(new object[] { "Lamp failure" }, back.Errors.ToArray());
+			MeasurementData again = MeasurementData.ParseXml(((MeasurementData)back.Clone()).GetXml());
+			Assert.Equal(data.Guid, again.Guid);
+			Assert.Equal(new object[] { "Plate too warm", "Lid open" }, again.Warnings.ToArray());
+		}
 	}
 }
