@@ -483,6 +483,7 @@ namespace Garlario.At.Common.Results
 		public string GetXml()
 		{
 			// Writes into the buffer created by Init, using the stored Guid as the attribute.
+			Init();
 			GetXml(m_oXmlWriter, m_oGuid);
 			m_oXmlWriter.Flush();
 			return m_oContent.ToString();
