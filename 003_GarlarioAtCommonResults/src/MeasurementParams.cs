@@ -184,20 +184,27 @@ namespace Garlario.At.Common.Results
 				// MeasParam siblings, be parsed as one fragment.
 				XmlTextReader oXmlTextReader = new XmlTextReader(sXml, XmlNodeType.Element, null);
 				oXmlTextReader.DtdProcessing = DtdProcessing.Prohibit;
-				while (oXmlTextReader.Read())
+				bool bMore = oXmlTextReader.Read();
+				while (bMore)
 				{
 					string sNodeName = oXmlTextReader.Name;
 					if (sNodeName.Length == 0)
+					{
+						bMore = oXmlTextReader.Read();
 						continue;
+					}
 
-					if (sNodeName == MeasurementParam.m_sTagMeasParam)
+					if (sNodeName == MeasurementParam.m_sTagMeasParam && oXmlTextReader.NodeType == XmlNodeType.Element)
 					{
 						// ReadOuterXml keeps the MeasParam tag with its attributes, which
 						// MeasurementParam.ParseXml needs, and moves past the element.
 						string sMeasParam = oXmlTextReader.ReadOuterXml();
 						if (sMeasParam != string.Empty)
 							oMeasurementParams.AddParam(MeasurementParam.ParseXml(sMeasParam));
+						bMore = !oXmlTextReader.EOF;
 					}
+					else
+						bMore = oXmlTextReader.Read();
 				}
 			}
 			return oMeasurementParams;

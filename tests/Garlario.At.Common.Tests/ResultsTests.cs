@@ -103,5 +103,18 @@ namespace Garlario.At.Common.Tests
 			Assert.Equal(data.Guid, again.Guid);
 			Assert.Equal(new object[] { "Plate too warm", "Lid open" }, again.Warnings.ToArray());
 		}
+
+		[Fact]
+		public void ParamsWithoutWhitespaceBetweenThemAreAllRead()
+		{
+			MeasurementParams back = MeasurementParams.ParseXml(
+				"<MeasParam Name=\"Wavelength\" Value=\"405\" Unit=\"nm\" Key=\"\" />" +
+				"<MeasParam Name=\"Flashes\" Value=\"25\" Unit=\"\" Key=\"\" />" +
+				"<MeasParam Name=\"Settle time\" Value=\"0\" Unit=\"ms\" Key=\"\" />");
+
+			Assert.Equal(3, back.ParamList.Count);
+			Assert.Equal("Flashes", back[1].Name);
+			Assert.Equal("ms", back[2].Unit);
+		}
 	}
 }
