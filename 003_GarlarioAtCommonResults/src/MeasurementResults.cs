@@ -58,7 +58,7 @@ namespace Garlario.At.Common.Results
     #region Constructor
     /// <summary>
     /// Leaves the writer and MeasurementData unset; calling GetXml() on an instance from here
-    /// throws until they are assigned. ParseXml and Clone start from this constructor.
+    /// throws until MeasurementData is assigned. ParseXml and Clone start from this constructor.
     /// </summary>
     public MeasurementResults()
     {
@@ -201,15 +201,15 @@ namespace Garlario.At.Common.Results
     #region Methods
 
     /// <summary>
-    /// Reuses the same writer and buffer each time, so a second call appends another document after
-    /// the first output.
+    /// Starts a new writer and buffer on each call, so every call returns a single document.
     /// </summary>
     public string GetXml()
     {
+      Init();
       GetXml(m_oXmlWriter, m_oGuid);
       m_oXmlWriter.Flush();
 
-      return m_oContent.ToString(); // note that m_oContent is appended any MeasurementResults-object
+      return m_oContent.ToString();
     }
 
     /// <summary>
@@ -282,8 +282,10 @@ namespace Garlario.At.Common.Results
         reader.DtdProcessing = DtdProcessing.Prohibit;
         reader.XmlResolver = null;
 
-        while (reader.Read())
+        bool bPositioned = false;
+        while (bPositioned || reader.Read())
         {
+          bPositioned = false;
           // Skips end tags and text nodes, which have no name.
           if (reader.Name.Length == 0)
             continue;
@@ -296,10 +298,11 @@ namespace Garlario.At.Common.Results
             }
           else if (reader.Name == MeasurementResults.m_sTagMeasurementDatas)
           {
-            // ReadInnerXml moves past the element, so the next Read continues after it rather than
-            // inside.
+            // ReadInnerXml moves past the element onto the next node, which the loop then handles
+            // without another Read.
             string xml = reader.ReadInnerXml();
             retValue.MeasurementData = MeasurementData.ParseXml(xml);
+            bPositioned = true;
           }
           else if (reader.Name == MeasurementResults.m_sTagSequence)
             retValue.SequenceNumber = XmlConvert.ToUInt64(reader.ReadString());
@@ -307,6 +310,7 @@ namespace Garlario.At.Common.Results
           {
             string xml = reader.ReadInnerXml();
             retValue.m_oLabware = Labware.ParseXml(xml);
+            bPositioned = true;
           }
           else if (reader.Name == MeasurementResults.m_sTagInitiator)
             retValue.Initiator = reader.ReadString();

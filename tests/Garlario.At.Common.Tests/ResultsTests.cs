@@ -116,5 +116,24 @@ namespace Garlario.At.Common.Tests
 			Assert.Equal("Flashes", back[1].Name);
 			Assert.Equal("ms", back[2].Unit);
 		}
+
+		[Fact]
+		public void ResultWithDataRightAfterLabwareIsReadWholeAndWrittenOnce()
+		{
+			MeasurementResults results = new MeasurementResults(Guid.NewGuid());
+			results.PlateName = "Plate1";
+			results.Device = "SU/1";
+			results.MeasurementData.Label = "Label1";
+			string compact = System.Text.RegularExpressions.Regex.Replace(results.GetXml(), "</Labware>\\s+", "</Labware>");
+
+			MeasurementResults back = MeasurementResults.ParseXml(compact);
+
+			Assert.Equal("Plate1", back.PlateName);
+			Assert.Equal("SU/1", back.Device);
+			Assert.Equal("Label1", back.MeasurementData.Label);
+			string xml = back.GetXml();
+			Assert.Equal(xml, back.GetXml());
+			Assert.Equal("Label1", MeasurementResults.ParseXml(xml).MeasurementData.Label);
+		}
 	}
 }
