@@ -85,7 +85,8 @@ namespace Garlario.At.Common.Results
                 return;
 
             // Waits at most 2000 ms (2 s) for other writers locking the same logger object.
-            System.Threading.Monitor.TryEnter(m_oLogging,2000);
+            if (!System.Threading.Monitor.TryEnter(m_oLogging,2000))
+                return;
             m_oLogging.Error(Message);
             // Called while this thread holds the lock, so the message and its details go out
             // together; Monitor is reentrant, so the nested TryEnter does not wait.
@@ -103,7 +104,8 @@ namespace Garlario.At.Common.Results
                 return;
 
             // Locks the same object as Log, so direct calls are serialized with it.
-            System.Threading.Monitor.TryEnter(m_oLogging, 2000);
+            if (!System.Threading.Monitor.TryEnter(m_oLogging, 2000))
+                return;
             string sMessage = CollectInformations.GetMessageText(this);
             m_oLogging.Error(sMessage);
             System.Threading.Monitor.Exit(m_oLogging);
