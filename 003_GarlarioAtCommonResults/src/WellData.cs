@@ -553,7 +553,7 @@ namespace Garlario.At.Common.Results
 
                         if (otherarr == null)
                         {
-                            oWriter.WriteElementString(m_sTagValue, o.ToString());
+                            oWriter.WriteElementString(m_sTagValue, o == null ? string.Empty : o.ToString());
                         }
                         else
                         {

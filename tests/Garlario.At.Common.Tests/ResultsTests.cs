@@ -135,5 +135,16 @@ namespace Garlario.At.Common.Tests
 			Assert.Equal(xml, back.GetXml());
 			Assert.Equal("Label1", MeasurementResults.ParseXml(xml).MeasurementData.Label);
 		}
+
+		[Fact]
+		public void WellWithoutIdentifierIsWritten()
+		{
+			WellData well = new WellData(Guid.NewGuid());
+			well.DataDictionary.Add(WellData.m_sTagVALUE, new[] { 7 });
+
+			WellData back = WellData.ParseXml(well.GetXml());
+
+			Assert.Equal(new[] { 7 }, back.DataArray);
+		}
 	}
 }
