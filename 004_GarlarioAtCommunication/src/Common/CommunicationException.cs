@@ -55,9 +55,10 @@ namespace Garlario.At.Communication.Common
 
             // Locks on the logger object itself, waiting at most 2000 ms, so writes through other
             // code that locks the same object are serialized with this one.
-            Monitor.TryEnter(m_oLogging, 2000);
+            bool lockTaken = Monitor.TryEnter(m_oLogging, 2000);
             m_oLogging.Error(this.Message);
-            Monitor.Exit(m_oLogging);
+            if (lockTaken)
+                Monitor.Exit(m_oLogging);
 
             // Reporter kommt IMMER aus Devmon. Sonst Dead-Lock (!)
         }
@@ -72,10 +73,11 @@ namespace Garlario.At.Communication.Common
             if (m_oLogging == null)
                 return;
 
-            Monitor.TryEnter(m_oLogging, 2000);
+            bool lockTaken = Monitor.TryEnter(m_oLogging, 2000);
             string information = CollectInformations.GetMessageText(this);
             m_oLogging.Error(information);
-            Monitor.Exit(m_oLogging);
+            if (lockTaken)
+                Monitor.Exit(m_oLogging);
 
             // Reporter kommt IMMER aus Devmon. Sonst Dead-Lock (!)
         }
