@@ -17,7 +17,7 @@ namespace Garlario.At.Communication.Port {
     /// <returns>Unique serial number</returns>
     public static string GenerateSerialNumber(string sDeviceName, int iSerialInit, ref FileStream fs) {
       FileHandling fileHandling = new FileHandling(Application.ProductName, Application.ProductVersion);
-      // Each pass tries one index; any failure, such as a lock already held by another process,
+      // Each pass tries one index; an I/O failure, such as a lock already held by another process,
       // moves on to the next index until a lock succeeds.
       while (true) {
         try {
@@ -37,7 +37,7 @@ namespace Garlario.At.Communication.Port {
           // The locked 256-byte range must match the Unlock call in ReleaseSerialNumber.
           fs.Lock(0, 256);
           break;
-        } catch {
+        } catch (IOException) {
           iSerialInit++;
         }
       }
