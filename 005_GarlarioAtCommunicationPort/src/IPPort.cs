@@ -29,6 +29,10 @@ namespace Garlario.At.Communication.Port
         #region IPortCom implementation
         public void Open(string portName, string portParams)
         {
+            Close();
+            if (m_oThread != null && m_oThread != Thread.CurrentThread)
+                m_oThread.Join();
+
             if (m_TcpClient != null)
             {
                 if (m_TcpClient.Connected)
@@ -211,7 +215,7 @@ namespace Garlario.At.Communication.Port
                         currDevice.m_sPort = "IP";
                         currDevice.m_aInstrumentReturn = null;
                         currDevice.m_sInstrumentAlias = getParam(data, "alias");
-                        currDevice.m_sInstrumentSerial = getParam(data, "serial");
+                        currDevice.m_sInstrumentSerial = getParam(data, "sn");
                         currDevice.m_sInstrumentName = getParam(data, "name");
                         currDevice.m_sInstrumentType = getParam(data, "type");  
                         currDevice.m_sPortParams = sender + ":" + getParam(data, "port");    // used in instrument.Open( .) i.e "192.168.10.33:10001"
@@ -269,7 +273,9 @@ namespace Garlario.At.Communication.Port
                 // lost connection.
                 if (!ReadData())
                 {
-                    DeviceRemoved();
+                    if (!m_bThreadTerminated)
+                        DeviceRemoved();
+                    break;
                 }
             }
 
@@ -342,6 +348,10 @@ namespace Garlario.At.Communication.Port
                 {
                     m_oLogging.Debug("ReadData: Inform clients about new data");
                 }
+                // Only the dwRead bytes just received are queued. The rest of readBuffer holds
+                // stale data and is reused on the next read.
+                AppendReadQueue(ref readBuffer, 0, (int)dwRead, 0);
+                dwCount += dwRead;
                 ReadDataEvent.Set();
 
                 // optimum read timeout depends on the speed of the interface.
@@ -367,10 +377,6 @@ namespace Garlario.At.Communication.Port
                 if (lDuration.TotalMilliseconds > 100) {
                     m_oLogging.Warn("ReadData: Clients informed, but took too long!: Duration (ms) = " + lDuration.TotalMilliseconds);
                 }
-                // Only the dwRead bytes just received are queued. The rest of readBuffer holds
-                // stale data and is reused on the next read.
-                AppendReadQueue(ref readBuffer, 0, (int)dwRead, 0);
-                dwCount += dwRead;
             }
             return (dwCount != 0);
         }

@@ -46,8 +46,8 @@ namespace Garlario.At.Communication.Tests
                 {
                     IPEndPoint from = null;
                     string question = System.Text.Encoding.ASCII.GetString(device.Receive(ref from));
-                    foreach (string reply in new[] { "noise", "IPDevice|name=Other|alias=O|serial=1|type=T|port=1",
-                                                     "IPDevice|name=Reader|alias=R|serial=42|type=T|port=10001" })
+                    foreach (string reply in new[] { "noise", "IPDevice|name=Other|alias=O|sn=1|type=T|port=1",
+                                                     "IPDevice|name=Reader|alias=R|sn=42|type=T|port=10001" })
                     {
                         byte[] b = System.Text.Encoding.ASCII.GetBytes(reply);
                         device.Send(b, b.Length, from);
@@ -138,6 +138,70 @@ namespace Garlario.At.Communication.Tests
             {
                 done.Set();
                 instrument.Wait();
+                port.Close();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void OpenedAgain_TheNewConnectionIsReadWhole_AndClosingReportsNoRemoval()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string address = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            int removed = 0;
+            IPPort port = new IPPort();
+            port.AddExceptionListener((sender, e) => Interlocked.Increment(ref removed));
+            try
+            {
+                port.Open("IP", address);
+                using (TcpClient first = listener.AcceptTcpClient())
+                {
+                    port.Open("IP", address);
+                    using (TcpClient second = listener.AcceptTcpClient())
+                    {
+                        byte[] data = Enumerable.Range(0, 200).Select(b => (byte)b).ToArray();
+                        for (int i = 0; i < data.Length; i += 20)
+                        {
+                            second.GetStream().Write(data, i, 20);
+                            Thread.Sleep(5);
+                        }
+                        for (int wait = 0; wait < 200 && port.BytesToRead < data.Length; wait++)
+                            port.ReadDataEvent.WaitOne(10);
+                        byte[] read = new byte[data.Length];
+                        Assert.Equal(data.Length, port.Read(ref read, 0, read.Length));
+                        Assert.Equal(data, read);
+
+                        port.Close();
+                        Thread.Sleep(200);
+                        Assert.Equal(0, removed);
+                    }
+                }
+            }
+            finally
+            {
+                port.Close();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void InstrumentClosingTheConnection_IsReportedOnce()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int removed = 0;
+            IPPort port = new IPPort();
+            port.AddExceptionListener((sender, e) => Interlocked.Increment(ref removed));
+            try
+            {
+                port.Open("IP", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+                listener.AcceptTcpClient().Close();
+                Thread.Sleep(500);
+                Assert.Equal(1, removed);
+            }
+            finally
+            {
                 port.Close();
                 listener.Stop();
             }
