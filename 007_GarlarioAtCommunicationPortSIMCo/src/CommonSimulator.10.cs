@@ -179,12 +179,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
             //Command with three parameters: <param1=value|param2=value|param3=value>
 
             //Range commands
-            if (sParams.Length == 1)
+            if (sParams.Length == 1 && !sParams[0].Equals(SUPPORTED_RANGECOMMAND_WASTE))
             {
                 string[] saRange = sParams[0].Split(new char[] { '=' });
                 if (!IsRangeCommandSupported(saRange[0]))
                 {
                     SetErrorAnswer(1, "Not supported parameter: " + saRange[0]);
+                    return;
+                }
+                if (saRange.Length != 2)
+                {
+                    SetErrorAnswer(0, "Wrong parameter format");
                     return;
                 }
                 if (!m_InjectorConfiguration.IsInjectorModeSupported(saRange[1]))
