@@ -99,6 +99,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             else
             {
                 Buffer.BlockCopy(decodedBuffer, 0, m_Moduls[m_iMemoryModuleNumber].Memory, m_iMemoryAddress, decodedBuffer.Length);
+                SetOkAnswer();
             }
 
             // Receive and command modes go back to text in both branches, so a block of the wrong
@@ -106,7 +107,6 @@ namespace Garlario.At.Communication.Port.SIM.Common
             m_eReceiveMode = ReceiveMode.NORMAL;
             m_CommandMode = CommandMode.Text;
 
-            SetOkAnswer();
             SetStatus(InstrumentStatus.Status.StandyBy);
         }
 
@@ -190,7 +190,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             GetParams(param, out aParams);
 
-            if ((aParams.Length == 0) || (aParams.Length >2 ))
+            if ((aParams.Length < 2) || (aParams.Length >2 ))
             {
                 SetErrorAnswer((int)Instrument.Error.InvalidParameter, "Wrong number of parameters.");
                 return;
@@ -302,10 +302,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     return;
                 case "SCAN":
                     oRange.Init(0, 0, 0);
-                    aSinglePrm = aParams[1].Split('=');
+                    aSinglePrm = (aParams.Length > 1 ? aParams[1] : "").Split('=');
                     break;
                 case "REF":
-                    aSinglePrm = aParams[1].Split('=');
+                    aSinglePrm = (aParams.Length > 1 ? aParams[1] : "").Split('=');
                     try
                     {
                         iParam = System.Convert.ToInt32(aSinglePrm[1]);
@@ -1180,7 +1180,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             // A count of zero or less is rejected here, so an address at or past the end of the
             // memory, given without a count, fails as well.
-            if (iAddress < 0 || iCount <= 0)
+            if (iAddress < 0 || iCount <= 0 || iCount > iMax - iAddress)
             {
                 SetErrorAnswer((int)Instrument.Error.Communication, "Illegal module memory reading address or data length.");
                 return;
