@@ -1264,11 +1264,14 @@ namespace Garlario.At.Communication.Port.SIM.Common
                             }
                         }
 
+                        SetOkAnswer();
+                        SetStatus(InstrumentStatus.Status.StandyBy);
+                        return;
                     }
                     break;
             }
-            // After the module branch, sMessage holds the last pair checked, so the shared value
-            // step below also runs for that pair with indices 0..0.
+            // The module branch answers on its own, so only the index and SCAN forms reach the
+            // shared value step below.
             if (sMessage.Length != 2)     // number of parameters 
             {
                 // answer error
@@ -1305,7 +1308,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     if (!m_PositionLimits.TryGetValue(sPositionKey, out nPositionLimits))
                     {
                         // If the read-mode key is missing, the key is rebuilt with the first
-                        // parameter, which is the module name or the index text. A hit is only
+                        // parameter, which is the index text or SCAN. A hit is only
                         // clamped; bIsError keeps it out of the positions array.
                         sPositionKey = GetPositionTypeKey("VALUE", message[0].ToString() + "." + sMessage[0]);
                         if (!m_PositionLimits.TryGetValue(sPositionKey, out nPositionLimits))
