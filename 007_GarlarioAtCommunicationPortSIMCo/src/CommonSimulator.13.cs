@@ -545,8 +545,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 return;
             }
 
-            // Busy is set before the module check, and the error returns that follow do not reset
-            // it to StandyBy.
+            // Busy is set before the module check, and the error returns that follow reset it
+            // to StandyBy.
             SetStatus(InstrumentStatus.Status.Busy);
 
             Int32 iModulParam = -1;
@@ -558,6 +558,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 if (iModulParam < 0 || iModulParam >= m_Moduls.Length)
                 {
                     SetErrorAnswer(CErrors.GENERAL, "Module number out of range");
+                    SetStatus(InstrumentStatus.Status.StandyBy);
                     return;
                 }
             }
@@ -567,6 +568,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 if (iModulParam < 0)
                 {
                     SetErrorAnswer(CErrors.GENERAL, "Specified module name not valid.");
+                    SetStatus(InstrumentStatus.Status.StandyBy);
                     return;
                 }
             }
@@ -846,7 +848,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
             }
 
             // It takes a module name
-            m_iModulMotorNumber = FindModuleID(Convert.ToString(arrParam[0]));
+            if (!Information.IsNumeric(arrParam[0]))
+            {
+                m_iModulMotorNumber = FindModuleID(Convert.ToString(arrParam[0]));
+            }
             if (m_iModulMotorNumber < 0)
             {
                 SetErrorAnswer(CErrors.GENERAL, "Specified module name not valid.");
@@ -877,19 +882,18 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     {
                         case "IN":
                             m_Moduls[m_iModulMotorNumber].SetLogicalPosition(keyValue[0].ToUpper(), sPosValue);
-                            // Named positions add fixed targets for X and Y; with two such
-                            // parameters in one command, Dictionary.Add throws on the duplicate
-                            // key.
-                            paramDictionary.Add("X", 0);
-                            paramDictionary.Add("Y", 0);
+                            // Named positions add fixed targets for X and Y; a later parameter
+                            // in the same command overrides an earlier target for the same axis.
+                            paramDictionary["X"] = 0;
+                            paramDictionary["Y"] = 0;
                             break;
 
                         case "OUT":
                             m_Moduls[m_iModulMotorNumber].SetLogicalPosition(keyValue[0].ToUpper(), sPosValue);
                             // OUT drives X and Y to 1500 steps and IN, HOME, INIT and HEATING
                             // drive them to 0; these are the targets the thread later writes.
-                            paramDictionary.Add("X", 1500);
-                            paramDictionary.Add("Y", 1500);
+                            paramDictionary["X"] = 1500;
+                            paramDictionary["Y"] = 1500;
                             // Only the EX or EM slide of the FIL module moved OUT opens the filter
                             // dialog, and it opens on the calling thread before the move starts.
                             if (m_Moduls[m_iModulMotorNumber].Name == "FIL" && (keyValue[0].ToUpper() == "EX" || keyValue[0].ToUpper() == "EM"))
@@ -900,15 +904,15 @@ namespace Garlario.At.Communication.Port.SIM.Common
                         case "HOME":
                         case "INIT":
                             m_Moduls[m_iModulMotorNumber].SetLogicalPosition(keyValue[0].ToUpper(), sPosValue);
-                            paramDictionary.Add("X", 0);
-                            paramDictionary.Add("Y", 0);
+                            paramDictionary["X"] = 0;
+                            paramDictionary["Y"] = 0;
                             break;
                         case "HEATING":
                             // HEATING sets the module logical position directly instead of going
                             // through SetLogicalPosition for the named key.
                             m_Moduls[m_iModulMotorNumber].LogicalPosition = sPosValue;
-                            paramDictionary.Add("X", 0);
-                            paramDictionary.Add("Y", 0);
+                            paramDictionary["X"] = 0;
+                            paramDictionary["Y"] = 0;
                             break;
                         default:
                             // A numeric target on a logical position key turns only that key
@@ -938,7 +942,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                 return;
                             }
 
-                            paramDictionary.Add(keyValue[0].ToUpper(), iVal);
+                            paramDictionary[keyValue[0].ToUpper()] = iVal;
 
                             // simulate the duration of the move with a settle down time of 300 ms +
                             // RPS 10000
@@ -965,15 +969,15 @@ namespace Garlario.At.Communication.Port.SIM.Common
                         case "IN":
                             // move all syringes of the injector module to IN
                             m_Moduls[m_iModulMotorNumber].SetLogicalPosition("*", keyValue[0].ToUpper());
-                            paramDictionary.Add("X", 0);
-                            paramDictionary.Add("Y", 0);
+                            paramDictionary["X"] = 0;
+                            paramDictionary["Y"] = 0;
                             break;
 
                         case "OUT":
                             // move all syringes of the injector module to OUT
                             m_Moduls[m_iModulMotorNumber].SetLogicalPosition("*", keyValue[0].ToUpper());
-                            paramDictionary.Add("X", 1500);
-                            paramDictionary.Add("Y", 1500);
+                            paramDictionary["X"] = 1500;
+                            paramDictionary["Y"] = 1500;
                             break;
 
                         case "HOME":
@@ -981,8 +985,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                         case "INIT":
                             // move all syringes of the injector module to HOME
                             m_Moduls[m_iModulMotorNumber].SetLogicalPosition("*", keyValue[0].ToUpper());
-                            paramDictionary.Add("X", 0);
-                            paramDictionary.Add("Y", 0);
+                            paramDictionary["X"] = 0;
+                            paramDictionary["Y"] = 0;
                             break;
 
                         case "CHANGE":

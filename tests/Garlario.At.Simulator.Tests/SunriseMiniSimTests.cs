@@ -94,6 +94,16 @@ namespace Garlario.At.Communication.Sim.Tests
         }
 
         [Fact]
+        public void PlateIsMovedByItsModuleNumber()
+        {
+            Assert.Equal("SU/Simulator", Command("!"));
+            int iPlate = ((CommonSimulator)((SimulatorDevice)m_oPort).SimulatorInterface).FindModuleID("MTP");
+            Assert.StartsWith("BY#T", Command("ABSOLUTE " + iPlate + ",OUT"));
+            Assert.Equal("ST", NextText());
+            Assert.Equal("OUT", Command("?ABSOLUTE MTP,POS"));
+        }
+
+        [Fact]
         public void WhileBusyOnlyStatusAndAbortAreServed()
         {
             Assert.Equal("SU/Simulator", Command("!"));
