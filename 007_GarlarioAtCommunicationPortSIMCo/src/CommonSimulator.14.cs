@@ -436,16 +436,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
 					if (bInCollection)
 					{
 						// A volume is only stored when the two collections are the same length
-						// (overwrite at the name's index) or when there is one more volume than
-						// names. In every other case the call has no effect.
+						// (overwrite at the name's index) or when there is one more name than
+						// volumes. In every other case the call has no effect.
 						if (m_CollectionInjectorNames.Count == m_CollectionInjectorVolumes.Count)
 						{ // overwrite ..
 							m_CollectionInjectorVolumes[index] = sVolume;
 						}
-						else if (m_CollectionInjectorNames.Count == m_CollectionInjectorVolumes.Count - 1)
+						else if (m_CollectionInjectorNames.Count - 1 == m_CollectionInjectorVolumes.Count)
 						{ // add volume
 							m_CollectionInjectorVolumes.Add(sVolume);
 						}
+						break;
 					}
 					index++;
 				}
@@ -604,16 +605,15 @@ namespace Garlario.At.Communication.Port.SIM.Common
 					if (oValue.WellDiameter.Min >= oCombination.WellDiameter.Min &&
 						 oValue.WellDiameter.Max <= oCombination.WellDiameter.Max)
 					{
-						// Changing the list inside foreach is only valid here because the loop
-						// breaks immediately afterwards; continuing would make the enumerator
+						// Changing the list inside foreach is only valid here because the method
+						// returns immediately afterwards; continuing would make the enumerator
 						// throw.
 						m_ListChannelDiameterCombination.Remove(oCombination);
 						m_ListChannelDiameterCombination.Add(oValue);
-						break;
+						return;
 					}
-					m_ListChannelDiameterCombination.Add(oValue);
-					break;
 				}
+				m_ListChannelDiameterCombination.Add(oValue);
 			}
 
 			public string DiameterCombinationsAsString
@@ -659,10 +659,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
 								}
 								sPlateConfiguration += " ";
 							}
-							// The trim runs after each combination, so only the final trailing
-							// space is removed from the complete string.
-							if (sPlateConfiguration.Length > 1) sPlateConfiguration = sPlateConfiguration.Trim(" ".ToCharArray());
 						}
+						// The trim runs after all combinations, so only the final trailing
+						// space is removed from the complete string.
+						if (sPlateConfiguration.Length > 1) sPlateConfiguration = sPlateConfiguration.Trim(" ".ToCharArray());
 					}
 					return sPlateConfiguration;
 				}
