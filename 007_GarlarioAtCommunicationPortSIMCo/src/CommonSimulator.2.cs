@@ -102,11 +102,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
             SetStatus(InstrumentStatus.Status.Busy);
             // The second parameter is expected as "KEY=VALUE". Without '=' aParts has one element,
             // and reading aParts[1] then throws IndexOutOfRangeException, which the catch below
-            // does not handle.
+            // answers as a wrong parameter.
             string[] aParts = aParams[1].Split('=');
-            // The dictionaries are indexed before the PLATE/CUVETTE check below, so an unknown
-            // part fails in the lookup rather than reaching the "Wrong parameter" branch.
+            // An unknown part is answered with "Wrong parameter" before the dictionaries are
+            // indexed.
             string sPart = aParams[0].ToUpper();
+            if (sPart != "PLATE" && sPart != "CUVETTE")
+            {
+                SetErrorAnswer(0, "Wrong parameter");
+                SetStatus(InstrumentStatus.Status.StandyBy);
+                return;
+            }
             // The current temperature must be updated before the setting changes, because a STATUS
             // change below uses it as the new start temperature.
             if (m_Heating[sPart].Value.ToUpper() == "ON")
@@ -142,7 +148,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                 break;
                             case "TARGET":
                                 // Convert.ToInt32 throws FormatException on non-numeric text, and
-                                // that exception is not caught here.
+                                // that exception is answered by the catch below.
                                 m_Temperature[sPart].Value = System.Convert.ToInt32(aParts[1]);
                                 break;
                             // Any key other than STATUS is treated as a target temperature.
@@ -155,6 +161,14 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     catch (ArgumentOutOfRangeException)
                     {
                         SetErrorAnswer(0, "Argument out of Range");
+                    }
+                    catch (IndexOutOfRangeException)
+                    {
+                        SetErrorAnswer(0, "Wrong parameter");
+                    }
+                    catch (FormatException)
+                    {
+                        SetErrorAnswer(0, "Wrong parameter");
                     }
                     break;
                 default:
