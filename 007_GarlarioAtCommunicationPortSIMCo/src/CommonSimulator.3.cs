@@ -757,9 +757,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
                         SetStatus(InstrumentStatus.Status.StandyBy);
                         return;
                     }
-                    // A non-numeric wait value throws out of this handler and no answer is
-                    // produced.
-                    m_TimerWait.Value = Convert.ToInt32(asValues[1]);
+                    // A non-numeric wait value is answered with a format error.
+                    try
+                    {
+                        m_TimerWait.Value = Convert.ToInt32(asValues[1]);
+                    }
+                    catch (FormatException)
+                    {
+                        SetErrorAnswer(0, "Value format error");
+                        SetStatus(InstrumentStatus.Status.StandyBy);
+                        return;
+                    }
 
                     // Remaining busy time is the wait minus the time already elapsed since START.
                     // Example: WAIT=5000 sent 1200 ms after START leaves 3800 ms busy; if the wait
@@ -914,10 +922,19 @@ namespace Garlario.At.Communication.Port.SIM.Common
                             SetStatus(InstrumentStatus.Status.Busy);
 
                             // No ABS entry is created in InitializeRanges, so an ABS key or an
-                            // unknown FI option throws KeyNotFoundException here, and it is not
-                            // caught.
-                            ss = m_Ranges[key];
-                            values = ss.PMTRange[param2].ToString();
+                            // unknown FI option throws KeyNotFoundException here, which is
+                            // answered with an error.
+                            try
+                            {
+                                ss = m_Ranges[key];
+                                values = ss.PMTRange[param2].ToString();
+                            }
+                            catch (KeyNotFoundException)
+                            {
+                                SetErrorAnswer(0, "Not supported command for the current measurement mode.");
+                                SetStatus(InstrumentStatus.Status.StandyBy);
+                                return;
+                            }
                             break;
 
                         default:
@@ -1197,9 +1214,9 @@ namespace Garlario.At.Communication.Port.SIM.Common
             string[] asCmds = parms[0].Split(new char[1] { '=' });
             if (2 != asCmds.Length)
             {
-                // This early return leaves the status at Busy, unlike the checks before
-                // SetStatus(Busy).
+                // This early return puts the status back to stand-by, since Busy was already set.
                 SetErrorAnswer(3, "Wrong number of parameters.");
+                SetStatus(InstrumentStatus.Status.StandyBy);
                 return;
             }
 
