@@ -330,7 +330,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			// A length of zero or less, or one longer than the mode, keeps the whole mode.
 			if ((iModeLength <= 0) || (sMode.Length < iModeLength))
 				iModeLength = sMode.Length;
-			if ((iNameLength <= sName.Length) || (sName.Length < iNameLength))
+			if ((iNameLength <= 0) || (sName.Length < iNameLength))
 				iNameLength = sName.Length;
 			switch (sArray.Length) {
 				case 1:
@@ -346,7 +346,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 					// With three parts, the details segment is kept in full and attached back to
 					// the shortened mode.
 					sMode = sMode.Substring(0, iModeLength) + "." + sDetails;
-					sName = sName.Substring(0, 3);
+					sName = sName.Substring(0, iNameLength);
 					break;
 			}
 
@@ -601,6 +601,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
 				}
 			} else {
 				iIndex = 0;
+				if (m_EmissionSettings[iIndex] == null) {
+					SetErrorAnswer(0, "Index out of range");
+					return;
+				}
 			}
 
 			FilterSettings setting = m_EmissionSettings[iIndex];
