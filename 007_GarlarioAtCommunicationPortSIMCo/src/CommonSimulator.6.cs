@@ -133,7 +133,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
         {
             // An existing definition is copied item by item, so the model gets the same item
             // objects.
-            if (m_oFilterDefinition != null)
+            if (m_oFilterDefinition != null && !ReferenceEquals(m_oFilterDefinition, oModel.FilterDefinition))
             {
                 oModel.FilterDefinition.Clear();
                 foreach (FilterItemDef oItem in m_oFilterDefinition)
@@ -141,7 +141,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     oModel.FilterDefinition.Add(oItem);
                 }
             }
-            else  //set default
+            else if (m_oFilterDefinition == null)  //set default
             {   // remove cell ex/em
                 // With no definition yet, any cell ex/em filter is removed before the defaults are
                 // written, then the model's list is saved. The removal must come first.
@@ -365,6 +365,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     // Only the first dot-separated token chooses the injector handling. For
                     // example, "RINSE.1" is looked up under "INJECTOR-RINSE.1.VOLUME".
                     sTokenInjectionType = s.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (sTokenInjectionType.Length == 0)
+                    {
+                        SetErrorAnswer(3, "Unknown config name");
+                        return;
+                    }
                     //check number of parameters
                     if (ps.Length != 2)
                     {
