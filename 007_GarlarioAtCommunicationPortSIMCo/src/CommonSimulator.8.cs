@@ -114,13 +114,15 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             sDump = m_sDumpMemory;
             // Only the "RUNTIME" dump name is accepted. Any other name is answered with an error,
-            // and the receive and command modes are left as they were.
+            // and the receive and command modes fall back to normal text mode.
             switch (sDump)
             {
                 case "RUNTIME":
                     break;
 
                 default:
+                    m_eReceiveMode = ReceiveMode.NORMAL;
+                    m_CommandMode = CommandMode.Text;
                     SetErrorAnswer(0, "Illegal dump name.");
                     SetStatus(InstrumentStatus.Status.StandyBy);
                     return;
@@ -714,7 +716,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             int iMaxNumberOfReads = GetMaxNumberOfLabelReads();
             int iNumberOfWavelengths = GetNumberOfWavelengths();
             int iMaxNumberOfLabelWavelengths = GetMaxNumberOfLabelWavelengths();
-            bool fmeasurementIsOnTheFly = IsOnTheFlyMeasurement();
+            bool fmeasurementIsOnTheFly = (IsOnTheFlyMeasurement() && (iNumberOfWavelengths == 1));
 
             CreateAbsBinaryHeader(iSteps, iNumberOfReads, iMaxNumberOfReads, iNumberOfWavelengths, fmeasurementIsOnTheFly);
 
@@ -811,8 +813,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     // Initialize random function
                     Random rand = new Random();
                     // The on the fly layout needs exactly one wavelength. The header check in
-                    // ProcessCommandScanForAbsorbance does not test this, so the two choices of
-                    // layout can differ.
+                    // ProcessCommandScanForAbsorbance tests this too, so the two choices of
+                    // layout agree.
                     bool fmeasurementIsOnTheFly = (IsOnTheFlyMeasurement() && (GetNumberOfWavelengths() == 1));
                     // start the measurement cycle
                     List<byte> byteBuffer = new List<byte>();
