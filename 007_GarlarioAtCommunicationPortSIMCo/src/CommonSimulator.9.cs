@@ -913,6 +913,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     }
                 }
                 sParams = "";
+                if ( aParams.Length != 2 )
+                {
+                    SetErrorAnswer( 3, "Wrong number of parameters." );
+                    return;
+                }
                 for ( int i = nrIndex.Min; i <= nrIndex.Max; i++ )
                 {
                     // Values are joined with "|", e.g. indexes 0 to 2 holding 1, 5 and 3 give
@@ -982,6 +987,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "SCAN":
                 {
                     nrIndex.Init( 0, 0, 0 );
+                    if ( aParams.Length != 2 )
+                    {
+                        SetErrorAnswer( 3, "Wrong number of parameters." );
+                        return;
+                    }
                     aValues = aParams[ 1 ].Split( '=' );
                     break;
                 }
@@ -1012,6 +1022,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     {
                             SetErrorAnswer( 0, "Index format error" );
                             return;
+                    }
+                    if ( aParams.Length != 2 )
+                    {
+                        SetErrorAnswer( 3, "Wrong number of parameters." );
+                        return;
                     }
                     aValues = aParams[ 1 ].Split( '=' );
                     break;
@@ -1120,8 +1135,19 @@ namespace Garlario.At.Communication.Port.SIM.Common
             }
             else
             {
-            // A non-numeric index throws here, outside any handler in this method.
-            int iErrorIndex = Convert.ToInt32( aParams[ 0 ] );
+            int iErrorIndex;
+
+                // A non-numeric index throws here and is answered as a format error.
+                try
+                {
+                    iErrorIndex = Convert.ToInt32( aParams[ 0 ] );
+                }
+                catch ( Exception )
+                {
+                    SetErrorAnswerNoSave( 0, "Wrong parameter format." );
+                    SetStatus( InstrumentStatus.Status.StandyBy );
+                    return;
+                }
 
                 if ( iErrorIndex < 0 || iErrorIndex > MaxLastErrors - 1 )
                 {
