@@ -111,27 +111,41 @@ namespace Garlario.At.Communication.Port.SIM.Common
                             }
                         }
                         string modulename = m_oSimulator.GetModuleNameFromIndex(imoduleindex);
-                        // With only one parameter, sParam[1] throws here. The length check above
-                        // allows one or two parameters.
+                        // The length check above allows one or two parameters, but a module
+                        // query needs both.
+                        if (sParam.Length < 2)
+                        {
+                            m_oSimulator.SetErrorAnswer(0, "Missing or wrong parameters");
+                            break;
+                        }
                         switch (sParam[1])
                         {
                             case "SPEED":
                                 {
 
                                     // The limits are keyed by module name, and only MTP is added
-                                    // in Initialize. Any other valid module name throws
-                                    // KeyNotFoundException.
-                                    m_oSimulator.SetAnswer(m_SpeedLimits[modulename].Range.ToString());
+                                    // in Initialize. Any other valid module name is answered with
+                                    // an error.
+                                    if (!m_SpeedLimits.ContainsKey(modulename))
+                                        m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                                    else
+                                        m_oSimulator.SetAnswer(m_SpeedLimits[modulename].Range.ToString());
                                     break;
                                 }
                             case "ACCELERATION":
                                 {
-                                    m_oSimulator.SetAnswer(m_AccelerationLimits[modulename].Range.ToString());
+                                    if (!m_AccelerationLimits.ContainsKey(modulename))
+                                        m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                                    else
+                                        m_oSimulator.SetAnswer(m_AccelerationLimits[modulename].Range.ToString());
                                     break;
                                 }
                             case "OPTIMAL":
                                 {
-                                    m_oSimulator.SetAnswer(m_OptimalLimits[modulename].ToString());
+                                    if (!m_OptimalLimits.ContainsKey(modulename))
+                                        m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                                    else
+                                        m_oSimulator.SetAnswer(m_OptimalLimits[modulename].ToString());
                                     break;
                                 }
                             default:
@@ -186,12 +200,18 @@ namespace Garlario.At.Communication.Port.SIM.Common
             {
                 case "SPEED":
                     {
-                        m_oSimulator.SetAnswer(m_SpeedLimits[modulename].Value);
+                        if (!m_SpeedLimits.ContainsKey(modulename))
+                            m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                        else
+                            m_oSimulator.SetAnswer(m_SpeedLimits[modulename].Value);
                         break;
                     }
                 case "ACCELERATION":
                     {
-                        m_oSimulator.SetAnswer(m_AccelerationLimits[modulename].Value);
+                        if (!m_AccelerationLimits.ContainsKey(modulename))
+                            m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                        else
+                            m_oSimulator.SetAnswer(m_AccelerationLimits[modulename].Value);
                         break;
                     }
                 default:
@@ -250,6 +270,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     {
                         // The value is accepted only if it is one of the options in the range
                         // list, for example SLOW or NORMAL for speed.
+                        if (!m_SpeedLimits.ContainsKey(modulename))
+                        {
+                            m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                            return;
+                        }
                         if (m_SpeedLimits[modulename].Range.Exists(valuestr[1]) == false)
                         {
                             m_oSimulator.SetErrorAnswer(0, "Specified parameter " + valuestr[1] + " out of range.");
@@ -263,6 +288,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     }
                 case "ACCELERATION":
                     {
+                        if (!m_AccelerationLimits.ContainsKey(modulename))
+                        {
+                            m_oSimulator.SetErrorAnswer(0, "No movement limits for module " + modulename + ".");
+                            return;
+                        }
                         if (m_AccelerationLimits[modulename].Range.Exists(valuestr[1]) == false)
                         {
                             m_oSimulator.SetErrorAnswer(0, "Specified parameter " + valuestr[1] + " out of range.");
@@ -576,8 +606,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                         int i = m_ShakingMode.Range.IndexOf(m_ShakingMode.Value);
                                         NumRange ran = m_ShakingAmplitudes[i];
                                         // A value that is not an integer makes Convert.ToInt32
-                                        // throw a FormatException. Only
-                                        // ArgumentOutOfRangeException is caught here.
+                                        // throw a FormatException, which is answered with an
+                                        // error.
                                         int dValue = Convert.ToInt32(paramstr[1]);
                                         if (ran.Exists(dValue))
                                         {
@@ -592,6 +622,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                     catch (ArgumentOutOfRangeException)
                                     {
                                         m_oSimulator.SetErrorAnswer(0, "Argument out of Range.");
+                                    }
+                                    catch (FormatException)
+                                    {
+                                        m_oSimulator.SetErrorAnswer(0, "Wrong parameter format.");
                                     }
                                     break;
                                 }
@@ -615,6 +649,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                     catch (ArgumentOutOfRangeException)
                                     {
                                         m_oSimulator.SetErrorAnswer(0, "Argument out of Range.");
+                                    }
+                                    catch (FormatException)
+                                    {
+                                        m_oSimulator.SetErrorAnswer(0, "Wrong parameter format.");
                                     }
                                     break;
                                 }
@@ -645,6 +683,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                         // milliseconds.
                                         m_ShakingTime.Value = Convert.ToInt32(paramstr[1]);
                                         m_oSimulator.SetOkAnswer();
+                                    }
+                                    catch (FormatException)
+                                    {
+                                        m_oSimulator.SetErrorAnswer(0, "Wrong parameter format.");
                                     }
                                     catch (ArgumentOutOfRangeException)
                                     {
