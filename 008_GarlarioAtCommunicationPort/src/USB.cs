@@ -1387,8 +1387,17 @@ namespace Garlario.At.Communication.Port
 			}
 			catch (Exception ex)
 			{
-				m_oLogging.Error("ReadData: Cannot read from instrument; throw CommunicationException");
-				throw new CommunicationException("ERR_READ_FROM_INSTRUMENT|" + m_sPortDescription, ex);
+				m_oLogging.Error("ReadData: Cannot read from instrument; inform clients");
+				// A read broken by Close, which has set the flag already, is not reported.
+				if (!m_bThreadTerminated)
+				{
+					m_bThreadTerminated = true;
+					CommunicationException oReadEx = new CommunicationException("ERR_READ_FROM_INSTRUMENT|" + m_sPortDescription, ex);
+					foreach (ExceptionListener listener in m_ExceptionListeners)
+					{
+						listener(this, oReadEx);
+					}
+				}
 			}
 
 			// Readers waiting on ReadDataEvent are signalled only when data was queued. More than
@@ -1426,14 +1435,20 @@ namespace Garlario.At.Communication.Port
 			// read as the reply to this command.
 			ClearReadQueue();
 
-			uint writeBufferSize = (uint)buffer.Length;
+			uint writeBufferSize = (uint)count;
+			if (offset != 0)
+			{
+				byte[] segment = new byte[count];
+				Array.Copy(buffer, offset, segment, 0, count);
+				buffer = segment;
+			}
 			uint nRetry = 0;
 			m_oLogging.DebugDump(buffer, 0, (int)writeBufferSize, BinaryDumpType.Hex, 16);
 			int wResult = 0;
 			do
 			{
 				if (m_oUsbWritePipe == null)
-					break;
+					throw new CommunicationException("ERR_WRITE_TO_INSTRUMENT|" + m_sPortDescription);
 
 				wResult = m_oUsbWritePipe.Write(buffer, writeBufferSize);
 				if (wResult == USBIO_ERR_SUCCESS)
