@@ -235,7 +235,7 @@ namespace Garlario.At.Communication.Port
 
                 // verify that the new port is attached to the right device
                 oServantDevice = TryGetChannel(m_iPortNumber);
-                // Compared by reference to the stored identity; TryGetChannel always builds a new
+                // Compared by serial number (DeviceIdent's != operator); TryGetChannel builds a new
                 // DeviceIdent object.
                 if (oServantDevice == null || oServantDevice != m_oDevice)
                 {
@@ -358,13 +358,17 @@ namespace Garlario.At.Communication.Port
                  StopReading();
              }
 
-            if (m_oPipe != null)
+            UsbIoPipe oPipe = m_oPipe;
+            if (oPipe != null)
             {
                 // Cancels the read in progress so the read loop returns before the pipe is
                 // disposed.
-                m_oPipe.CancelDevice();
-                m_oPipe.Dispose();
-                m_oPipe = null;
+                oPipe.CancelDevice();
+                lock (thisLock)
+                {
+                    oPipe.Dispose();
+                    m_oPipe = null;
+                }
             }
 
             if ((m_oUsbPort != null) && m_oUsbPort.IsOpen)
@@ -389,7 +393,12 @@ namespace Garlario.At.Communication.Port
             while ((m_Status == StateOfChannel.Watching) && (m_oPipe != null))
             {
                 uint iBytes;
-                m_iUsbStatus = (uint)m_oPipe.Read(m_ReadBuf, out iBytes);
+                lock (thisLock)
+                {
+                    if (m_oPipe == null)
+                        break;
+                    m_iUsbStatus = (uint)m_oPipe.Read(m_ReadBuf, out iBytes);
+                }
 
                 switch (m_iUsbStatus)
                 {
