@@ -202,17 +202,20 @@ namespace Garlario.At.Communication
             }
             m_bScanPorts = false;
 
+            //create publisher support
+            PublisherSupport();
+
             m_oLogging.Info("StateChannelManager starts logging.");
 
-            // Unlike the default constructor, this one does not call PublisherSupport, so
-            // subscribed publishers get no events from it.
+            // Every LOG message is also written to the manager's own log, whether or not any
+            // publisher is subscribed.
             OnLogEvent += delegate(DeviceIdent id, StateLogEventArgs args)
             {
                 m_oLogging.Info(String.Format("{0}: {1}", id, args.LogEntry));
             };
 
-            // This is the only status handler added here, so a Detached status removes the device
-            // without telling publishers.
+            // Added after PublisherSupport, so on a status change the publishers are told first
+            // and the device is removed from the dictionary afterwards.
             WatcherStatusHandler wh = OnWatcherStatus;
             wh += new WatcherStatusHandler(StateChannelManager_OnWatcherStatus);
             OnWatcherStatus = wh;
