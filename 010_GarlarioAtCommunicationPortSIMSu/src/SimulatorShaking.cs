@@ -194,10 +194,13 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
                     switch (sShakingConstants[0])
                     {
                         case "CONST":
-                            // An unknown constant name produces no answer at all, and an argument
-                            // such as "CONST" without a dot-separated name would index beyond the
-                            // split result.
-                            if (m_ShakingConsts.TryGetValue(sShakingConstants[1].ToUpper(), out sShakingParamSet))
+                            // An unknown constant name produces no answer at all. An argument such
+                            // as "CONST" without a dot-separated name is a wrong parameter.
+                            if (sShakingConstants.Length < 2)
+                            {
+                                m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Wrong parameter.");
+                            }
+                            else if (m_ShakingConsts.TryGetValue(sShakingConstants[1].ToUpper(), out sShakingParamSet))
                             {
                                 m_oSimulator.SetAnswer(sShakingParamSet);
                             }
@@ -310,6 +313,14 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
                     {
                         m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Argument out of Range.");
                     }
+                    catch (FormatException)
+                    {
+                        m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Wrong parameter.");
+                    }
+                    catch (OverflowException)
+                    {
+                        m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Argument out of Range.");
+                    }
                     break;
 
                 case "FREQUENCY":
@@ -327,6 +338,14 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
                         }
                     }
                     catch (ArgumentOutOfRangeException)
+                    {
+                        m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Argument out of Range.");
+                    }
+                    catch (FormatException)
+                    {
+                        m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Wrong parameter.");
+                    }
+                    catch (OverflowException)
                     {
                         m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Argument out of Range.");
                     }
@@ -356,6 +375,14 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
                         m_oSimulator.SetOkAnswer();
                     }
                     catch (ArgumentOutOfRangeException)
+                    {
+                        m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Argument out of Range.");
+                    }
+                    catch (FormatException)
+                    {
+                        m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Wrong parameter.");
+                    }
+                    catch (OverflowException)
                     {
                         m_oSimulator.SetErrorAnswer(InstrumentError.CmdValueWrong, "Argument out of Range.");
                     }

@@ -104,6 +104,16 @@ namespace Garlario.At.Communication.Sim.Tests
         }
 
         [Fact]
+        public void ShakingValuesThatAreNoNumbersAndConstWithoutANameAreWrongParameters()
+        {
+            Assert.Equal("SU/Simulator", Command("!"));
+            Assert.Equal("ERR000: Wrong parameter.; use $HELP command help.", Command("#SHAKING CONST"));
+            Assert.Equal("ERR000: Wrong parameter.; use $HELP command help.", Command("SHAKING AMPLITUDE=HIGH"));
+            Assert.Equal("ERR000: Wrong parameter.; use $HELP command help.", Command("SHAKING TIME=LONG"));
+            Assert.Equal("+", Command("SHAKING TIME=2"));
+        }
+
+        [Fact]
         public void WhileBusyOnlyStatusAndAbortAreServed()
         {
             Assert.Equal("SU/Simulator", Command("!"));
