@@ -41,9 +41,16 @@ namespace Garlario.At.Instrument.Common
 
             // Waits at most 2000 ms for another thread that holds the shared logger, so writes
             // from concurrent instances are serialized while the lock is held.
-            Monitor.TryEnter(m_oLogging, 2000);
-            m_oLogging.Error(Message);
-            Monitor.Exit(m_oLogging);
+            bool bLocked = Monitor.TryEnter(m_oLogging, 2000);
+            try
+            {
+                m_oLogging.Error(Message);
+            }
+            finally
+            {
+                if (bLocked)
+                    Monitor.Exit(m_oLogging);
+            }
         }
 
         /// <summary>
@@ -55,12 +62,19 @@ namespace Garlario.At.Instrument.Common
            if (m_oLogging == null)
               return;
 
-           Monitor.TryEnter(m_oLogging, 2000);
-           // The text is built from this exception by CollectInformations, giving more than
-           // Message alone.
-           string sMessage = CollectInformations.GetMessageText(this);
-           m_oLogging.Error(sMessage);
-           Monitor.Exit(m_oLogging);
+           bool bLocked = Monitor.TryEnter(m_oLogging, 2000);
+           try
+           {
+              // The text is built from this exception by CollectInformations, giving more than
+              // Message alone.
+              string sMessage = CollectInformations.GetMessageText(this);
+              m_oLogging.Error(sMessage);
+           }
+           finally
+           {
+              if (bLocked)
+                 Monitor.Exit(m_oLogging);
+           }
         }
             
         /// <summary>
