@@ -172,7 +172,7 @@ namespace Garlario.At.Instrument.Common
                 case ValueSynchronization.ChangesOnly:
                     // Compares only the hashes of the cached value and the last synchronized
                     // value, so two unequal values with the same hash count as unchanged.
-                    if (m_UpdatedValue.GetHashCode() != m_Value.GetHashCode())
+                    if ((m_UpdatedValue == null ? 0 : m_UpdatedValue.GetHashCode()) != (m_Value == null ? 0 : m_Value.GetHashCode()))
                     {
                         return true;
                     }
