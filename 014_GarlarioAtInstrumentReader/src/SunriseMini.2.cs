@@ -380,17 +380,19 @@ namespace Garlario.At.Instrument.Reader
          string strSend = "?ALIAS";
 
          Error eInstrumentError;
+         string strRetVal;
          lock (this.SyncRoot)
          {
             this.SendString(strSend);
-            this.m_sInstrumentAlias = base.ReceiveString(this.m_iDefaultTimeout);
+            strRetVal = base.ReceiveString(this.m_iDefaultTimeout);
          }
 
-         if (this.IsInstrumentFailed(m_sInstrumentAlias, out eInstrumentError))
+         if (this.IsInstrumentFailed(strRetVal, out eInstrumentError))
          {
             this.ThrowDeviceException(strSend, eInstrumentError);
          }
 
+         this.m_sInstrumentAlias = strRetVal;
          return this.m_sInstrumentAlias;
       }
 
@@ -399,15 +401,16 @@ namespace Garlario.At.Instrument.Reader
          string strSend = string.Format("ALIAS {0}", alias);
 
          Error eInstrumentError;
+         string strRetVal;
          lock (this.SyncRoot)
          {
             this.SendString(strSend);
-            // The reply is held in the alias field only for the failure check. On success it is
-            // replaced by the alias that was sent.
-            this.m_sInstrumentAlias = base.ReceiveString(this.m_iDefaultTimeout);
+            // The reply is held only for the failure check. On success the alias field is set
+            // to the alias that was sent.
+            strRetVal = base.ReceiveString(this.m_iDefaultTimeout);
          }
 
-         if (this.IsInstrumentFailed(m_sInstrumentAlias, out eInstrumentError))
+         if (this.IsInstrumentFailed(strRetVal, out eInstrumentError))
          {
             this.ThrowDeviceException(strSend, eInstrumentError);
          }
@@ -425,17 +428,19 @@ namespace Garlario.At.Instrument.Reader
          string strSend = "?VERSION";
 
          Error eInstrumentError;
+         string strRetVal;
          lock (this.SyncRoot)
          {
             this.SendString(strSend);
-            this.m_sInstrumentVersion = base.ReceiveString(this.m_iDefaultTimeout);
+            strRetVal = base.ReceiveString(this.m_iDefaultTimeout);
          }
 
-         if (this.IsInstrumentFailed(m_sInstrumentVersion, out eInstrumentError))
+         if (this.IsInstrumentFailed(strRetVal, out eInstrumentError))
          {
             this.ThrowDeviceException(strSend, eInstrumentError);
          }
 
+         this.m_sInstrumentVersion = strRetVal;
          return this.m_sInstrumentVersion;
       }
 
@@ -479,17 +484,19 @@ namespace Garlario.At.Instrument.Reader
          string strSend = "?SERIAL";
 
          Error eInstrumentError;
+         string strRetVal;
          lock (this.SyncRoot)
          {
             this.SendString(strSend);
-            this.m_sInstrumentSerial = base.ReceiveString(this.m_iDefaultTimeout);
+            strRetVal = base.ReceiveString(this.m_iDefaultTimeout);
          }
 
-         if (this.IsInstrumentFailed(m_sInstrumentSerial, out eInstrumentError))
+         if (this.IsInstrumentFailed(strRetVal, out eInstrumentError))
          {
             this.ThrowDeviceException(strSend, eInstrumentError);
          }
 
+         this.m_sInstrumentSerial = strRetVal;
          return this.m_sInstrumentSerial;
       }
 

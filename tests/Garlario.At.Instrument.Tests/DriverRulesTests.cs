@@ -228,4 +228,37 @@ namespace Garlario.At.Instrument.Tests
             Assert.Equal(Math.Log10(40000), ((double[][])data["ABS.SCAN.SIGNAL.CALC.ODMAX"])[0][0], 6);
         }
     }
+
+    /// <summary>
+    /// What the driver keeps of the instrument's answers and of the settings set on it.
+    /// </summary>
+    public class DriverCacheTests
+    {
+        private static SunriseMini CreateReader(ScriptedPort port)
+        {
+            SunriseMini reader = new SunriseMini("", port);
+            reader.InitInstrument(new DeviceOnPort(), InitInstrumentType.Minimal);
+            return reader;
+        }
+
+        /// <summary>
+        /// An error answer is not kept as the alias or serial number: the next query asks the
+        /// instrument again.
+        /// </summary>
+        [Fact]
+        public void ErrorAnswerIsNotKeptAsAliasOrSerial()
+        {
+            ScriptedPort port = new ScriptedPort();
+            port.Answers.Add("?ALIAS", new[] { port.Text("ERR012: Timeout") });
+            port.Answers.Add("?SERIAL", new[] { port.Text("ERR012: Timeout") });
+            SunriseMini reader = CreateReader(port);
+            Assert.Throws<InstrumentException>(() => reader.GetInstrumentAlias());
+            Assert.Throws<InstrumentException>(() => reader.GetInstrumentSerial());
+
+            port.Answers["?ALIAS"] = new[] { port.Text("Lab2") };
+            port.Answers["?SERIAL"] = new[] { port.Text("1304005") };
+            Assert.Equal("Lab2", reader.GetInstrumentAlias());
+            Assert.Equal("1304005", reader.GetInstrumentSerial());
+        }
+    }
 }
