@@ -380,11 +380,13 @@ namespace Garlario.At.Instrument.Reader
             }
             lock (this.SyncRoot)
             {
-                // On a miss, the array built from the range string "0" is cached starting at iFrom
-                // and returned. Later reads of those indexes then hit the cache.
+                // On a miss, an array with one entry per index from iFrom to iTo, each set to the
+                // value of the range string "0", is cached starting at iFrom and returned. Later
+                // reads of those indexes then hit the cache.
                 String sResult = "0";
                 NumRange oNumRange = new NumRange(sResult);
-                iResult = oNumRange.ToArray();
+                iResult = new int[iTo - iFrom + 1];
+                Utils.Fill(iResult, oNumRange.ToArray()[0]);
                 AddToTimingCache(iFrom, sType, iResult);
             }
             return iResult;
