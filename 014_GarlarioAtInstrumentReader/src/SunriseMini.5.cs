@@ -140,7 +140,7 @@ namespace Garlario.At.Instrument.Reader
              // send the same command as "FIL1"/"SLAVE".
              if (IsInstrumentStandby(sResult)) // atomic command finished?
              {
-                   throw new InstrumentException("Filter movement failed with command \"" + sCmd + "\" returned value \"" + sResult + "\"");
+                   return;
              }
 
              // have we got an error right here?

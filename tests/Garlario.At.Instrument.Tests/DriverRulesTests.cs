@@ -260,5 +260,17 @@ namespace Garlario.At.Instrument.Tests
             Assert.Equal("Lab2", reader.GetInstrumentAlias());
             Assert.Equal("1304005", reader.GetInstrumentSerial());
         }
+
+        [Fact]
+        public void FilterMoveAnsweredWithStandbySucceeds()
+        {
+            ScriptedPort port = new ScriptedPort();
+            port.Answers.Add("ABSOLUTE", new[] { port.Text("ST") });
+            SunriseMini reader = CreateReader(port);
+
+            reader.MoveFilterToPosition("fil1", "slave");
+
+            Assert.Equal(new[] { "ABSOLUTE FIL1,SLAVE" }, port.Commands);
+        }
     }
 }
