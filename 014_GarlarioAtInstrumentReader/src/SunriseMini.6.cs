@@ -487,10 +487,8 @@ namespace Garlario.At.Instrument.Reader
         /// <param name="filterType">Type of the filterset to cache</param>
         private void SyncFilterCache(FilterSetType filterType)
         {
-            // ResetFilterCache is called on every per-type sync, so syncing EMISSION after
-            // EXCITATION in the parameterless overload may discard the excitation entries just
-            // read; the order of the two calls matters for what survives.
-            ResetFilterCache();
+            // Only the entries of the given filter set type are removed before reading, so the
+            // other filter set types keep their cached entries.
             // These locals are passed by ref and reused across iterations, so a filter whose read
             // fails keeps the previous filter's values in them until the next successful read.
             int wavelength, bandwidth, attenuation;
@@ -502,6 +500,7 @@ namespace Garlario.At.Instrument.Reader
             try
             {
                 int max = GetMaxFilters(filterType);
+                RemoveFromFilterCache(filterType, 0, max);
                 for (int i = 0; i < max; ++i)
                 {
                     try
@@ -1194,7 +1193,7 @@ namespace Garlario.At.Instrument.Reader
                 throw new InstrumentException("illegal_index");
             }
 
-            int[] iReads = SearchInTimingCache(iFrom, iTo, sType);
+            int[] iReads = FindReadsInCache(iFrom, iTo, sType);
 
             if (iReads != null)
             {
@@ -1203,14 +1202,15 @@ namespace Garlario.At.Instrument.Reader
 
             lock (SyncRoot)
             {
-                // On a cache miss a single default value of 0 is returned and cached at iFrom
-                // whatever the length of the requested range, so a multi-element request gets a
-                // one-element array.
+                // On a cache miss every element of the requested range is set to the default
+                // value of 0 and cached from iFrom.
                 string sDefaultRead = "0";
                 NumRange rngRead = new NumRange(sDefaultRead);
-                iReads = rngRead.ToArray();
+                int[] iDefault = rngRead.ToArray();
+                iReads = new int[iTo - iFrom + 1];
+                Garlario.At.Common.Arrays.Generic.Utils.Fill(iReads, iDefault[0]);
 
-                AddToTimingCache(iFrom, sType, iReads);
+                AddToReadingCache(iFrom, sType, iReads);
             }
             return iReads;
         }
@@ -1234,7 +1234,7 @@ namespace Garlario.At.Instrument.Reader
                 throw new InstrumentException("illegal_index");
             }
 
-            int[] iCurrentTiming = SearchInTimingCache(iFrom, iTo, sType);
+            int[] iCurrentTiming = FindReadsInCache(iFrom, iTo, sType);
             if (iCurrentTiming != null)
             {
                 // An identical cached value makes the call a no-op.
@@ -1246,7 +1246,7 @@ namespace Garlario.At.Instrument.Reader
 
             lock (SyncRoot)
             {
-                AddToTimingCache(iFrom, sType, iReads);
+                AddToReadingCache(iFrom, sType, iReads);
             }
         }
 
@@ -1267,8 +1267,7 @@ namespace Garlario.At.Instrument.Reader
             int[] arrToCompare = new int[iTo - iFrom + 1];
             Garlario.At.Common.Arrays.Generic.Utils.Fill(arrToCompare, iRead);
 
-            // GetReads may return a different length on a miss, so the comparison fails and the
-            // filled array is written.
+            // If the values differ from the filled array, the filled array is written.
             if (Garlario.At.Common.Arrays.Generic.Utils.Compare(arrToCompare, arrReads) == 0)
             {
                 return;
@@ -1276,7 +1275,7 @@ namespace Garlario.At.Instrument.Reader
 
             lock (SyncRoot)
             {
-                AddToTimingCache(iFrom, sType, arrToCompare);
+                AddToReadingCache(iFrom, sType, arrToCompare);
             }
         }
 
@@ -1565,6 +1564,30 @@ namespace Garlario.At.Instrument.Reader
                     m_Reads.Add(sElementId, iRead);
                 }
             }
+        }
+
+        /// <summary>
+        /// Look up a range of values in the cache of reads.
+        /// </summary>
+        /// <param name="iFrom">The index of the first element in the read variable</param>
+        /// <param name="iTo">The index of the last element in the read variable</param>
+        /// <param name="sType">The type of the variable</param>
+        /// <returns>The cached values, or null if any element is missing; an empty array for an empty range</returns>
+        private int[] FindReadsInCache(int iFrom, int iTo, string sType)
+        {
+            if (iTo < iFrom)
+            {
+                return new int[0];
+            }
+            int[] iReads = new int[iTo - iFrom + 1];
+            for (int i = iFrom; i <= iTo; ++i)
+            {
+                if (!m_Reads.TryGetValue(string.Format("{0}.{1}", sType, i), out iReads[i - iFrom]))
+                {
+                    return null;
+                }
+            }
+            return iReads;
         }
 
         #endregion

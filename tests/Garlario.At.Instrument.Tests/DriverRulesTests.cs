@@ -272,5 +272,23 @@ namespace Garlario.At.Instrument.Tests
 
             Assert.Equal(new[] { "ABSOLUTE FIL1,SLAVE" }, port.Commands);
         }
+
+        /// <summary>
+        /// Times and reads not set yet are 0, one per index asked for; reads are cleared with
+        /// the reads, not with the times.
+        /// </summary>
+        [Fact]
+        public void TimesAndReadsAreKeptApart()
+        {
+            SunriseMini reader = CreateReader(new ScriptedPort());
+            Assert.Equal(new[] { 0, 0, 0 }, reader.GetMeasurementTimes(0, 2, "LAG"));
+            Assert.Equal(new[] { 0, 0, 0 }, reader.GetMeasurementReads(0, 2, "NUMBER"));
+
+            reader.SetMeasurementRead("NUMBER", 5);
+            reader.ClearTimes();
+            Assert.Equal(5, reader.GetMeasurementRead("NUMBER"));
+            reader.ClearReads();
+            Assert.Equal(0, reader.GetMeasurementRead("NUMBER"));
+        }
     }
 }
