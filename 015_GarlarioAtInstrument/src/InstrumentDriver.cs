@@ -149,9 +149,9 @@ namespace Garlario.At.Instrument
                 // Search in driver list
                 for (int index = 0; index < Count; index++)
                 {
-                    // Matches on the exact string given to LoadAssemblyDLL, so a caller must pass
+                    // Matches on the full path built by LoadAssemblyDLL, so a caller must pass
                     // the same relative path each time or the same DLL is loaded and listed again.
-                    if (this[index].AssemblyPath == sPath)
+                    if (this[index].AssemblyPath == Path.Combine(Path.GetDirectoryName(Assembly.GetAssembly(typeof(InstrumentDriver)).Location), sPath))
                     {
                         return this[index].AssemblyDLL;
                     }

@@ -290,5 +290,16 @@ namespace Garlario.At.Instrument.Tests
             reader.ClearReads();
             Assert.Equal(0, reader.GetMeasurementRead("NUMBER"));
         }
+
+        [Fact]
+        public void DriverAssemblyIsLoadedOnce()
+        {
+            InstrumentDriverList drivers = new InstrumentDriverList();
+            string sPath = System.IO.Path.GetFileName(typeof(SunriseMini).Assembly.Location);
+
+            Assert.NotNull(drivers.GetInstrumentDriver(sPath));
+            Assert.Same(drivers.GetInstrumentDriver(sPath), drivers.GetInstrumentDriver(sPath));
+            Assert.Single(drivers);
+        }
     }
 }
