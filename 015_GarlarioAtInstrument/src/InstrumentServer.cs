@@ -632,8 +632,8 @@ namespace Garlario.At.Instrument
           List<DeviceOnPort> devices = DetectDevices(null, null);
           foreach (DeviceOnPort device in devices)
           {
-            // Assumes every detected device has a non-null serial.
-            if (device.m_sInstrumentSerial.Contains("BOOTLOADER"))
+            // Devices without a serial are skipped.
+            if (device.m_sInstrumentSerial != null && device.m_sInstrumentSerial.Contains("BOOTLOADER"))
             {
               found = true;
               break;
@@ -694,6 +694,9 @@ namespace Garlario.At.Instrument
               {
                 throw new Exception(string.Format("Wrong Connectionstring: '{0}' fpr this connection method", sConnectionString));
               }
+
+              if (m_CurrentInstrument == null)
+                m_CurrentInstrument = new List<InstrumentOnPort>();
 
               foreach (InstrumentOnPort instrOnPort in instrumentList)
               {
@@ -1070,8 +1073,14 @@ namespace Garlario.At.Instrument
       showBusyThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
       showBusyThread.Priority = ThreadPriority.Lowest;
       showBusyThread.Start(parentControl);
-      ThreadConnectToInstrument(null);
-      m_IsBusy = false;
+      try
+      {
+        ThreadConnectToInstrument(null);
+      }
+      finally
+      {
+        m_IsBusy = false;
+      }
     }
 
     private Control GetParentControl()
@@ -1136,7 +1145,7 @@ namespace Garlario.At.Instrument
     public void ThreadConnectToInstrument(object param)
     {
       InitInstrumentType type = InitInstrumentType.Normal;
-      // MinimalConnect counts only when an OPTION key is present. Minimal init opens the ports but
+      // MinimalConnect counts with or without an OPTION key. Minimal init opens the ports but
       // skips AttachInstrument.
       if (m_DictConnectionString.TryGetValue("OPTION", out var option))
       {
@@ -1144,6 +1153,10 @@ namespace Garlario.At.Instrument
         {
           type = InitInstrumentType.Minimal;
         }
+      }
+      else if (MinimalConnect)
+      {
+        type = InitInstrumentType.Minimal;
       }
 
       for (int i = 0; i < m_CurrentInstrument.Count; i++)
