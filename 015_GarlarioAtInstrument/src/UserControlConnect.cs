@@ -872,7 +872,8 @@ namespace Garlario.At.Instrument
                     {
                         // skip builtin stackers, do only NOT show as available additional device.
                         if (oAdditionalInstrumentDevice.Instrument is IBuiltInStacker ||
-                            oAdditionalInstrumentDevice.Instrument is IInstrumentWithBuiltInStacker)
+                            oAdditionalInstrumentDevice.Instrument is IInstrumentWithBuiltInStacker ||
+                            oAdditionalInstrumentDevice.Instrument.InstrumentTypes == null)
                         {
                             continue;
                         }
