@@ -87,12 +87,18 @@ namespace Garlario.At.Measurement.Common
             // TryEnter waits at most two seconds for another thread logging through the same
             // shared logger. The lock keeps each message and its advanced information together as
             // adjacent entries.
-            System.Threading.Monitor.TryEnter(m_oLogging, 2000);
-            m_oLogging.Error(Message);
-            // Takes the same monitor again from this thread. Monitor is reentrant, so this call
-            // does not block on the lock already held here.
-            LogAdvancedInfo();
-            System.Threading.Monitor.Exit(m_oLogging);
+            bool bLocked = System.Threading.Monitor.TryEnter(m_oLogging, 2000);
+            try
+            {
+                m_oLogging.Error(Message);
+                // Takes the same monitor again from this thread. Monitor is reentrant, so this call
+                // does not block on the lock already held here.
+                LogAdvancedInfo();
+            }
+            finally
+            {
+                if (bLocked) System.Threading.Monitor.Exit(m_oLogging);
+            }
 
         }
 
@@ -104,12 +110,18 @@ namespace Garlario.At.Measurement.Common
             if (m_oLogging == null) return;
             // Locked separately because this method is public and can be called without going
             // through Log.
-            System.Threading.Monitor.TryEnter(m_oLogging, 2000);
-            // Builds the extended diagnostic text for this exception. It is logged as a second
-            // Error entry after the message.
-            string sAdvanced = CollectInformations.GetMessageText(this);
-            m_oLogging.Error(sAdvanced);
-            System.Threading.Monitor.Exit(m_oLogging);
+            bool bLocked = System.Threading.Monitor.TryEnter(m_oLogging, 2000);
+            try
+            {
+                // Builds the extended diagnostic text for this exception. It is logged as a second
+                // Error entry after the message.
+                string sAdvanced = CollectInformations.GetMessageText(this);
+                m_oLogging.Error(sAdvanced);
+            }
+            finally
+            {
+                if (bLocked) System.Threading.Monitor.Exit(m_oLogging);
+            }
 
         }
         #region Exception factories
