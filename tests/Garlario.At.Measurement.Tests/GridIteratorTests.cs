@@ -81,4 +81,33 @@ namespace Garlario.At.Measurement.Tests
             Assert.Null(oIterator.First(IterationStart.TopLeft, IterationDirection.XFastest, IterationStepping.WellLoop, IterationOptimization.ToBottom, ""));
         }
     }
+
+    /// <summary>
+    /// Spots read inside one well, and several channels reading rows at once.
+    /// </summary>
+    public class MultiSpotIteratorTests
+    {
+        /// <summary>
+        /// Channels two rows apart: half of the eight channels lie beyond the plate's last row.
+        /// </summary>
+        [Fact]
+        public void ChannelsBeyondThePlateReadEachSelectedWellOnceColumnByColumn()
+        {
+            FourChannelGridIterator oIterator = new FourChannelGridIterator(8, 18000, 8, 12, 14380, 11240, 113380, 74240, "A1:H2", false);
+            List<string> oWells = new List<string>();
+            for (GridPathItem oItem = oIterator.Next(); oItem != null; oItem = oIterator.Next())
+            {
+                foreach (GridPosition oPosition in oItem.GridPositions)
+                {
+                    if (!oPosition.GridPosName.EndsWith("_NOT_SELECTED"))
+                    {
+                        oWells.Add(oPosition.GridPosName);
+                    }
+                }
+            }
+            oWells.Sort();
+
+            Assert.Equal("A1,A2,B1,B2,C1,C2,D1,D2,E1,E2,F1,F2,G1,G2,H1,H2", string.Join(",", oWells));
+        }
+    }
 }

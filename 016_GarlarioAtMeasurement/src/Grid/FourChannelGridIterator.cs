@@ -345,7 +345,7 @@ namespace Garlario.At.Measurement.Grid
             GridPathItem gridPathItem = new GridPathItem();
             for (int index = 0; index < iRow.Length; index++)
             {
-                if (m_oCellsToMeasure[iRow[index]][iColumn])
+                if (iRow[index] < m_oCellsToMeasure.Length && m_oCellsToMeasure[iRow[index]][iColumn])
                 {
                     gridPathItem.AddGridPosition(new GridPosition(GridColumnPosition(iColumn), GridRowPosition(iRow[index]), iColumn, iRow[index], GridPositionName.NumericsToAlphaNumericString(iRow[index], iColumn, GridBasedTo.RowsOneAndColsZero)));
                 }
@@ -579,7 +579,8 @@ namespace Garlario.At.Measurement.Grid
             // next column.
             for (int index = 0; index < m_iCurrentRow.Length; index++)
             {
-                m_oCellsToMeasure[m_iCurrentRow[index]][m_iCurrentCol] = false;
+                if (m_iCurrentRow[index] < m_oCellsToMeasure.Length)
+                    m_oCellsToMeasure[m_iCurrentRow[index]][m_iCurrentCol] = false;
             }
 
             return gridPathItem;
