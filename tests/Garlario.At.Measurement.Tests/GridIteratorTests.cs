@@ -109,5 +109,38 @@ namespace Garlario.At.Measurement.Tests
 
             Assert.Equal("A1,A2,B1,B2,C1,C2,D1,D2,E1,E2,F1,F2,G1,G2,H1,H2", string.Join(",", oWells));
         }
+
+        private static List<GridPosition> Spots(MultipleReadsGridPattern ePattern, int iWellDimX, int iWellDimY, MultipleReadsGridOverlapping eOverlapping, int iSize)
+        {
+            MultipleReadsPerWellGridIterator oIterator = new MultipleReadsPerWellGridIterator(MultipleReadsWell.Square, iWellDimX, iWellDimY, 1000, 500, eOverlapping);
+            List<GridPosition> oSpots = new List<GridPosition>();
+            for (GridPathItem oItem = oIterator.First(IterationStart.centerOfGrid, IterationDirection.horizontal, IterationStepping.horizontal,
+                IterationOptimization.FastestRun, 0, 0, ePattern, iSize); oItem != null; oItem = oIterator.Next())
+            {
+                oSpots.AddRange(oItem.GridPositions);
+            }
+            return oSpots;
+        }
+
+        [Theory]
+        [InlineData(MultipleReadsGridPattern.XLine)]
+        [InlineData(MultipleReadsGridPattern.YLine)]
+        public void LinePatternReadsEverySpot(MultipleReadsGridPattern ePattern)
+        {
+            Assert.Equal(3, Spots(ePattern, 7000, 7000, MultipleReadsGridOverlapping.Allowed, 3).Count);
+        }
+
+        /// <summary>
+        /// A narrow well leaves room for fewer spots along Y than along X; both lines of the cross
+        /// still run through the well centre.
+        /// </summary>
+        [Fact]
+        public void CrossRunsThroughTheCentreOfANarrowWell()
+        {
+            List<GridPosition> oSpots = Spots(MultipleReadsGridPattern.XYLines, 9000, 5000, MultipleReadsGridOverlapping.Avoid, 7);
+
+            Assert.Equal(7 + 3 - 1, oSpots.Count);
+            Assert.All(oSpots, oSpot => Assert.True(oSpot.CoordinateX == 0 || oSpot.CoordinateY == 0));
+        }
     }
 }

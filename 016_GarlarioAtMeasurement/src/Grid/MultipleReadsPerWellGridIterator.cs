@@ -656,10 +656,10 @@ namespace Garlario.At.Measurement.Grid
                                 iDeltaGridX = iRealPatternSizeX > 1 ? iWellDistanceX * j : 0;
                                 iGridBeamX = iRealPatternSizeX > 1 ? ((-iWellDistanceX * (iRealPatternSizeX - 1)) / 2) + iDeltaGridX : beamStart.X;
 
-                                // Names the middle row and the middle column, both found from the
-                                // Y count. CalcGridPositionArray makes both counts odd, so a true
+                                // Names the middle row and the middle column, each found from its
+                                // own count. CalcGridPositionArray makes both counts odd, so a true
                                 // centre exists.
-                                if (i == iRealPatternSizeY / 2 || j == iRealPatternSizeY / 2)
+                                if (i == iRealPatternSizeY / 2 || j == iRealPatternSizeX / 2)
                                     gridPositions[j, i] = new GridPosition(iGridBeamX, iGridBeamY, j, i, "READ");
                                 else
                                     gridPositions[j, i] = new GridPosition(iGridBeamX, iGridBeamY, j, i, "");
