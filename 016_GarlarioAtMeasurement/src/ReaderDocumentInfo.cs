@@ -64,8 +64,7 @@ namespace Garlario.At.Measurement
         }
 
         /// <summary>
-        /// Depth-first search; the first CyclePlate ends the loop, but a later sibling sub-node
-        /// searched after a failed one can overwrite a found result with null.
+        /// Depth-first search; the first CyclePlate found, directly or in a sub-node, ends the loop.
         /// </summary>
         static private GarlarioPlateDefinition FindPlateDef(IItemList iActions) {
             GarlarioPlateDefinition oPlateDef = null;
@@ -103,6 +102,9 @@ namespace Garlario.At.Measurement
                     IItemList iSubNode = oEntry as IItemList;
                     if(iSubNode != null) {
                         oPlateDef = FindPlateDef(iSubNode);
+                        if(oPlateDef != null) {
+                            break;
+                        }
                     }
                 }
             }
@@ -165,8 +167,8 @@ namespace Garlario.At.Measurement
         }
 
         /// <summary>
-        /// Returns from the first sub-node it meets, even if that branch holds no Barcode, so
-        /// barcodes in later siblings are never found.
+        /// Searches sub-nodes in order and returns the first Barcode found, including barcodes in
+        /// later siblings.
         /// </summary>
         static private String GetFirstBarcodeReadingTag(IItemList iActions) {
             foreach(Object oEntry in iActions.Actions) {
@@ -178,7 +180,10 @@ namespace Garlario.At.Measurement
                 else {
                     IItemList iSubNode = oEntry as Garlario.At.DocumentManagement.IItemList;
                     if(iSubNode != null) {
-                        return GetFirstBarcodeReadingTag(iSubNode); //Search in subnodes
+                        String sTag = GetFirstBarcodeReadingTag(iSubNode); //Search in subnodes
+                        if(sTag != null) {
+                            return sTag;
+                        }
                     }
                 }
             }
@@ -281,9 +286,12 @@ namespace Garlario.At.Measurement
                     IItemList iSubNode = oEntry as Garlario.At.DocumentManagement.IItemList;
                     if (iSubNode != null)
                     {
-                        // The recursion resets the outputs and does not stop the outer loop, so a
-                        // later sibling sub-node without kinetics resets a result found earlier.
+                        // The recursion resets the outputs; a result found in the sub-node ends the search.
                         GetFirstKineticRuns(iSubNode, out nNumberOfRuns, out oTimeSpan, out oDuration);
+                        if (nNumberOfRuns != 0 || oTimeSpan != TimeSpan.Zero || oDuration != TimeSpan.Zero)
+                        {
+                            return;
+                        }
                     }
                 }
             }
@@ -298,8 +306,8 @@ namespace Garlario.At.Measurement
         }
 
         /// <summary>
-        /// Like the barcode search, this stops at the first sub-node even if it holds no
-        /// PlateRange.
+        /// Like the barcode search, this returns the first PlateRange found, including ones in
+        /// later siblings.
         /// </summary>
         static private String GetFirstPlateRanges(IItemList iActions) {
             foreach(Object oEntry in iActions.Actions) {
@@ -311,7 +319,10 @@ namespace Garlario.At.Measurement
                 else {
                     IItemList iSubNode = oEntry as Garlario.At.DocumentManagement.IItemList;
                     if(iSubNode != null) {
-                        return GetFirstPlateRanges(iSubNode); //Search in subnodes
+                        String sRange = GetFirstPlateRanges(iSubNode); //Search in subnodes
+                        if(sRange != null) {
+                            return sRange;
+                        }
                     }
                 }
             }
@@ -354,7 +365,10 @@ namespace Garlario.At.Measurement
                 else {
                     IItemList iSubNode = oEntry as Garlario.At.DocumentManagement.IItemList;
                     if(iSubNode != null) {
-                        return GetFirstNumberOfWavelengths(iSubNode); //Search in subnodes
+                        Int32 nSubWavelengths = GetFirstNumberOfWavelengths(iSubNode); //Search in subnodes
+                        if(nSubWavelengths > 0) {
+                            return nSubWavelengths;
+                        }
                     }
                 }
             }
