@@ -85,11 +85,14 @@ namespace Garlario.At.Measurement.Server.Actions
                 }
                 messages.AddRange(ratioReadingAction.Parse(parseState, this, parent, classFactory, oReading, null, null, null));
 
-                AbsorbanceRatioLabel label = ratioReadingAction[0] as AbsorbanceRatioLabel;
-                m_RefExcitationFilter = label.ExFilter;
-                m_iRefReadDelay = label.Timing.ReadDelay;
-                m_iRefNumberOfReads = label.Settings.Number;
-                m_iRefTimeBetweenReads = label.Settings.Rate;
+                if (ReferenceReadingAction == ratioReadingAction)
+                {
+                    AbsorbanceRatioLabel label = ratioReadingAction[0] as AbsorbanceRatioLabel;
+                    m_RefExcitationFilter = label.ExFilter;
+                    m_iRefReadDelay = label.Timing.ReadDelay;
+                    m_iRefNumberOfReads = label.Settings.Number;
+                    m_iRefTimeBetweenReads = label.Settings.Rate;
+                }
 
                 actions.Add(ratioReadingAction);
             }
