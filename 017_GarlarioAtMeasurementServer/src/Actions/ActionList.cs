@@ -155,8 +155,7 @@ namespace Garlario.At.Measurement.Server.Actions
         /// <param name="bAlreadyFound">is set to true if search action was once found. prevent further search iterations (performance issue)</param>
         public static void SearchForID(IActionList root, Action whoSearches, int referenceToID, int levelSteps, out Action foundAction, ref int foundLevel, ref bool bAlreadyFound)
         {
-            // foundAction is reset on every call, including recursive ones, so a later sibling
-            // recursion can overwrite an earlier hit with null; callers should rely on
+            // foundAction is reset on every call, including recursive ones, so callers should rely on
             // bAlreadyFound rather than foundAction alone.
             foundAction = null;
             //if search action was found were ready
@@ -189,8 +188,8 @@ namespace Garlario.At.Measurement.Server.Actions
                 }
                 else
                 {
-                    // Only the first ISubActionable on a level is descended into; the return after
-                    // its children ends this level, so siblings after it are never checked.
+                    // Every ISubActionable on a level is descended into; the return after its
+                    // children ends this level only once the target has been found.
                     subParent = anAction as ISubActionable;
 
                     if (subParent != null)
@@ -201,6 +200,8 @@ namespace Garlario.At.Measurement.Server.Actions
 
                         foreach (Action anActionChild in subParent.Actions)
                         {
+                            if (bAlreadyFound)
+                                break;
 
                             // The child list itself is searched again once per child, with the
                             // child passed only as whoSearches; levelSteps is passed along but
@@ -211,7 +212,8 @@ namespace Garlario.At.Measurement.Server.Actions
 
 
                         }
-                        return;
+                        if (bAlreadyFound)
+                            return;
                     }
                 }
             }
@@ -302,8 +304,8 @@ namespace Garlario.At.Measurement.Server.Actions
         /// <returns>a list of actions which containes as first element the oppening parent MeasurementCommon derived action</returns>
         public static void SearchForParentMeasurement(IActionList root, ref ActionList foundActions, Action whoSearches, int referenceToID, int levelSteps, out Action foundAction, ref int foundLevel, ref bool bAlreadyFound)
         {
-            // foundActions is a shared path buffer: every action visited is added to it, not only
-            // the ancestors of the target.
+            // foundActions is a shared path buffer: every action visited is added to it and removed
+            // again when its subtree does not hold the target, so it keeps the ancestors of the target.
             foundAction = null;
             //if search action was found were ready
             if (bAlreadyFound)
@@ -370,6 +372,11 @@ namespace Garlario.At.Measurement.Server.Actions
                         SearchForParentMeasurement(subActions, ref foundActions, whoSearches, referenceToID, levelSteps, out foundAction, ref foundLevel, ref bAlreadyFound);
                     }
                 }
+                if (bAlreadyFound)
+                {
+                    return;
+                }
+                foundActions.RemoveAt(foundActions.Count - 1);
             }
         }
 
