@@ -1,6 +1,7 @@
 #region Usings
 
 using System;
+using System.Globalization;
 using Garlario.At.Measurement.Server;
 using Garlario.At.Measurement.Common;
 using Garlario.At.Common;
@@ -76,9 +77,9 @@ namespace Garlario.At.Measurement.Server.Actions
 
 
         /// <summary>
-        /// Splits on spaces and operator text and keeps only the first two pieces, so every
-        /// operator acts as equality: "Mode != Fast" yields {"Mode","Fast"} and is true when Mode
-        /// equals "Fast". An expression with fewer than two pieces throws IndexOutOfRangeException.
+        /// Splits on spaces and operator text and keeps only the first two pieces, then applies the
+        /// operator found in the expression: "Mode != Fast" yields {"Mode","Fast"} and is true when
+        /// Mode differs from "Fast". An expression with fewer than two pieces throws IndexOutOfRangeException.
         /// </summary>
         public static bool CheckCondition(IRunState oState, string sExpression)
         {
@@ -98,8 +99,49 @@ namespace Garlario.At.Measurement.Server.Actions
             // The second parameter must be a constant.
 
             // Compare the parameters.
-            return oValue.ToString() == sCondition[1];
+            string sLeft = Convert.ToString(oValue, CultureInfo.InvariantCulture);
+            switch (FindOperator(sExpression))
+            {
+                case "!=":
+                case "<>": return oValue.ToString() != sCondition[1];
+                case ">=": return CompareValues(sLeft, sCondition[1]) >= 0;
+                case "<=": return CompareValues(sLeft, sCondition[1]) <= 0;
+                case ">": return CompareValues(sLeft, sCondition[1]) > 0;
+                case "<": return CompareValues(sLeft, sCondition[1]) < 0;
+                default: return oValue.ToString() == sCondition[1];
+            }
 
+        }
+
+
+        /// <summary>
+        /// Returns the first operator contained in the expression, longest operators first.
+        /// </summary>
+        private static string FindOperator(string sExpression)
+        {
+            foreach (string sOperator in new string[] { "==", "!=", "<>", ">=", "<=", "=", ">", "<" })
+            {
+                if (sExpression.Contains(sOperator))
+                {
+                    return sOperator;
+                }
+            }
+            return "=";
+        }
+
+
+        /// <summary>
+        /// Compares two values numerically when both are numbers, otherwise ordinally as text.
+        /// </summary>
+        private static int CompareValues(string sLeft, string sRight)
+        {
+            double dLeft, dRight;
+            if (double.TryParse(sLeft, NumberStyles.Float, CultureInfo.InvariantCulture, out dLeft)
+                && double.TryParse(sRight, NumberStyles.Float, CultureInfo.InvariantCulture, out dRight))
+            {
+                return dLeft.CompareTo(dRight);
+            }
+            return string.CompareOrdinal(sLeft, sRight);
         }
 
 
