@@ -64,9 +64,9 @@ namespace Garlario.At.Measurement.Server.Actions
             
             m_iLoop = 0;
             
-            // This simple path counts loops only; the duration flag is not consulted here, and a
-            // zero or negative loop maximum runs no child action at all.
-            while (m_iLoop < m_iMaxLoops)
+            // This simple path repeats until the end time in duration mode and counts loops
+            // otherwise; in loop mode a zero or negative loop maximum runs no child action at all.
+            while (m_bUseDuration ? System.DateTime.Now < m_oEndTime : m_iLoop < m_iMaxLoops)
             {
                 foreach (Action oAction in m_Actions)
                 {
