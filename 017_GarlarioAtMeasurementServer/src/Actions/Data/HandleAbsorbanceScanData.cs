@@ -284,10 +284,10 @@ namespace Garlario.At.Measurement.Server.Actions.Data
             if (sScanValidation != null)
                 m_oWellData.DataDictionary.Add("SCAN.SIGNAL.VALIDATION.DETAILS", sScanValidation);
 
-            // This CompareTo is ordinal-sensitive against "VALID", so any other text, including
-            // different casing, counts as not valid. A null summary throws NullReferenceException
-            // here, after the summary has already been stored under "SCAN.SIGNAL.VALIDATION".
-            if (sFullScanValid.CompareTo("VALID") != 0)
+            // This comparison is ordinal-sensitive against "VALID", so any other text, including
+            // different casing, counts as not valid. A null summary also counts as not valid, and
+            // with no details it does not cancel the run.
+            if (String.Compare(sFullScanValid, "VALID") != 0)
             {
                 bReturnValue = CancelBecauseValidationDetails(sScanValidation);
             }
