@@ -408,6 +408,11 @@ namespace Garlario.At.Measurement.Server.Actions.Data
 
             bool bCancelForValueTooHigh = false;
 
+            if (sFullScanValidationPacket == null)
+            {
+                return bCancelForValueTooHigh;
+            }
+
             // Log all packets:
             if (iPackets > 1)
             {
@@ -434,18 +439,17 @@ namespace Garlario.At.Measurement.Server.Actions.Data
 
                     if (sFullScanValidationPacket[i].CompareTo("VALID") != 0)
                     {
-                        if (bIsSelected)
+                        if (bIsSelected && sScanValidationDetailsPacket != null)
                         {
-                            // Details are indexed without a null check here, even though the outer
-                            // block only stores them when they are present.
+                            // Details are only indexed when they are present, as in the outer
+                            // block that stores them.
                             string[] sDetails = sScanValidationDetailsPacket[i];
 
-                            // Each selected, non-valid packet overwrites bCancelForValueTooHigh.
-                            // The return value therefore reflects the last such packet, not any of
-                            // them.
-                            bCancelForValueTooHigh = CancelBecauseValidationDetails(sDetails);
-                            if (bCancelForValueTooHigh)
+                            // Any selected, non-valid packet that asks to cancel sets
+                            // bCancelForValueTooHigh, and a later packet does not clear it.
+                            if (CancelBecauseValidationDetails(sDetails))
                             {
+                                bCancelForValueTooHigh = true;
                                 // Only the first well that asks to cancel fills
                                 // m_sValidationError. Its details are joined with '|' and the
                                 // trailing separator is removed, so { "a", "b" } gives "a|b".
@@ -490,7 +494,7 @@ namespace Garlario.At.Measurement.Server.Actions.Data
 
                 if (sFullScanValidationPacket[m_nPreferredChannel].CompareTo("VALID") != 0)
                 {
-                    if (bIsSelected)
+                    if (bIsSelected && sScanValidationDetailsPacket != null)
                     {
                         string[] sDetails = sScanValidationDetailsPacket[this.m_nPreferredChannel];
 
@@ -520,8 +524,8 @@ namespace Garlario.At.Measurement.Server.Actions.Data
 
         /// <summary>
         /// Validation data is optional. Both outputs stay null when the validation key is missing,
-        /// and details are only read when validation exists. In that case the handler above throws
-        /// when it indexes the null summary.
+        /// and details are only read when validation exists. In that case the handler above stores
+        /// nothing and returns false.
         /// </summary>
         private void CheckDictionaryAbsorbanceScanDataValidation(out string[] sFullScanValid, out string[][] sFullScanValidation )
         {
