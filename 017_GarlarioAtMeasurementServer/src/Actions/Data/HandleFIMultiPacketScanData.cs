@@ -365,11 +365,13 @@ namespace Garlario.At.Measurement.Server.Actions.Data
                     // "NO_VALIDATION", and then its details decide whether to cancel.
                     if (sValid.CompareTo("VALID") != 0 && sValid.CompareTo("NO_VALIDATION") != 0)
                     {
-                        string[] sValidDetails = sScanValidation[p];
-                        // Each failing packet overwrites the flag, so the result comes from the
-                        // last failing packet alone; an earlier cancel can be cleared by a later
-                        // one.
-                        bCancelBecauseInvalid = CancelBecauseValidationDetails(sValidDetails);
+                        if (sScanValidation != null)
+                        {
+                            string[] sValidDetails = sScanValidation[p];
+                            // Any failing packet whose details require it sets the flag; a later
+                            // packet cannot clear it.
+                            bCancelBecauseInvalid |= CancelBecauseValidationDetails(sValidDetails);
+                        }
                     }
                 }
                 m_oLogging.Info(sbMessage.ToString());
