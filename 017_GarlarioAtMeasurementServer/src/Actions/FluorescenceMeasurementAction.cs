@@ -531,6 +531,12 @@ namespace Garlario.At.Measurement.Server.Actions {
     protected override void RunActionListMeasurement(IRunState oState, IActionList actionList) {
       // #BOB07561 EDR
       int iCounter = 0;
+      if (m_bGainIsExtendedDynamicRange) {
+        m_oLowGainValues.Clear();
+        m_oHighGainValues.Clear();
+        m_oValues.Clear();
+        m_dMinimum = double.MaxValue;
+      }
       foreach (object oAction in actionList) {
         iCounter++;
         // The second action in an EDR list is the duplicated reference added during parsing;
@@ -1431,8 +1437,8 @@ namespace Garlario.At.Measurement.Server.Actions {
           dValue = (double)val;
         }
         else if (val is int) {
-          // Unboxing to double from a boxed int throws InvalidCastException at runtime.
-          dValue = (double)val;
+          // A boxed int is unboxed as int and then widened to double.
+          dValue = (int)val;
         }
         else if (val is double[]) {
           dValue = ((double[])val)[iIndex];
