@@ -1459,7 +1459,7 @@ namespace Garlario.At.Measurement.Server.Actions
                     {
                         foreach (FluorescenceRatioLabel label in reading)
                         {
-                            if (PreferredLabel == null || PreferredLabel == label)
+                            if (PreferredLabel == null || PreferredLabel == label || bIsOneLabelFp)
                             {
                                 for (int i = 0; i < label.NumberOfWavelengths; i++)
                                 {
