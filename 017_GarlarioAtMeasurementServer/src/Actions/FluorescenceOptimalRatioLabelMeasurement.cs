@@ -576,7 +576,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 Dictionary<string, object> dicConstants = new Dictionary<string, object>();
                 dicConstants.Add("SCAN.SINGLEREAD", true);
                 Dictionary<string, object> dicVars = new Dictionary<string, object>();
-                EnqueueWellData(oState, reading, "", "PREPARE", 0, 0, dataIndex + 1, oState.Cycles.ToString(), dicConstants, dicVars);
+                EnqueueWellData(oState, reading, "", "PREPARE", 0, 0, ++dataIndex, oState.Cycles.ToString(), dicConstants, dicVars);
             }
             GridPathItem pathItem = new GridPathItem();
             pathItem.AddGridPosition(pos);
