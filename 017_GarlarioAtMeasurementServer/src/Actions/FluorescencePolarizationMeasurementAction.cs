@@ -911,6 +911,10 @@ namespace Garlario.At.Measurement.Server.Actions
                 {
                     parentForMeasurement = parentForMeasurement.Parent as Action;
                 }
+                else
+                {
+                    parentForMeasurement = null;
+                }
             }
             return parentForMeasurement;
         }
@@ -1539,8 +1543,14 @@ namespace Garlario.At.Measurement.Server.Actions
                     string label = (string)oValue;
                     if (label.Contains("GFACTOR.REFERENCE") || label.Contains("GFACTOR.BLANK"))
                     {
-						dMeasBlankValueParallel = m_dictBlankMeanValues["GFACTOR.BLANK.PAR.MEAN"];
-						dMeasBlankValuePerpendicular = m_dictBlankMeanValues["GFACTOR.BLANK.PERP.MEAN"];
+						if (m_dictBlankMeanValues.TryGetValue("GFACTOR.BLANK.PAR.MEAN", out double dGFactorMean))
+						{
+							dMeasBlankValueParallel = dGFactorMean;
+						}
+						if (m_dictBlankMeanValues.TryGetValue("GFACTOR.BLANK.PERP.MEAN", out dGFactorMean))
+						{
+							dMeasBlankValuePerpendicular = dGFactorMean;
+						}
 					}
                     else if(label.Contains("MEAS.BLANK"))
                     {
