@@ -178,8 +178,8 @@ namespace Garlario.At.Measurement.Server.Actions
             clone.m_iDeviation = this.m_iDeviation;
             clone.m_iMaxPacketSize = this.m_iMaxPacketSize;
             clone.m_bMoveBackToLastGridPosition = this.m_bMoveBackToLastGridPosition;
-            // Throws if no scan parameters were set on this instance.
-            clone.m_oInjectionAndFlashParameters = (InjectionAndFlashParameters)this.m_oInjectionAndFlashParameters.Clone();
+            // Stays null if no scan parameters were set on this instance.
+            clone.m_oInjectionAndFlashParameters = this.m_oInjectionAndFlashParameters == null ? null : (InjectionAndFlashParameters)this.m_oInjectionAndFlashParameters.Clone();
 
             return clone;
         }
@@ -463,6 +463,7 @@ namespace Garlario.At.Measurement.Server.Actions
             IInjector instrument = oState.Reader.Injector as IInjector;
 
             string currentInjectorChannels = "";
+            string refillChannels = ScriptBase.InjectionChannels;
 
             bool refillNeccessary = false;
             // The counter counts refill calls; it is reset to 1 below whenever none of the current
@@ -542,10 +543,9 @@ namespace Garlario.At.Measurement.Server.Actions
                         else
                         {
                             currentInjectorChannels = currentInjectorChannels.TrimEnd(new char[] { ',' });
-                            // Narrows the script's channels to those that need a refill, so the
-                            // Refill call below handles only those; the change stays on ScriptBase
-                            // after this call.
-                            ScriptBase.InjectionChannels = currentInjectorChannels;
+                            // Narrows the channels to refill to those that need a refill, so the
+                            // Refill call below handles only those; ScriptBase keeps its channels.
+                            refillChannels = currentInjectorChannels;
                             refillNeccessary = true;
                         }
                     }
@@ -671,7 +671,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 {
                     refillVolume = ScriptBase.InjectionVolumes;
                 }
-                instrument.Refill(ScriptBase.InjectionChannels, refillVolume, ScriptBase.InjectionSpeeds, this);
+                instrument.Refill(refillChannels, refillVolume, ScriptBase.InjectionSpeeds, this);
             }
         }
 
