@@ -558,10 +558,10 @@ namespace Garlario.At.Measurement.Server.Actions
 							}
 							else
 							{
-								// When the condition fails, only the start index moves past one
-								// action, so the condition's paired reading is picked up by a
+								// When the condition fails, the start index moves past the
+								// condition, so the condition's paired reading is picked up by a
 								// later range run.
-								++iFirstID;
+								iFirstID = (combinatedScanTAction.CombinatedConditionPosition + 1);
 							}
 						}
 					}
@@ -574,8 +574,8 @@ namespace Garlario.At.Measurement.Server.Actions
 					}
 				}
 
-				// The trailing actions after the last pair run only when no conditional scan ran.
-				if (!bScanTIsCalled && iFirstID < Actions.Count)
+				// The trailing actions after the last pair run after the combined scans.
+				if (iFirstID < Actions.Count)
 				{
 					ActionList actionList = new ActionList();
 					for (int largeACounter = iFirstID; largeACounter < Actions.Count; largeACounter++)
