@@ -77,7 +77,7 @@ namespace Garlario.At.Measurement.Server.Actions
       {
         ValidationMessages oMessages;
         oMessages = base.Parse(oParseState, oParsingParent, oParent, oScriptBase, classFactory);
-        oMessages.AddRange(Parse(oParseState, this, oParent, oScriptBase, classFactory));
+        oMessages.AddRange(oParseState.ScriptParser.ParseActions(oParseState, this, this, classFactory, oScriptBase.Actions, m_Actions));
         return oMessages;
       }
 
