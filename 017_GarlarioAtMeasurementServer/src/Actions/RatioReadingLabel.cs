@@ -503,6 +503,16 @@ namespace Garlario.At.Measurement.Server.Actions
               }
             }
             
+            if (!this.m_bRefTimeSpanAutoInitialize)
+            {
+              // A configured reference time span waits until the reference ticker time plus that span.
+              Int64 iRefWaitTicks = (long)prevTicker.SystemMicroSeconds + (ScriptBase.RefTimeSpan.Ticks / 10) - (long)RunTickerBase.SystemTickCountInMicroSeconds;
+              if (iRefWaitTicks > 0)
+              {
+                new WaitTimeAction().WaitOverLongTermPosition(oState, new TimeSpan(iRefWaitTicks * 10));
+              }
+            }
+
             if (scriptItem != null)
             {
               if (initialize)
@@ -716,8 +726,7 @@ namespace Garlario.At.Measurement.Server.Actions
     public ReadingTime Timing
     {
       get { return this.ScriptBase.Timing; }
-      // The setter ignores its value and always clears the timing, so IsTimingValid becomes false.
-      set { this.ScriptBase.Timing = null; }
+      set { this.ScriptBase.Timing = value; }
     }
     //---------------------------------------------------------------------------------------
     // public Gain
