@@ -181,9 +181,9 @@ namespace Garlario.At.Measurement.Server.Actions
 					// A zero MaxDeviation means lateness is tolerated silently.
 					if (ScriptBase.MaxDeviation.Ticks != 0)
 					{
-						// This compares microseconds with MaxDeviation ticks, which are tenths of
-						// a microsecond.
-						if (Math.Abs(remainingTimeMicroSeconds) > ScriptBase.MaxDeviation.Ticks)
+						// MaxDeviation ticks are tenths of a microsecond, so they are divided by
+						// ten before comparing with microseconds.
+						if (Math.Abs(remainingTimeMicroSeconds) > ScriptBase.MaxDeviation.Ticks / 10L)
 						{
 							var remainingTimeToWait = new TimeSpan(remainingTimeMicroSeconds * 10L);
 							var remainingTimeToWaitInS = remainingTimeToWait.TotalSeconds;
