@@ -93,7 +93,7 @@ namespace Garlario.At.Measurement.Server
 
 
         /// <summary>
-        /// Reset does not clear this flag, so a value set during one loop carries over into the
+        /// Reset clears this flag, so a value set during one loop does not carry over into the
         /// next.
         /// </summary>
         private bool m_bIsLastCycle = false;
@@ -124,6 +124,7 @@ namespace Garlario.At.Measurement.Server
 
             m_bUseDuration = false;
             m_oDuration = TimeSpan.Zero;
+            m_bIsLastCycle = false;
         }
     }
 }
