@@ -21,26 +21,26 @@ namespace Garlario.At.Measurement.Server
 		#region Members
 
 		/// <summary>
-		/// These fields are static, so every ValidationValue shares one text, name, set of levels
-		/// and message type; creating or updating one instance overwrites them for all the others.
+		/// These fields are kept per instance, so every ValidationValue holds its own text, name,
+		/// set of levels and message type.
 		/// </summary>
-		private static string m_sValidationText;				//!< the validation text from resources
-		private static string m_sName;							//!< the name of the validation object
+		private string m_sValidationText;				//!< the validation text from resources
+		private string m_sName;							//!< the name of the validation object
 
 		/// <summary>
-		/// The error code and the ID are kept per instance, unlike the static fields around them.
+		/// The error code and the ID are kept per instance, like the fields around them.
 		/// </summary>
 		private Int32 m_iErrorCode;								//!< errorcode of the validation element (from resources)
 
 
 
-		private static ValidationLevel m_eInfoLevel;			//!< info lelel of the current validation element
-		private static ValidationLevel m_eWarningLevel;			//!< warning level of the current validation element
-		private static ValidationLevel m_eErrorLevel;			//!< error level of the current validation element
+		private ValidationLevel m_eInfoLevel;			//!< info lelel of the current validation element
+		private ValidationLevel m_eWarningLevel;			//!< warning level of the current validation element
+		private ValidationLevel m_eErrorLevel;			//!< error level of the current validation element
 
-		private static ValidationLevel m_eCurrentLevel;			//!< the current validation level of the validation element
+		private ValidationLevel m_eCurrentLevel;			//!< the current validation level of the validation element
 
-		private static ValidationMessageType m_eMessageType;	//!< the type of the validation element (msg, warning or error)
+		private ValidationMessageType m_eMessageType;	//!< the type of the validation element (msg, warning or error)
 
 		private Int32 m_iID;									//!< The id of the object
 		#endregion
@@ -162,7 +162,7 @@ namespace Garlario.At.Measurement.Server
                 m_sValidationText = ResourceValidationStrings.ResourceManager.GetObject(m_sName + S_TEXT).ToString();
 
 				// When the current level matches none of the three levels, the message type keeps
-				// its previous shared value.
+				// its previous value.
 				if (m_eCurrentLevel.Equals(m_eInfoLevel))
 				{
 					m_eMessageType = ValidationMessageType.MSG;
