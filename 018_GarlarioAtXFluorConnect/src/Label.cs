@@ -496,7 +496,7 @@ namespace Garlario.At.XFluor.Connect
         private int DetermineNrOfMeasurements(NumRange oRange)
         {
             Int32 iMax = Math.Max(oRange.Min, oRange.Max);
-            Int32 iMin = Math.Max(oRange.Min, oRange.Min);
+            Int32 iMin = Math.Min(oRange.Min, oRange.Max);
             Int32 iStep = Math.Max(1, oRange.Step);
             // Step values below 1 are treated as 1. For example, Min 400, Max 500 and Step 10 give
             // (100 / 10) + 1 = 11 points.
