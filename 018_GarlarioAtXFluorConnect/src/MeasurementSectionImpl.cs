@@ -953,6 +953,7 @@ namespace Garlario.At.XFluor.Connect
         private void DetermineLumiReadingParams(MeasurementReading oReading, bool bDualColor, int nLabels)
         {
             MeasurementParam oMeasParam = null;
+            MeasurementParam oSettleParam = null;
 
             // All label names are registered first. The loop below then builds one Label per
             // reading label in the same order.
@@ -983,7 +984,7 @@ namespace Garlario.At.XFluor.Connect
                         // The read delay is stored in microseconds and shown in ms. Integer
                         // division truncates, so 1500 gives 1.
                         nReadDelay /= 1000;
-                        oMeasParam = new MeasurementParam(ParamLocalization.SETTLE_TIME, nReadDelay.ToString(NumberFormatInfo.InvariantInfo), ParamLocalization.PARAM_MS);
+                        oSettleParam = new MeasurementParam(ParamLocalization.SETTLE_TIME, nReadDelay.ToString(NumberFormatInfo.InvariantInfo), ParamLocalization.PARAM_MS);
                     }
 
                     // readings
@@ -1055,10 +1056,10 @@ namespace Garlario.At.XFluor.Connect
                     m_oLabels.Add(oLabel);
                 }
 
-                m_oMeasParamList.AddParam( oMeasParam );
+                m_oMeasParamList.AddParam( oSettleParam );
                 // Records how many labels this reading contributed, for CurrentLabelNr and
                 // LabelCounterUpperLimit.
-                m_oLabelIncrements.Add( nLabels );
+                m_oLabelIncrements.Add( iIdLabel );
             }
         }
 
@@ -1421,9 +1422,12 @@ namespace Garlario.At.XFluor.Connect
 
                 string sBorder = ParamLocalization.BORDER;
                 sDisplay = string.Format("{0} ({1})", sName, sBorder);
-                // Assumes a numeric edge distance here. An enum name such as Automatic makes
-                // Int32.Parse throw.
-                int distance = Int32.Parse(oReading.BeamEdgeDistance);
+                // An enum name such as Automatic shows the edge distance set for it above.
+                int distance;
+                if (!Int32.TryParse(oReading.BeamEdgeDistance, out distance))
+                {
+                    distance = oLabel.EdgeDistance;
+                }
                 float fBorder = distance;
                 MeasurementParam oMeasParam2 = new MeasurementParam(sDisplay, fBorder.ToString(NumberFormatInfo.InvariantInfo), ParamLocalization.PARAM_MICROMETER);
                 m_oMeasParamList.AddParam(oMeasParam2);
@@ -2014,6 +2018,7 @@ namespace Garlario.At.XFluor.Connect
         private void DetermineFluReadingParams( MeasurementReading oReading, int nLabels, ReadingMode oMode )
         {
             m_oActionItems.Add( new ActionItem( oReading.ID, "FI" ) );
+            bool bExtendedDynamicRange = false;
 
             foreach ( ReadingLabel readingLabel in oReading.ReadingLabels )
             {
@@ -2025,6 +2030,7 @@ namespace Garlario.At.XFluor.Connect
                     m_oLabelNames.Add(string.Format(readingLabel.Name));
                     m_oLabelNames.Add(string.Format(readingLabel.Name));
                     m_bIsExtendedDynamicRange = true;
+                    bExtendedDynamicRange = true;
                     m_nLabels = m_nLabels + 3;
                 }
                 else
@@ -2294,9 +2300,9 @@ namespace Garlario.At.XFluor.Connect
                 m_oLabels.Add( oLabel );
             }
 
-            // The overlay labels for high and extended gain are added once per reading, after the
-            // reading labels.
-            if (m_bIsExtendedDynamicRange)
+            // The overlay labels for high and extended gain are added once per extended dynamic
+            // range reading, after the reading labels.
+            if (bExtendedDynamicRange)
             {
                 //Create overlay labels
                 Label oLabel = new Label(string.Format(ParamLocalization.EXTENDED_DYNAMIC_RANGE_HIGH_GAIN, ""), new WellDataPresentationFlu(), GetNumberOfCycles());

@@ -93,6 +93,61 @@ namespace Garlario.At.XFluor.Tests
 			return oItem;
 		}
 
+		private static MeasurementReading LumiReading(int nID, string sLabel, int nReadDelay, int nIntegrationTime)
+		{
+			ReadingLabel oLabel = Item(new ReadingLabel(), nID + 1);
+			oLabel.Name = sLabel;
+			oLabel.EmFilter = Item(new ReadingFilter(), nID + 2);
+			oLabel.Timing = new ReadingTime();
+			oLabel.Timing.ReadDelay = nReadDelay;
+			oLabel.Timing.IntegrationTime = nIntegrationTime;
+			MeasurementReading oReading = Item(new MeasurementReading(), nID);
+			oReading.Actions.Add(oLabel);
+			return oReading;
+		}
+
+		[Fact]
+		public void Section_OfAWellWithAReadingAndAnInjectionReading_HasTheLabelOfEachReading()
+		{
+			Well oWell = Item(new Well(), 3);
+			oWell.Actions.Add(LumiReading(10, "Lum", 2000, 1000000));
+			InjectionReading oInjection = Item(new InjectionReading(), 20);
+			oInjection.Actions.Add(LumiReading(30, "Lum after injection", 2000, 500000));
+			oWell.Actions.Add(oInjection);
+			MeasurementLuminescence oLumi = Item(new MeasurementLuminescence(), 2);
+			oLumi.Actions.Add(oWell);
+			PlateRange oRange = Item(new PlateRange(), 1);
+			oRange.Range = "A1~H12";
+			oRange.Actions.Add(oLumi);
+			CyclePlate oPlate = Item(new CyclePlate(), 5);
+			oPlate.Actions.Add(oRange);
+			MeasurementManualCycle oCycle = Item(new MeasurementManualCycle(), 6);
+			oCycle.Actions.Add(oPlate);
+			GarlarioMeasurement oMeasurement = Item(new GarlarioMeasurement(), 7);
+			oMeasurement.Actions.Add(oCycle);
+			GarlarioFile oFile = new GarlarioFile();
+			oFile.DocumentContent = oMeasurement;
+			GarlarioReaderDefinition oDefinitions = new GarlarioReaderDefinition();
+			oDefinitions.MeasurementLuminescenceDefCol = new MeasurementDefCollection();
+			oDefinitions.MeasurementLuminescenceDefCol.DefCollection.Add("LUM.FIXED", new MeasurementLuminescenceDef());
+
+			MeasurementSectionImpl oSection = new MeasurementSectionImpl(null, oFile, oDefinitions, false, false);
+			MeasurementData oData = new MeasurementData(Guid.NewGuid());
+			oData.ID = 2;
+			oSection.MeasurementData = oData;
+
+			// the second reading of the well is reported as label 2
+			oSection.CurrentLabelNr = 1;
+			Assert.Equal("Lum after injection", oSection.CurrentLabel.Name);
+			Assert.Equal(2, oSection.LabelCounterUpperLimit);
+
+			// each reading lists its integration time once and its settle time
+			string[] sParams = ((MeasurementParams)oSection.MeasurementParamList).ParamList.Cast<MeasurementParam>()
+				.Select(p => p.Name + "=" + p.Value).Where(s => s.Contains("TIME") || s.StartsWith("Settle")).ToArray();
+			Assert.Equal(new[] { "Lum: INTEGRATION TIME=1000", "Settle time before well=2",
+				"Lum after injection: INTEGRATION TIME=500", "Settle time before well=2" }, sParams);
+		}
+
 		[Fact]
 		public void Tree_ReportsTheActionsBeforeAMeasurementOnce()
 		{
