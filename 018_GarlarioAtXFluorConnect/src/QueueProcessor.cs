@@ -435,16 +435,23 @@ namespace Garlario.At.XFluor.Connect
             {
                 while (m_bListening == true)
                 {
+                    try
+                    {
                     // First process pending WellData. 
                     while (m_oWellDataList.Count > 0)
                     {
                         // Pending well data is offered again, oldest first, before the next queue
-                        // entry is read. This keeps the order of well results. An entry is removed
-                        // only when the callback returns true, and a null callback leaves the
-                        // entries in place.
+                        // entry is read. New well data waits behind pending entries, which keeps
+                        // the order of well results. An entry is removed only when the callback
+                        // returns true. A refusal or a null callback leaves the entries in place
+                        // until the next pass of the loop.
                         if (m_oWellDataArrived != null && m_oWellDataArrived(m_oWellDataList[0], DetermineMeaning(m_oWellDataList[0])))
                         {
                             m_oWellDataList.RemoveAt(0);
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
 
@@ -534,10 +541,10 @@ namespace Garlario.At.XFluor.Connect
                                 {
                                     WellData oWellData = WellData.ParseXml(oString);
                                     // The callback runs once here. The item goes to the pending
-                                    // list only if this call returned false, not if there is no
-                                    // callback.
+                                    // list only if this call returned false or earlier items are
+                                    // still pending, not if there is no callback.
                                     if (oWellData.Guid == m_oGuid && m_oWellDataArrived != null
-                                        && !m_oWellDataArrived(oWellData, DetermineMeaning(oWellData)))
+                                        && (m_oWellDataList.Count > 0 || !m_oWellDataArrived(oWellData, DetermineMeaning(oWellData))))
                                     {
                                         // If function "WellDataArrived" returns false this well data could not be
                                         // processed and is stored to be processed again later.
@@ -564,6 +571,12 @@ namespace Garlario.At.XFluor.Connect
                     {
                         Thread.Sleep(100);
                     }
+                    }
+                    catch (Exception e)
+                    {
+                        m_oExceptionListeners.NotifyAll(this, e);
+                        Thread.Sleep(100);
+                    }
                 }
                 // Reached only when m_bListening turns false. StopListenThread waits on this
                 // signal.
@@ -572,8 +585,8 @@ namespace Garlario.At.XFluor.Connect
             }
             catch (Exception e)
             {
-                // Any exception here ends the listen thread. The listeners are notified, but the
-                // finished event is not set.
+                // An exception that escapes the loop ends the listen thread. The listeners are
+                // notified, but the finished event is not set.
                 m_oExceptionListeners.NotifyAll(this, e);
             }
         }

@@ -61,6 +61,81 @@ namespace Garlario.At.XFluor.Tests
 		}
 
 		[Fact]
+		public void Queue_GoesOnWithOtherMessages_WhileTheOutputCannotTakeAWellYet()
+		{
+			Guid oRun = Guid.NewGuid();
+			Queue oQueue = Queue.Synchronized(new Queue());
+			QueueProcessor oProcessor = new QueueProcessor(oQueue, oRun);
+			List<string> oSeen = new List<string>();
+			ManualResetEvent oTaken = new ManualResetEvent(false);
+			bool bBusy = true;
+			oProcessor.ActivityDelegate = delegate(ActivityNotification oActivity)
+			{
+				oSeen.Add(oActivity.GetFirstKey());
+				bBusy = false;          // the output is free again after the progress message
+			};
+			oProcessor.WellDataArrivedDelegate = delegate(WellData oWell, DataTypeMeaning eMeaning)
+			{
+				if (bBusy)
+				{
+					return false;
+				}
+				oSeen.Add(oWell.WellIdentifier);
+				oTaken.Set();
+				return true;
+			};
+
+			ActivityNotification oProgress = new ActivityNotification(oRun);
+			oProgress.ActivityDictionary.Add("Percent_Completed", 50);
+			oQueue.Enqueue(WellXml(oRun, "A1"));
+			oQueue.Enqueue(oProgress.GetXml());
+			oProcessor.StartListenThread();
+			try
+			{
+				Assert.True(oTaken.WaitOne(10000));
+			}
+			finally
+			{
+				bBusy = false;
+				oProcessor.StopListenThread();
+			}
+
+			Assert.Equal(new[] { "Percent_Completed", "A1" }, oSeen);
+		}
+
+		[Fact]
+		public void Queue_GoesOnWithTheNextWells_AfterTheOutputFailedOnOne()
+		{
+			Guid oRun = Guid.NewGuid();
+			Queue oQueue = Queue.Synchronized(new Queue());
+			QueueProcessor oProcessor = new QueueProcessor(oQueue, oRun);
+			List<string> oSeen = new List<string>();
+			List<Exception> oErrors = new List<Exception>();
+			ManualResetEvent oLast = new ManualResetEvent(false);
+			oProcessor.AddExceptionListener(delegate(object oSender, Exception e) { oErrors.Add(e); });
+			oProcessor.WellDataArrivedDelegate = delegate(WellData oWell, DataTypeMeaning eMeaning)
+			{
+				oSeen.Add(oWell.WellIdentifier);
+				if (oWell.WellIdentifier == "A1")
+				{
+					throw new InvalidOperationException("output failed");
+				}
+				oLast.Set();
+				return true;
+			};
+
+			oQueue.Enqueue(WellXml(oRun, "A1"));
+			oQueue.Enqueue(WellXml(oRun, "A2"));
+			oProcessor.StartListenThread();
+			bool bLast = oLast.WaitOne(10000);
+			oProcessor.StopListenThread();
+
+			Assert.True(bLast);
+			Assert.Equal(new[] { "A1", "A2" }, oSeen);
+			Assert.Equal("output failed", Assert.Single(oErrors).Message);
+		}
+
+		[Fact]
 		public void Cell_ReportsLabelCycleAndWhyAWellHasNoValidValue()
 		{
 			WellData oWell = new WellData(Guid.NewGuid());
