@@ -368,9 +368,12 @@ namespace Garlario.At.XFluor.Core
 						SimpleWell mySW2 = null;
 						foreach (SimpleWell well in m_oWells)
 						{
-							// Every well is deselected first, so only the wells of the last parsed
-							// range stay marked Selected.
-							well.Selected = false;
+							// Every well is deselected while the first range is parsed, so the wells
+							// of all parsed ranges stay marked Selected.
+							if (returnvalue.Count == 1)
+							{
+								well.Selected = false;
+							}
 							if (well.Name == parts[0])
 							{
 								mySW1 = well;
