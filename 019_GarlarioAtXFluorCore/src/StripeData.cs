@@ -783,8 +783,12 @@ namespace Garlario.At.XFluor.Core
 		protected int GetNextLabelID(bool bStore)
 		{
 			// get the id 
-			m_nLabelID = GetNextNodeID(bStore);
-			return m_nLabelID;
+			int nLabelID = GetNextNodeID(false);
+			if (bStore == true)
+			{
+				m_nLabelID = nLabelID;
+			}
+			return nLabelID;
 		}
 
 		/// <summary>
