@@ -102,7 +102,8 @@ namespace Garlario.At.XFluor.Core
 			// Going through null changes the index even when the same entry is selected again, so
 			// SelectedIndexChanged always fires.
 			comboBoxValues.SelectedItem = null;
-			comboBoxValues.SelectedItem = new ListItem(Wavelength, Bandwidth);
+			ListItem litSel = m_oValues.Find(delegate(ListItem lit) { return lit.Wavelength == Wavelength && lit.Bandwidth == Bandwidth; });
+			comboBoxValues.SelectedItem = (litSel != null) ? litSel : new ListItem(Wavelength, Bandwidth);
 			// In spinner mode setting the value runs numericUpDownValues_ValueChanged, which
 			// updates the fields and the bandwidth label.
 			if (!m_bShowCombo)
