@@ -79,11 +79,11 @@ namespace Garlario.At.XFluor.Core
 		/// </summary>
 		public string NumberFormatSpecifierAnisotropy
 		{
-			// Anisotropy uses the same whole-number format as the default specifier, for example
-			// 0.27 is shown as 0.
+			// Anisotropy uses the general format so fractional values keep their digits, for example
+			// 0.27 is shown as 0.27.
 			get
 			{
-				return "0";
+				return "G";
 			}
 		}
 
