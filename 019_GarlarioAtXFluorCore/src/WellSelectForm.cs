@@ -184,7 +184,7 @@ namespace Garlario.At.XFluor.Core
             plateViewSelect.Columns = pl.NROfColumns;
             plateViewSelect.Rows = pl.NROfRows;
 
-            plateViewSelect.WellForm = (plateDef.WellBaseDimensions.TopShape == PlateWellTopShape.Round) ? eWellForm.SquareWell : eWellForm.RoundWell;
+            plateViewSelect.WellForm = (plateDef.WellBaseDimensions.TopShape == PlateWellTopShape.Round) ? eWellForm.RoundWell : eWellForm.SquareWell;
 
             plateViewSelect.DistancesFirstWell_MueM = new System.Drawing.Point(pl.FirstColumnDistanceX, pl.FirstColumnDistanceY);
             plateViewSelect.DistancesLastWell_MueM = new System.Drawing.Point(pl.LastColumnDistanceX, pl.LastColumnDistanceY);
@@ -290,6 +290,7 @@ namespace Garlario.At.XFluor.Core
       // The plate geometry is loaded first, so the stored range is applied to the final grid.
       UpdatePlateData();
       UpdateSelectedWell(true);
+      UpdateControlState();
     }
 
     public void PlateRangeChanged(object objSender, EventArgs e)
