@@ -191,10 +191,10 @@ namespace Garlario.At.XFluor.Device {
 					nValue -= 26;
 					sRet += Convert.ToChar(64 + 1);
 				} else {
-					// For 1..26 this yields 'A'..'Z', then the division ends the loop; zero or
+					// For 1..26 this yields 'A'..'Z', then the loop ends; zero or
 					// negative input returns an empty string.
-					sRet += Convert.ToChar((nValue % 26) + 64);
-					nValue /= 26;
+					sRet += Convert.ToChar(nValue + 64);
+					nValue = 0;
 				}
 			}
 

@@ -1,0 +1,58 @@
+using System;
+using System.Resources;
+using System.Windows.Forms;
+using Garlario.At.DocumentManagement;
+using Garlario.At.XFluor.Core;
+using Garlario.At.XFluor.Device.ControlFunctions;
+using Xunit;
+
+namespace Garlario.At.XFluor.Device.Tests
+{
+    /// <summary>
+    /// The data behind the general steps of the XFluor front end: well names, a wait step read back
+    /// from its document node, the validation of kinetics and specification items, and the edits of
+    /// a specification function.
+    /// </summary>
+    public class StepDataTests : IClassFixture<DeviceFixture>
+    {
+        private readonly DeviceFixture m_oFixture;
+
+        private static readonly ResourceManager DeviceTexts = new ResourceManager("Garlario.At.XFluor.Device.Properties.Resources", typeof(PlateData).Assembly);
+
+        public StepDataTests(DeviceFixture fixture)
+        {
+            m_oFixture = fixture;
+        }
+
+        /// <summary>
+        /// A script of the given steps ("key@indent"), each with its panel shown.
+        /// </summary>
+        private StripeList Script(params string[] steps)
+        {
+            StripeList list = new StripeList();
+            foreach (string step in steps)
+            {
+                string[] parts = step.Split('@');
+                StripeData data = m_oFixture.Device.CreateStripeData(parts[0]);
+                list.InsertStripe(list.Count, data);
+                data.Indent = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+            }
+            foreach (StripeData data in list.Items)
+            {
+                m_oFixture.Form.Controls.Add(data.CreateStripe());
+            }
+            Application.DoEvents();
+            return list;
+        }
+
+        [Theory]
+        [InlineData(1, "A1")]
+        [InlineData(8, "H1")]
+        [InlineData(26, "Z1")]
+        [InlineData(32, "AF1")]
+        public void RowsAreNamedByLetters(int row, string well)
+        {
+            Assert.Equal(well, BaseMeasurementData.PosToWell(row, 1));
+        }
+    }
+}
