@@ -54,5 +54,20 @@ namespace Garlario.At.XFluor.Device.Tests
         {
             Assert.Equal(well, BaseMeasurementData.PosToWell(row, 1));
         }
+
+        [Fact]
+        public void AccuracyOptionEditedInTheFunctionIsStoredInTheItem()
+        {
+            StripeList list = Script("idSpecification", "idSpecificationItem");
+            SpecificationItemData item = (SpecificationItemData)list.Items[1];
+            item.Items.Add(new KeyValue("Accuracy", ""));
+            CalculateAccuracy function = new CalculateAccuracy();
+            function.Data = item;
+            function.Name = "Accuracy";
+            function.Parameter = "type:CalculateAccuracy; rawdata:; accuracy:; mod:1; cell:B2";
+
+            ((CheckBox)function.Controls.Find("checkBoxShowMOD", true)[0]).Checked = false;
+            Assert.Contains("mod:0", item.Items[0].Value);
+        }
     }
 }

@@ -106,6 +106,7 @@ namespace Garlario.At.XFluor.Device.ControlFunctions
       InitializeComponent();
       comboBoxRawData.TextChanged += ControlChanged;
       comboBoxAccuracy.TextChanged += ControlChanged;
+      checkBoxShowMOD.CheckedChanged += ControlChanged;
     }
 
 
