@@ -201,11 +201,13 @@ namespace Garlario.At.XFluor.Device
             // 
             resources.ApplyResources(this.garlarioCheckIgnorWaitForLastCycle, "garlarioCheckIgnorWaitForLastCycle");
             this.garlarioCheckIgnorWaitForLastCycle.Name = "garlarioCheckIgnorWaitForLastCycle";
+            this.garlarioCheckIgnorWaitForLastCycle.CheckedChanged += new System.EventHandler(this.garlarioCheckIgnorWaitForLastCycle_CheckedChanged);
             // 
             // checkBoxInjectionRef
             // 
             resources.ApplyResources(this.checkBoxInjectionRef, "checkBoxInjectionRef");
             this.checkBoxInjectionRef.Name = "checkBoxInjectionRef";
+            this.checkBoxInjectionRef.CheckedChanged += new System.EventHandler(this.checkBoxInjectionRef_CheckedChanged);
             // 
             // groupBoxTimer
             // 
@@ -229,6 +231,7 @@ namespace Garlario.At.XFluor.Device
             this.dateTimePickerWait.ShowUpDown = true;
             this.dateTimePickerWait.GarlarioValue = new System.DateTime(2009, 2, 5, 9, 6, 11, 98);
             this.dateTimePickerWait.Value = new System.DateTime(2009, 2, 5, 9, 6, 11, 98);
+            this.dateTimePickerWait.ValueChanged += new System.EventHandler(this.dateTimePickerWait_ValueChanged);
             // 
             // label1
             // 
