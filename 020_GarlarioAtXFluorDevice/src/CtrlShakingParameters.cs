@@ -146,13 +146,18 @@ namespace Garlario.At.XFluor.Device
 				// writes the amplitude back and moves the frequency selection.
 				comboBoxAmplitude.SelectedIndex = iIndex;
 			}
-			else
+			else if (comboBoxAmplitude.Items.Count > 0)
 			{
 				comboBoxAmplitude.SelectedIndex = 0;
 			}
 		}
 		private string[] ConvertToStringArray(NumRange oNumRange, float fFaktor)
 		{
+			if (oNumRange == null)
+			{
+				return new string[0];
+			}
+
 			int [] intAll = oNumRange.ToArray();
 
 			string [] returnstring = new string[intAll.Length];
