@@ -339,7 +339,7 @@ namespace Garlario.At.XFluor.Device
 
 			// check if we have action stripes or the injector in a well
 			if (!List.StripeHasAction(this) &&	//has the stripe any child action stripes?
-				!List.HasStripe("idWell"))	//is the stripe inside a well?
+				List.FindParentStripe(this, "idWell") == null)	//is the stripe inside a well?
 			{
 				SetStripeError(new StripeError(StripesState.Error, Properties.Resources.ERR_KineticWithoutAction));
 			}

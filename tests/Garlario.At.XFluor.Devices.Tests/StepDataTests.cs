@@ -56,6 +56,15 @@ namespace Garlario.At.XFluor.Device.Tests
         }
 
         [Fact]
+        public void KineticWithoutActionIsAnErrorAlsoBesideAWell()
+        {
+            StripeList list = Script("idPlate", "idKineticCycle@1", "idWell@1", "idAbsorbanceSingle@2");
+            StripeData kinetic = list.Items[1];
+            Assert.False(kinetic.ValidateHandler());
+            Assert.Contains(DeviceTexts.GetString("ERR_KineticWithoutAction"), kinetic.GetErrorString());
+        }
+
+        [Fact]
         public void AccuracyOptionEditedInTheFunctionIsStoredInTheItem()
         {
             StripeList list = Script("idSpecification", "idSpecificationItem");
