@@ -319,7 +319,7 @@ namespace Garlario.At.XFluor.Device
         m_bValidatingRow = true;
       for(int i=0; i<m_oTypeList.Count; i++)
             {
-                validRow |= ValidateDataRowCell(row, row.Table.Columns[i],
+                validRow &= ValidateDataRowCell(row, row.Table.Columns[i],
                                                 row[i]);
             }
             m_bValidatingRow = false;
@@ -335,7 +335,7 @@ namespace Garlario.At.XFluor.Device
       m_bValidatingTable = true;
       foreach (DataRow scanRow in m_oTable.Rows)
       {
-        validTable |= IsRowValid(scanRow);
+        validTable &= IsRowValid(scanRow);
       }
       m_bValidatingTable = false;
       return validTable;
@@ -371,6 +371,7 @@ namespace Garlario.At.XFluor.Device
     private void buttonOk_Click(object sender, EventArgs e)
     {
       List<NqConfig> addlist = new List<NqConfig>();
+      m_sRowNames.Clear();
       if (!IsTableValid())
       {
         return;
