@@ -48,7 +48,8 @@ namespace Garlario.At.XFluor.Device
                 // A getter with side effects: if the sample's wavelengths have changed so the
                 // stored marker no longer matches, it is replaced by an empty Unknown config. The
                 // replacement is recorded for undo and the stripe is refreshed.
-                if (!MarkerList.Contains(m_oMarker1))
+                if (!MarkerList.Contains(m_oMarker1)
+                    && (m_oMarker1 == null || m_oMarker1.Type != NqConfigType.Unknown || m_oMarker1.Name != string.Empty))
                 {
                     UndoHandler();
                     m_oMarker1 = new NqConfig(string.Empty, NqConfigType.Unknown);
@@ -76,7 +77,8 @@ namespace Garlario.At.XFluor.Device
                 // never appears in MarkerList. Any other marker not in the list is reset to an
                 // empty Unknown config.
                 if (!MarkerList.Contains(m_oMarker2)
-                    && m_oMarker2.Name != m_sMarkerNone)
+                    && m_oMarker2.Name != m_sMarkerNone
+                    && (m_oMarker2.Type != NqConfigType.Unknown || m_oMarker2.Name != string.Empty))
                 {
                     UndoHandler();
                     m_oMarker2 = new NqConfig(string.Empty, NqConfigType.Unknown);
