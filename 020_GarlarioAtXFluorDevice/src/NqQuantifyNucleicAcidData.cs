@@ -137,7 +137,7 @@ namespace Garlario.At.XFluor.Device
         {
             get
             {
-                if (!this.SampleList.Contains(m_oCurrentSample))
+                if ((m_oCurrentSample == null || m_oCurrentSample.Type != NqConfigType.Unknown) && !this.SampleList.Contains(m_oCurrentSample))
                 {
                     UndoHandler();
                     m_oCurrentSample = new NqConfig(string.Empty, NqConfigType.Unknown);
