@@ -61,6 +61,7 @@ namespace Garlario.At.XFluor.Device
       }
       this.plateView1.SelectionMode = Common.Controls.eSelectionMode.multiSelection;
 
+      this.cbIndividualBlanking.CheckedChanged -= new System.EventHandler(this.cbIndividualBlanking_CheckedChanged);
       if ( GetType() == typeof( Device.NqLabelingEfficiencyStripe ) )
       {
         this.cbIndividualBlanking.Checked = Core.XFluorSettings.NQIndividualBlankingLabelingEfficiency;
@@ -68,6 +69,7 @@ namespace Garlario.At.XFluor.Device
       {
         this.cbIndividualBlanking.Checked = Core.XFluorSettings.NQIndividualBlankingQuantifyNucleicAcid;
       }
+      this.cbIndividualBlanking.CheckedChanged += new System.EventHandler(this.cbIndividualBlanking_CheckedChanged);
 		}
 
 		public override void UpdateParameterString()
