@@ -203,10 +203,10 @@ namespace Garlario.At.XFluor.Device
                 checkBoxWithCover.Checked = objPlateData.WithCover;
                 if (objPlateData.PlateName != null)
                 {
-                    // FindString is a case-insensitive prefix match that returns the first hit.
+                    // FindStringExact is a case-insensitive whole-name match that returns the first hit.
                     // Favorites sit at the top, so a favorite row can be selected. No match gives
                     // -1, which clears the selection.
-                    comboBoxPlates.SelectedIndex = comboBoxPlates.FindString(objPlateData.PlateName.ToString());
+                    comboBoxPlates.SelectedIndex = comboBoxPlates.FindStringExact(objPlateData.PlateName.ToString());
                 }
                 else
                 {
