@@ -448,7 +448,7 @@ namespace Garlario.At.XFluor.Device
 			List<StripeInfo> objStripeInfo = new List<StripeInfo>();
 
 			// Remove trailing '|' that is added in 'GetPlateRangeFromPlateRanges()'.
-			string sPlateRange = m_sSelectedPlateRange.TrimEnd('|');
+			string sPlateRange = (m_sSelectedPlateRange ?? "").TrimEnd('|');
 			// Check if any range is present; otherwise show nullstring
 			if (string.IsNullOrEmpty(sPlateRange))
 			{
