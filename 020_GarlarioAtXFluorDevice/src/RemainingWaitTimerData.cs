@@ -138,9 +138,10 @@ namespace Garlario.At.XFluor.Device
         {
             base.GarlarioGetObjectData(objInfo, objContext);
 
-            // Stored as TimeSpan text. Only the wait time goes through ISerializable; the two
-            // flags are not written here.
+            // Stored as TimeSpan text. The two flags are written as booleans.
             objInfo.AddValue("WaitTime", m_objWaitTime.ToString());
+            objInfo.AddValue("InjectionReference", m_bInjectionReference);
+            objInfo.AddValue("IgnorWaitForLastKineticCycle", m_bIgnorWaitForLastKineticCycle);
         }
 
         protected override void GarlarioSetObjectData(SerializationInfo objInfo, StreamingContext objContext)
@@ -150,6 +151,11 @@ namespace Garlario.At.XFluor.Device
             // If the text fails to parse, TryParse sets the field to TimeSpan.Zero and no error is
             // raised.
             TimeSpan.TryParse(objInfo.GetString("WaitTime"), out m_objWaitTime);
+            foreach (SerializationEntry objEntry in objInfo)
+            {
+                if (objEntry.Name == "InjectionReference") m_bInjectionReference = (bool)objEntry.Value;
+                else if (objEntry.Name == "IgnorWaitForLastKineticCycle") m_bIgnorWaitForLastKineticCycle = (bool)objEntry.Value;
+            }
         }
 
 
@@ -163,11 +169,13 @@ namespace Garlario.At.XFluor.Device
         /// <param name="objReference">Clone of Source Data</param>
         public override void CloneData(StripeData objReference)
         {
-            // The cast throws if the reference is a different stripe type. Only WaitTime is
-            // copied, and the setter records undo and fires StripeChanged.
+            // The cast throws if the reference is a different stripe type. WaitTime and both
+            // flags are copied, and each setter records undo and fires StripeChanged.
             RemainingWaitTimerData objData = (RemainingWaitTimerData)objReference;
 
             WaitTime = objData.WaitTime;
+            InjectionReference = objData.InjectionReference;
+            IgnorWaitForLastKineticCycle = objData.IgnorWaitForLastKineticCycle;
         }
 
         /// <summary>
