@@ -267,9 +267,9 @@ namespace Garlario.At.XFluor.Device
                 foreach (string str in strItems)
                 {
                     string[] strNVItem = str.Split(':');
-                    // Each segment must contain a colon; a segment without one makes index 1 out
-                    // of range and throws here. A value with only spaces counts as empty.
-                    if (strNVItem[1].Trim() == "")
+                    // Each segment must contain a colon; a segment without one counts as an empty
+                    // field. A value with only spaces counts as empty.
+                    if (strNVItem.Length < 2 || strNVItem[1].Trim() == "")
                     {
                         SetStripeError(new StripeError(StripesState.eRed, string.Format(Garlario.At.XFluor.Device.Properties.Resources.ERR_OneOrMoreEmptyFields, oItem.Name)));
                         // Stops checking the rest of this entry after its first empty field, so

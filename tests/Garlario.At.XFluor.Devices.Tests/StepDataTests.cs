@@ -65,6 +65,16 @@ namespace Garlario.At.XFluor.Device.Tests
         }
 
         [Fact]
+        public void SpecificationItemWithAFieldWithoutValueReportsAnEmptyField()
+        {
+            StripeList list = Script("idSpecification", "idSpecificationItem");
+            SpecificationItemData item = (SpecificationItemData)list.Items[1];
+            item.Items.Add(new KeyValue("Raw", "type:RawData; ranges:A1:H12|; cell:B2;"));
+            Assert.False(item.ValidateHandler());
+            Assert.Contains(string.Format(DeviceTexts.GetString("ERR_OneOrMoreEmptyFields"), "Raw"), item.GetErrorString());
+        }
+
+        [Fact]
         public void AccuracyOptionEditedInTheFunctionIsStoredInTheItem()
         {
             StripeList list = Script("idSpecification", "idSpecificationItem");
