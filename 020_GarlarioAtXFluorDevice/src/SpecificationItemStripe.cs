@@ -302,7 +302,8 @@ namespace Garlario.At.XFluor.Device
         listBoxVariables.Items.Clear();
         ItemNotification(NotificationMode.DeleteAll, null);
 
-        // Entries are added in data.Items order, so list box index i shows data.Items[i].
+        // Entries are added in data.Items order. An entry of unknown type is not listed, so the
+        // list box and data.Items are matched by the KeyValue each list box item holds.
         foreach (KeyValue item in data.Items)
         {
           ControlFunctionAttribute[] controlFunctions = Tools.GetControlFunctions();
@@ -381,8 +382,9 @@ namespace Garlario.At.XFluor.Device
         functionItem.Function.Control.Name = functionItem.Name;
 
         functionItem.Item = new KeyValue(functionItem.Name, functionItem.Function.Control.Parameter);
-        // data.Items takes the same index as the list box so the two stay aligned.
-        data.Items.Insert(index, functionItem.Item);
+        // In data.Items the new item goes before the item it precedes in the list box.
+        data.Items.Insert(index < listBoxVariables.Items.Count
+          ? data.Items.IndexOf(((ControlFunctionItem)listBoxVariables.Items[index]).Item) : data.Items.Count, functionItem.Item);
 
         functionItem.Function.Control.UpdateData();
 
@@ -415,8 +417,8 @@ namespace Garlario.At.XFluor.Device
       }
 
       SpecificationItemData data = (SpecificationItemData)this.Data;
-      // Removed at the same index from data and list, keeping them aligned.
-      data.Items.RemoveAt(index);
+      // Removed from data and list, keeping them aligned.
+      data.Items.Remove(functionItem.Item);
       listBoxVariables.Items.RemoveAt(index);
       // Keeps the selection in range. Deleting index 2 of 3 selects 1, and deleting the only item
       // gives -1.
@@ -460,8 +462,8 @@ namespace Garlario.At.XFluor.Device
     }
 
     /// <summary>
-    /// Moves the entry in the list box and in data.Items by the same indices. Both collections must
-    /// agree before the call.
+    /// Moves the entry one place in the list box and swaps it with the same neighbour in data.Items,
+    /// where entries of unknown type may lie between them.
     /// </summary>
     private void MoveListBoxItem(int fromIndex, int toIndex)
     {
@@ -474,9 +476,11 @@ namespace Garlario.At.XFluor.Device
 
       SpecificationItemData data = (SpecificationItemData)this.Data;
 
-      KeyValue kv = data.Items[fromIndex];
-      data.Items.RemoveAt(fromIndex);
-      data.Items.Insert(toIndex, kv);
+      // The moved item and its neighbour, now at fromIndex, swap places in data.Items.
+      KeyValue kv = ((ControlFunctionItem)listBoxVariables.Items[fromIndex]).Item;
+      int nIndex = data.Items.IndexOf(item.Item);
+      data.Items[data.Items.IndexOf(kv)] = item.Item;
+      data.Items[nIndex] = kv;
     }
 
     private void CheckButtons()
