@@ -335,7 +335,7 @@ namespace Garlario.At.XFluor.Device
 		/// </summary>
 		protected override StripesBar MakeNewStripe()
 		{
-			if (!m_bLoaded)
+			if (!m_bLoaded && m_objTempRangePlate != null)
 			{
 				// Set preset value
 				int nTemp = GetTargetTemp();
