@@ -343,11 +343,14 @@ namespace Garlario.At.XFluor.Device
             WaitTime objInfo = (WaitTime)objNode.Root;
             // This assigns the field directly, which skips the undo and change notifications.
             m_objWaitTime = objInfo.TimeSpan;
-            // A reference ID of 0 leaves the flag unchanged, so it is never cleared here and keeps
-            // its current value.
+            // A reference ID of 0 clears the flag, and any other ID sets it.
             if (objInfo.RefTimeID != 0)
             {
                m_bInjectionReference = true;
+            }
+            else
+            {
+               m_bInjectionReference = false;
             }
             m_bIgnorWaitForLastKineticCycle = objInfo.IgnoreInLastCycle;
         }

@@ -56,6 +56,19 @@ namespace Garlario.At.XFluor.Device.Tests
         }
 
         [Fact]
+        public void WaitReadFromANodeWithoutInjectionIsNotTimedFromAnInjection()
+        {
+            StripeList list = Script("idPlate", "idWaitTimer@1");
+            WaitTimerData wait = (WaitTimerData)list.Items[1];
+            list.PrepareGenerateXML();
+            ObjectDescriptor node = wait.GetFileNode();
+
+            wait.InjectionReference = true;
+            wait.SetFileNode(new ObjectDescriptor(node.Root), new XFluorReadingStatus());
+            Assert.False(wait.InjectionReference);
+        }
+
+        [Fact]
         public void KineticWithoutActionIsAnErrorAlsoBesideAWell()
         {
             StripeList list = Script("idPlate", "idKineticCycle@1", "idWell@1", "idAbsorbanceSingle@2");
