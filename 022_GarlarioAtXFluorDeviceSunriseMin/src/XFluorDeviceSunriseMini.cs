@@ -52,7 +52,7 @@ namespace Garlario.At.XFluor.Device.SunriseMini
 
       if (objMode.HasStripPlate)
       {
-        strips.Add(new PlateData());
+        strips.Add(new SunriseMiniPlateData());
       }
 
       if (objMode.HasStripRange)
@@ -132,8 +132,8 @@ namespace Garlario.At.XFluor.Device.SunriseMini
           result = new SunriseMiniShakingData();
           break;
 
-        // Plate steps loaded by id get the reader-specific plate data, while GetStrips adds the
-        // generic PlateData.
+        // Plate steps loaded by id get the reader-specific plate data, the same type that
+        // GetStrips adds.
         case "idPlate":
           result = new SunriseMiniPlateData();
           break;
