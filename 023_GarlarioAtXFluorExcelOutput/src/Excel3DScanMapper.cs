@@ -36,10 +36,10 @@ namespace Garlario.At.XFluor.ExcelOutput
         {
             int Row = 0, Col = 0;
             ToRedColRow(index, ref Col, ref Row);
-            if (Row < -1 || Col < -1)
+            if (Row < 0 || Col < 0)
                 return "";
-            // Row and Col come back from ToRedColRow by reference; -1 is let through to the cast,
-            // only values below -1 give an empty header.
+            // Row and Col come back from ToRedColRow by reference; any negative value, -1 included,
+            // gives an empty header.
             return Section.GetWellName((uint)Row, (uint)Col);  
         }
 
