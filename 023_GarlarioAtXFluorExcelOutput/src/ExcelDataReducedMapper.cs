@@ -430,9 +430,9 @@ namespace Garlario.At.XFluor.ExcelOutput
         {
             foreach(RangePart part in m_oRangeList)
             {
-                // Only ranges written low-to-high match here, unlike the Min/Max expansion in
+                // Ranges match in either corner order, like the Min/Max expansion in
                 // ParseRange.
-                if (part.Col1 <= col && part.Col2 >= col)
+                if (System.Math.Min(part.Col1, part.Col2) <= col && System.Math.Max(part.Col1, part.Col2) >= col)
                 {
                     return true;
                 }
@@ -444,7 +444,7 @@ namespace Garlario.At.XFluor.ExcelOutput
         {
             foreach (RangePart part in m_oRangeList)
             {
-                if (part.Row1 <= row && part.Row2 >= row)
+                if (System.Math.Min(part.Row1, part.Row2) <= row && System.Math.Max(part.Row1, part.Row2) >= row)
                 {
                     return true;
                 }

@@ -390,4 +390,33 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			Assert.Contains("@Pos='B2'", sLines[0]);
 		}
 	}
+
+	/// <summary>
+	/// Where the mappers put single points of a section A1:B3 (rows A-B, columns 1-3) of a 96-well plate.
+	/// </summary>
+	public class MapperTests
+	{
+		private static ExcelPoint Point(ExcelPoint.ContentTypes eType, int nRow, int nCol, int nCycle)
+		{
+			ExcelPoint oPoint = new ExcelPoint();
+			oPoint.ContentType = eType;
+			oPoint.Row = nRow;
+			oPoint.Col = nCol;
+			oPoint.Cycle = nCycle;
+			return oPoint;
+		}
+
+		[Theory]
+		[InlineData("(0,0)-(2,1)")]
+		[InlineData("(2,1)-(0,0)")]
+		public void ReducedMapper_KeepsTheWellsOfARangeWrittenInEitherCornerOrder(string sRange)
+		{
+			ExcelDataReducedMapper oMapper = new ExcelDataReducedMapper(sRange, 8, 12, false);
+			ExcelPoint oReduced = oMapper.ToReducedPoint(Point(ExcelPoint.ContentTypes.MeanData, 1, 2, 1));
+			Assert.NotNull(oReduced);
+			Assert.Equal(1, oReduced.Row);
+			Assert.Equal(2, oReduced.Col);
+			Assert.Null(oMapper.ToReducedPoint(Point(ExcelPoint.ContentTypes.MeanData, 2, 0, 1)));
+		}
+	}
 }
