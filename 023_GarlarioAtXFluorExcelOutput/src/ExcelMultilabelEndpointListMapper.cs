@@ -98,8 +98,8 @@ namespace Garlario.At.XFluor.ExcelOutput
             int iRow = row;
             int iCol = col;
 
-            // Only values below -1 are rejected, so -1 would reach the uint cast.
-            if ((iRow < -1) || (iCol < -1))
+            // Negative values are rejected before the uint cast.
+            if ((iRow < 0) || (iCol < 0))
             {
                 return "";
             }
