@@ -117,7 +117,7 @@ namespace Garlario.At.XFluor.ExcelOutput
                 return GetColCount();
             else
             {
-                return this.Section.GetNumberOfLabelCycles(nIndex)+1 + m_iAdditionalHeader[0];
+                return this.Section.GetNumberOfLabelCycles(nIndex)+1 + m_iAdditionalHeader[nIndex];
             }
         }
 
