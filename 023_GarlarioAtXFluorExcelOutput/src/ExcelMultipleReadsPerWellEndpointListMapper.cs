@@ -95,7 +95,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             int iRow = row;
             int iCol = col;
 
-            if ((iRow < -1) || (iCol < -1))
+            if ((iRow < 0) || (iCol < 0))
             {
                 return "";
             }
