@@ -159,9 +159,8 @@ namespace Garlario.At.XFluor.ExcelOutput
             iRow = iNewRow;
             int iTempCol = iCol;
 
-            // A reduced row or column of -1 still reaches the uint cast; only values below -1 give
-            // an empty header.
-            if ((iRow < -1) || (iTempCol < -1))
+            // A negative reduced row or column gives an empty header.
+            if ((iRow < 0) || (iTempCol < 0))
             {
                 return "";
             }
@@ -225,7 +224,11 @@ namespace Garlario.At.XFluor.ExcelOutput
                 case ExcelPoint.ContentTypes.MeanData:
                     newPoint = new ExcelPoint(point);
                     // One is added so column 0 stays free for the row headers; out-of-range cycles
-                    // give -1 + 1 = 0, which this check does not drop.
+                    // are dropped before the shift.
+                    if (CycleToColumn(point.Cycle) < 0)
+                    {
+                        return null;
+                    }
                     newPoint.Col = CycleToColumn(point.Cycle) + 1;
                     newPoint.Row = ToIndex(point.Col, point.Row);
                     if (m_bTimePerWell)
@@ -258,6 +261,10 @@ namespace Garlario.At.XFluor.ExcelOutput
                         return null;
                     }
                     newPoint = new ExcelPoint(point);
+                    if (CycleToColumn(point.Cycle) < 0)
+                    {
+                        return null;
+                    }
                     newPoint.Col = CycleToColumn(point.Cycle) + 1;
                     newPoint.Row = 1;
                     break;

@@ -418,5 +418,32 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			Assert.Equal(2, oReduced.Col);
 			Assert.Null(oMapper.ToReducedPoint(Point(ExcelPoint.ContentTypes.MeanData, 2, 0, 1)));
 		}
+
+		/// <summary>
+		/// A well kinetic list of A1:B3 that shows the cycles 3 to 5.
+		/// </summary>
+		private static ExcelViewModeMapper WellKineticMapper(MeasurementSectionSettings.Modes eMode, MeasurementSectionSettings.DisplayTimes eTime)
+		{
+			Connect.MeasurementSectionImpl oSection = new Connect.MeasurementSectionImpl(null, null, null, false, true);
+			oSection.ResultSettings.Mode = eMode;
+			oSection.ResultSettings.Kinetic = MeasurementSectionSettings.Kinetics.WellKinetic;
+			oSection.ResultSettings.DisplayTime = eTime;
+			oSection.ResultSettings.DisplayCycle = MeasurementSectionSettings.DisplayCycles.FromTo;
+			oSection.ResultSettings.FromCycle = 3;
+			oSection.ResultSettings.ToCycle = 5;
+			return ExcelViewModeMapper.CreateViewModeMapper(oSection, new ExcelDataReducedMapper("(0,0)-(2,1)", 8, 12, false), null, false);
+		}
+
+		[Theory]
+		[InlineData(MeasurementSectionSettings.Modes.Single)]
+		public void WellKineticList_LeavesOutTheCyclesOutsideTheShownRange(MeasurementSectionSettings.Modes eMode)
+		{
+			ExcelViewModeMapper oMapper = WellKineticMapper(eMode, MeasurementSectionSettings.DisplayTimes.TimePerCycle);
+			Assert.Equal("3", oMapper.GetColHeader(1));
+			Assert.Equal(2, oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MeanData, 1, 2, 3)).Col);
+			Assert.Equal(2, oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.CycleTime, 0, 0, 3)).Col);
+			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MeanData, 1, 2, 1)));
+			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.CycleTime, 0, 0, 6)));
+		}
 	}
 }
