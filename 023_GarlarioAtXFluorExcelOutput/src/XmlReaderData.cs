@@ -389,8 +389,8 @@ namespace Garlario.At.XFluor.ExcelOutput
         public void WriteHeader(string sGarlarioFile, string m_sPlateID)
         {
             // Call once, before any other writer: every other method writes into the elements
-            // cached here. Any exception is swallowed, so a failure partway leaves the later
-            // fields null and a partial tree in the document.
+            // cached here. Any exception is passed on to the caller, and a failure partway leaves
+            // a partial tree in the document.
             try
             {
                 XmlElement oRootElement;
@@ -456,9 +456,8 @@ namespace Garlario.At.XFluor.ExcelOutput
                 oRootElement.AppendChild(oScriptComment);
                 XmlElement oScript = this.m_oXmlDoc.CreateElement(m_sTagScript);
                 // InnerXml parses the argument as markup, so it must be a well-formed XML
-                // fragment. Text containing a bare '<' or '&' throws XmlException. The catch below
-                // swallows it, which leaves m_oActions null, and later calls to BeginAction then
-                // fail.
+                // fragment. Text containing a bare '<' or '&' throws XmlException, which the
+                // catch below passes on to the caller.
                 oScript.InnerXml = sGarlarioFile;
                 this.m_oRootElement.AppendChild(oScript);
 
@@ -470,7 +469,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             }
             catch (Exception)
             {
-                /* do nothing */
+                throw;
             }
         }
 
@@ -614,8 +613,8 @@ namespace Garlario.At.XFluor.ExcelOutput
             }
             else if (sTag == XmlReaderData.m_sTagErrors)
             {
-                xmlElem = this.CreateParameterElement(XmlReaderData.m_sTagWarnings, sParam, sValue, sUnit);
-                this.m_oCurrentSectionHeaderWarning.AppendChild(xmlElem);
+                xmlElem = this.CreateParameterElement(XmlReaderData.m_sTagErrors, sParam, sValue, sUnit);
+                this.m_oCurrentSectionHeaderError.AppendChild(xmlElem);
             }
             else if (sTag == XmlReaderData.m_sTagParameters)
             {
@@ -1147,7 +1146,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             this.m_oGFactorPosition.TryGetValue(iLabelId, out xmlElem);
             if (xmlElem != null)
             {
-                xmlElem.SetAttribute(XmlReaderData.m_sTagParamValue, fGFactor.ToString());
+                xmlElem.SetAttribute(XmlReaderData.m_sTagParamValue, fGFactor.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -1309,6 +1308,7 @@ namespace Garlario.At.XFluor.ExcelOutput
                 // new section exists -> other elements have to be recreated
                 this.m_oCurrentSectionHeaderParameter = null;
                 this.m_oCurrentSectionHeaderWarning = null;        
+                this.m_oCurrentSectionHeaderError = null;
             }
         }
 

@@ -392,6 +392,51 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 	}
 
 	/// <summary>
+	/// The section header of the XML result file, written through XmlReaderData as XmlOutput writes it.
+	/// </summary>
+	public class XmlSectionHeaderTests
+	{
+		[Fact]
+		public void Xml_WritesEachSectionsErrorsUnderErrorsAndTheGFactorInvariant()
+		{
+			CultureInfo oCulture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				XmlReaderData oData = new XmlReaderData();
+				oData.WriteHeader("", "Plate1");
+				for (int nSection = 0; nSection < 2; nSection++)
+				{
+					oData.WriteSectionHeaderParameter("Warnings", 0, "", "Warning" + nSection, "", "");
+					oData.WriteSectionHeaderParameter("Errors", 0, "", "Error" + nSection, "", "");
+					oData.WriteSectionHeaderParameter("Parameters", 0, "GFactor", "G-Factor", "", "");
+					oData.UpdateGFactor(0, 1.25);
+					oData.EndSection();
+				}
+
+				XmlDocument oDoc = new XmlDocument();
+				oDoc.LoadXml(oData.ToXmlString());
+				XmlNodeList oSections = oDoc.SelectNodes("/MeasurementResultData/Section");
+				Assert.Equal(2, oSections.Count);
+				for (int nSection = 0; nSection < 2; nSection++)
+				{
+					XmlNodeList oWarnings = oSections[nSection].SelectNodes("Warnings/Parameter");
+					XmlNodeList oErrors = oSections[nSection].SelectNodes("Errors/Parameter");
+					Assert.Single(oWarnings);
+					Assert.Equal("Warning" + nSection, ((XmlElement)oWarnings[0]).GetAttribute("Name"));
+					Assert.Single(oErrors);
+					Assert.Equal("Error" + nSection, ((XmlElement)oErrors[0]).GetAttribute("Name"));
+					Assert.Equal("1.25", ((XmlElement)oSections[nSection].SelectSingleNode("Parameters/Parameter")).GetAttribute("Value"));
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = oCulture;
+			}
+		}
+	}
+
+	/// <summary>
 	/// Where the mappers put single points of a section A1:B3 (rows A-B, columns 1-3) of a 96-well plate.
 	/// </summary>
 	public class MapperTests
