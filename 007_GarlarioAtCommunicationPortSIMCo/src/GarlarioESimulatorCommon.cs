@@ -507,9 +507,13 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                 string constantvalue;
                                 // The part after the dot selects the mode's constant pair, for
                                 // example CONST.LINEAR. An unknown mode falls through with no
-                                // answer set, and CONST with nothing after the dot makes kompos[1]
-                                // throw.
-                                if (m_ShakingConsts.TryGetValue(kompos[1].ToUpper(), out constantvalue))
+                                // answer set, and CONST with nothing after the dot is a wrong
+                                // parameter.
+                                if (kompos.Length < 2)
+                                {
+                                    m_oSimulator.SetErrorAnswer(0, "Wrong parameter.");
+                                }
+                                else if (m_ShakingConsts.TryGetValue(kompos[1].ToUpper(), out constantvalue))
                                 {
                                     m_oSimulator.SetAnswer(constantvalue);
                                 }
@@ -627,6 +631,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                     {
                                         m_oSimulator.SetErrorAnswer(0, "Wrong parameter format.");
                                     }
+                                    catch (OverflowException)
+                                    {
+                                        m_oSimulator.SetErrorAnswer(0, "Argument out of Range.");
+                                    }
                                     break;
                                 }
                             case "FREQUENCY":
@@ -653,6 +661,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                     catch (FormatException)
                                     {
                                         m_oSimulator.SetErrorAnswer(0, "Wrong parameter format.");
+                                    }
+                                    catch (OverflowException)
+                                    {
+                                        m_oSimulator.SetErrorAnswer(0, "Argument out of Range.");
                                     }
                                     break;
                                 }
@@ -687,6 +699,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                     catch (FormatException)
                                     {
                                         m_oSimulator.SetErrorAnswer(0, "Wrong parameter format.");
+                                    }
+                                    catch (OverflowException)
+                                    {
+                                        m_oSimulator.SetErrorAnswer(0, "Argument out of Range.");
                                     }
                                     catch (ArgumentOutOfRangeException)
                                     {
