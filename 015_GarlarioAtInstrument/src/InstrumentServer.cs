@@ -1454,7 +1454,7 @@ namespace Garlario.At.Instrument
         // Simulated serials may differ between runs, so once both sides contain "_SIM_" the
         // detected serial is used for the comparison. This also changes serialToCheck for every
         // later loop iteration.
-        if ((serialToCheck.Contains("_SIM_")) && (instruments[i].Instrument.InstrumentSerialNumber.Contains("_SIM_")))
+        if ((serialToCheck.Contains("_SIM_")) && (instruments[i].Instrument.InstrumentSerialNumber != null) && (instruments[i].Instrument.InstrumentSerialNumber.Contains("_SIM_")))
         {
           // Don't try to match the original serial number!
           serialToCheck = instruments[i].Instrument.InstrumentSerialNumber;
