@@ -125,12 +125,15 @@ using Garlario.At.Measurement.Server.Actions.Data;
                 // The cast result is used without a null check, so the first label of a
                 // MeasurementReading must be an AbsorbanceRatioLabel.
                 AbsorbanceRatioLabel absRatioLabel = measurementReadingAction[0] as AbsorbanceRatioLabel;
-                // Every MeasurementReading overwrites these fields, so after parsing they hold the
-                // values of the last reading parsed.
-                m_RefExcitationFilter = absRatioLabel.ExFilter;
-                m_iRefReadDelay = absRatioLabel.Timing.ReadDelay;
-                m_iRefNumberOfReads = absRatioLabel.Settings.Number;
-                m_iRefTimeBetweenReads = absRatioLabel.Settings.Rate;
+                // Only the reference reading sets these fields, so after parsing they hold the
+                // values of the first reading parsed.
+                if (ReferenceReadingAction == measurementReadingAction)
+                {
+                    m_RefExcitationFilter = absRatioLabel.ExFilter;
+                    m_iRefReadDelay = absRatioLabel.Timing.ReadDelay;
+                    m_iRefNumberOfReads = absRatioLabel.Settings.Number;
+                    m_iRefTimeBetweenReads = absRatioLabel.Settings.Rate;
+                }
 
                 actions.Add(measurementReadingAction);
             }
