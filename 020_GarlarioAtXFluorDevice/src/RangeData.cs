@@ -348,9 +348,9 @@ namespace Garlario.At.XFluor.Device
 			string sPos = "";
 
 			// Max Rows = 99 -> 2 Letters
-			for (; nValue > 0; nValue /= 26)
+			for (; nValue > 0; nValue = (nValue - 1) / 26)
 			{
-				sPos = Convert.ToChar((nValue % 26) + 64) + sPos;
+				sPos = Convert.ToChar((nValue - 1) % 26 + 65) + sPos;
 			}
 
 			return sPos;

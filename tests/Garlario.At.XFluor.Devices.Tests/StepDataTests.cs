@@ -53,6 +53,7 @@ namespace Garlario.At.XFluor.Device.Tests
         public void RowsAreNamedByLetters(int row, string well)
         {
             Assert.Equal(well, BaseMeasurementData.PosToWell(row, 1));
+            Assert.Equal(well, RangeData.PosToWell(row, 1));
         }
 
         [Fact]
