@@ -283,11 +283,14 @@ namespace Garlario.At.XFluor.Device
         {
             RemainingWaitTime objData = (RemainingWaitTime)objNode.Root;
             m_objWaitTime = objData.TimeSpan;
-            // A zero ID leaves the flag as it is instead of clearing it, so a false value relies
-            // on the field's prior state.
+            // A zero ID clears the flag, and any other ID sets it.
             if (objData.RefTimeID != 0)
             {
                 m_bInjectionReference = true;
+            }
+            else
+            {
+                m_bInjectionReference = false;
             }
             m_bIgnorWaitForLastKineticCycle = objData.IgnoreInLastCycle;
         }
