@@ -380,7 +380,7 @@ namespace Garlario.At.XFluor.ExcelOutput
         // ToRedColRow's outputs are swapped into well row and column before naming the well.
         int nRow = iCol;
         int nCol = iRow;
-        if (nRow < -1 || nCol < -1)
+        if (nRow < 0 || nCol < 0)
         {
           return "";
         }
@@ -462,7 +462,7 @@ namespace Garlario.At.XFluor.ExcelOutput
       ToRedColRow(iInd, ref iRow, ref iCol);
       int nRow = iCol;
       int nCol = iRow;
-      if (nRow < -1 || nCol < -1)
+      if (nRow < 0 || nCol < 0)
       {
         return "";
       }
@@ -554,7 +554,7 @@ namespace Garlario.At.XFluor.ExcelOutput
       ToRedColRow(iInd, ref iRow, ref iCol);
       int nRow = iCol;
       int nCol = iRow;
-      if (nRow < -1 || nCol < -1)
+      if (nRow < 0 || nCol < 0)
       {
         return "";
       }

@@ -167,7 +167,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             int iIndex1 = row;
 
             // ERROR
-            if (iIndex1 < -1 || iIndex2 < -1)
+            if (iIndex1 < 0 || iIndex2 < 0)
                 return "";
 
             return this.Section.GetWellName((uint)iIndex1, (uint)iIndex2);

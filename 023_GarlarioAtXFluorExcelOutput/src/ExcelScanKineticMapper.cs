@@ -107,16 +107,15 @@ namespace Garlario.At.XFluor.ExcelOutput
       int i = index;
       int row = 0;
       int col = 0;
-      // An index at or beyond the cell count gives -1/-1. The check below lets -1 through to
-      // GetWellName, so only values below -1 give an empty header.
+      // An index at or beyond the cell count gives -1/-1, and any negative value gives an empty
+      // header.
       ToRedColRow(i, ref col, ref row);
       int r = row;
       int c = col;
 
-      if (r < -1 || c < -1)
+      if (r < 0 || c < 0)
         return "";
 
-      // The casts are unchecked, so -1 becomes UInt32.MaxValue when it is passed on.
       return (Section.GetWellName((UInt32) r, (UInt32) c));
     }
 

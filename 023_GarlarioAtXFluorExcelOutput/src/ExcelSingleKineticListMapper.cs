@@ -143,7 +143,7 @@ namespace Garlario.At.XFluor.ExcelOutput
             int iRedRow = iRow;
             int iRedCol = iCol;
 
-            if (iRedRow < -1 || iRedCol < -1)
+            if (iRedRow < 0 || iRedCol < 0)
                 return "";
 
             return Section.GetWellName((uint)iRedRow, (uint)iRedCol);

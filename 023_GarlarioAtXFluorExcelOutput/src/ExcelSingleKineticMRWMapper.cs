@@ -103,7 +103,7 @@ namespace Garlario.At.XFluor.ExcelOutput
       ToRedColRow(iInd, ref iCol, ref iRow);
       int nRow = iRow;
       int nCol = iCol;
-      if (nRow < -1 || nCol < -1)
+      if (nRow < 0 || nCol < 0)
       {
         return "";
       }
