@@ -257,6 +257,8 @@ namespace Garlario.At.XFluor.ExcelOutput
 
                     // rows/columns offset
                     // CEMultiLabel_CyclesAllSingle
+                    if (CycleToColumn(point.Cycle) < 0)
+                        return null;
                     virtualPoint.Col = CycleToColumn(point.Cycle) + 1;
 
                     virtualPoint.Row = ToIndex(point.Col, point.Row);
@@ -284,6 +286,8 @@ namespace Garlario.At.XFluor.ExcelOutput
                     virtualPoint = new ExcelPoint(point);
                     virtualPoint.SubSection = point.Label;
                     // rows/columns offset
+                    if (CycleToColumn(point.Cycle) < 0)
+                        return null;
                     virtualPoint.Col = CycleToColumn(point.Cycle) + 1;
 
                     virtualPoint.Row = ToIndex(point.Col, point.Row);
@@ -298,6 +302,8 @@ namespace Garlario.At.XFluor.ExcelOutput
 
                     virtualPoint = new ExcelPoint(point);
                     // rows/columns offset
+                    if (CycleToColumn(point.Cycle) < 0)
+                        return null;
                     virtualPoint.Col = CycleToColumn(point.Cycle )+ 1;
                     // Row 1 is the single cycle-time row that sits under the column headers.
                     virtualPoint.Row = 1;
@@ -409,8 +415,8 @@ namespace Garlario.At.XFluor.ExcelOutput
             }
             else
             {
-                // Cycles outside FromCycle..ToCycle map to -1, which puts their points at column
-                // 0.
+                // Cycles outside FromCycle..ToCycle map to -1, and ToVirtualPoint drops their
+                // points.
                 if (cycle >= this.Section.GetSettings().FromCycle && cycle <= this.Section.GetSettings().ToCycle)
                 {
                     // Relative to FromCycle, the column is 1-based. For FromCycle 3, cycle 3 maps

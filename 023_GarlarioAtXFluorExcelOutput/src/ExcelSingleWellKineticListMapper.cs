@@ -249,6 +249,10 @@ namespace Garlario.At.XFluor.ExcelOutput
                         return null;
                     }
                     newPoint = new ExcelPoint(point);
+                    if (CycleToColumn(point.Cycle) < 0)
+                    {
+                        return null;
+                    }
                     newPoint.Col = CycleToColumn(point.Cycle) + 1;
                     newPoint.Row = ToIndex(point.Col, point.Row);
                     newPoint.Row *= 2;

@@ -481,6 +481,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 
 		[Theory]
 		[InlineData(MeasurementSectionSettings.Modes.Single)]
+		[InlineData(MeasurementSectionSettings.Modes.Multilabel)]
 		public void WellKineticList_LeavesOutTheCyclesOutsideTheShownRange(MeasurementSectionSettings.Modes eMode)
 		{
 			ExcelViewModeMapper oMapper = WellKineticMapper(eMode, MeasurementSectionSettings.DisplayTimes.TimePerCycle);
@@ -489,6 +490,10 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			Assert.Equal(2, oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.CycleTime, 0, 0, 3)).Col);
 			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MeanData, 1, 2, 1)));
 			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.CycleTime, 0, 0, 6)));
+
+			oMapper = WellKineticMapper(eMode, MeasurementSectionSettings.DisplayTimes.TimePerWell);
+			Assert.Equal(2, oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MeanTime, 1, 2, 3)).Col);
+			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MeanTime, 1, 2, 2)));
 		}
 	}
 }
