@@ -1726,7 +1726,7 @@ namespace Garlario.At.XFluor.Connect
             }
 
             // Records the label count of this reading for label index translation.
-            m_oLabelIncrements.Add( nLabels );
+            m_oLabelIncrements.Add( GetReadingLabels( oReading ) );
 
             //if in cuvette-mode, there are additional labels displayed and calculated
             if (HasCuvetteBlanks && !IsCuvetteBlankMeasurement && !bAbsWithRef)
@@ -2314,7 +2314,7 @@ namespace Garlario.At.XFluor.Connect
                 m_oLabels.Add(oLabel);
             }
 
-            m_oLabelIncrements.Add(nLabels);
+            m_oLabelIncrements.Add(GetReadingLabels(oReading));
         }
 
         private void DetermineGain(ReadingGain oGain, string sLabelName)
