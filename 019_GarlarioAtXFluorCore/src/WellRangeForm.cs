@@ -191,10 +191,11 @@ namespace Garlario.At.XFluor.Core
 
                         plateViewSelect.Columns = plateBase.NROfColumns;
                         plateViewSelect.Rows = plateBase.NROfRows;
-                        // Only a Ring top shape is drawn as circles; every other shape is drawn as
-                        // squares.
+                        // Round and Ring top shapes are drawn as circles; every other shape is drawn
+                        // as squares.
                         plateViewSelect.WellForm = 
-                            (oGarlarioPlateDef.WellBaseDimensions.TopShape == PlateWellTopShape.Ring) 
+                            (oGarlarioPlateDef.WellBaseDimensions.TopShape == PlateWellTopShape.Round ||
+                             oGarlarioPlateDef.WellBaseDimensions.TopShape == PlateWellTopShape.Ring) 
                             ? 
                             eWellForm.Circle 
                             : 
