@@ -62,8 +62,7 @@ namespace Garlario.At.Common.Results
 		/// </summary>
 		private void Init()
 		{
-			// The writer is created once per object and buffers into m_oContent, so repeated
-			// GetXml calls append to the same text instead of starting over.
+			// The writer buffers into m_oContent; GetXml calls this first, so each call starts over.
 			m_oWriterSettings = new XmlWriterSettings();
 			m_oWriterSettings.Indent = true;
 			// Fragment conformance lets the writer emit the MeasurementData element without an XML
@@ -247,8 +246,8 @@ namespace Garlario.At.Common.Results
 		
 		public string GetXml()
 		{            
-			// Each call writes another MeasurementData element into the shared buffer, so calling
-			// this twice returns both copies concatenated.
+			// Each call starts a new buffer, so it returns a single MeasurementData element.
+			Init();
 			GetXml(m_oXmlWriter, m_oGuid);
 			// Flush is needed before reading the builder; without it buffered output from the
 			// writer may not yet be in m_oContent.

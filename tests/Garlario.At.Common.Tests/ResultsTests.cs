@@ -146,5 +146,17 @@ namespace Garlario.At.Common.Tests
 
 			Assert.Equal(new[] { 7 }, back.DataArray);
 		}
+
+		[Fact]
+		public void MeasurementDataWrittenTwiceGivesOneElement()
+		{
+			MeasurementData data = new MeasurementData(Guid.NewGuid());
+			data.Warnings.Add("Lid open");
+
+			string xml = data.GetXml();
+
+			Assert.Equal(xml, data.GetXml());
+			Assert.Single(MeasurementData.ParseXml(data.GetXml()).Warnings);
+		}
 	}
 }
