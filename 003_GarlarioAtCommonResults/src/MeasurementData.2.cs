@@ -368,8 +368,10 @@ namespace Garlario.At.Common.Results
 				// DTD processing is prohibited, so input containing a DOCTYPE makes the reader
 				// throw instead of expanding entities.
 				oXmlTextReader.DtdProcessing = DtdProcessing.Prohibit;
-				while (oXmlTextReader.Read())
+				bool bPositioned = false;
+				while (bPositioned || oXmlTextReader.Read())
 				{
+					bPositioned = false;
 					string sNodeName = oXmlTextReader.Name;
 					// End elements and whitespace nodes have empty names and are skipped.
 					if (sNodeName.Length == 0)
@@ -402,12 +404,14 @@ namespace Garlario.At.Common.Results
 					else if (oXmlTextReader.Name == MeasurementParams.m_sTagMeasParams)
 					{
 						// ReadInnerXml returns only the content of MeasParams, without the
-						// enclosing tag, and advances the reader past the whole element.
+						// enclosing tag, and moves past the whole element onto the next node, which
+						// the loop then handles without another Read.
 						string sMeasParams = oXmlTextReader.ReadInnerXml();
 						// An empty MeasParams element keeps the MeasurementParams instance created
 						// by default, not null.
 						if (sMeasParams != string.Empty)
 							oMeasurementData.MeasParams = MeasurementParams.ParseXml(sMeasParams);
+						bPositioned = true;
 					}
 					else if (oXmlTextReader.Name == m_sTagTemp)
 					{

@@ -158,5 +158,19 @@ namespace Garlario.At.Common.Tests
 			Assert.Equal(xml, data.GetXml());
 			Assert.Single(MeasurementData.ParseXml(data.GetXml()).Warnings);
 		}
+
+		[Fact]
+		public void MeasurementDataWithTemperatureRightAfterParamsIsReadWhole()
+		{
+			MeasurementData data = new MeasurementData(Guid.NewGuid());
+			data.MeasParams.AddParam(new MeasurementParam("Wavelength"));
+			data.Temperature = 250;
+			string compact = System.Text.RegularExpressions.Regex.Replace(data.GetXml(), "</MeasParams>\\s+", "</MeasParams>");
+
+			MeasurementData back = MeasurementData.ParseXml(compact);
+
+			Assert.Equal("Wavelength", back.MeasParams[0].Name);
+			Assert.Equal(250, back.Temperature);
+		}
 	}
 }
