@@ -57,8 +57,7 @@ namespace Garlario.At.Common.Data
        
         public override int GetByteCount(byte[] bytes, int index, int count)
         {
-            // The binary overhead is 0, so binary payloads are copied unchanged, CR and LF
-            // included.
+            // The CR and LF that CRLFEncoding appends to binary data are dropped.
             return count - SizeOfBinaryOverhead;
         }
        
@@ -179,7 +178,7 @@ namespace Garlario.At.Common.Data
         {
             get
             {
-                return 0;
+                return sizeofCR + sizeofLF;
             }
         }
     }
