@@ -745,15 +745,15 @@ namespace Garlario.At.Common.Results
                         break;
 
                     case m_sTagName:
-                        oWellData.WellIdentifiers = (string[])(object)ReadArray(oXmlReader);
+                        oWellData.WellIdentifiers = (string[])ReadArray(oXmlReader);
                         break;
 
                     case m_sTagRow:
-                        oWellData.Rows = (UInt32[])(object)ReadArray(oXmlReader);
+                        oWellData.Rows = (UInt32[])ReadArray(oXmlReader);
                         break;
 
                     case m_sTagCol:
-                        oWellData.Columns = (UInt32[])(object)ReadArray(oXmlReader);
+                        oWellData.Columns = (UInt32[])ReadArray(oXmlReader);
                         break;
 
                     case m_sTagSequence:
