@@ -778,8 +778,7 @@ namespace Garlario.At.Common.Results
 					t = null;
 					if (m_oActivityDictionary.TryGetValue(k, out t))
 					{
-						int iCycleNumber = (int)t;
-						return iCycleNumber;
+						return (int)t;
 					}
 					break;
 				}
@@ -803,8 +802,7 @@ namespace Garlario.At.Common.Results
 					t = null;
 					if (m_oActivityDictionary.TryGetValue(k, out t))
 					{
-						int iTemperature = (int)t;
-						return iTemperature;
+						return (int)t;
 					}
 					break;
 				}
