@@ -57,7 +57,7 @@ namespace Garlario.At.Communication.Port
                 m_oThread = new Thread(new ThreadStart(ReceivedThread));
                 // Copies the caller's UI culture so that messages raised on the receive thread use
                 // the same language as the opening thread.
-                m_oThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;  // AB#29988
+                m_oThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
                 m_oThread.Name = "IPPort Receive Thread";
                 m_oThread.Priority = ThreadPriority.Normal;
                 // A background thread does not keep the process alive at exit if Close was never
