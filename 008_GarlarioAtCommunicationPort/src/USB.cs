@@ -395,11 +395,11 @@ namespace Garlario.At.Communication.Port
 		try
 		{
 			// Check if the correct device has been removed (serial numbers)
-			byte[] test = new byte[256];
+			byte[] descriptorBytes = new byte[256];
 			// The descriptor is built from a zero-filled local buffer, not read from the device.
 			// Any exception here is swallowed so that removal handling still goes ahead.
-			USB_DEVICEDESCRIPTOR foo = new USB_DEVICEDESCRIPTOR(ref test);
-			string sSerial = m_oUsbDevice.GetDescriptorString(foo.iProduct);
+			USB_DEVICEDESCRIPTOR descriptor = new USB_DEVICEDESCRIPTOR(ref descriptorBytes);
+			string sSerial = m_oUsbDevice.GetDescriptorString(descriptor.iProduct);
 			// A non-empty name that still matches the open instrument means this device is still
 			// present, so the event is ignored.
 			if (m_oUsbDevice.InstrumentName==sSerial && sSerial!="")
