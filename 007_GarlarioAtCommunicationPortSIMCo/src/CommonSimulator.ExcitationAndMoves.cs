@@ -415,7 +415,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
                         try
                         {
-                            rangeWavelength = new NumRange((String)arrParam[1]);
+                            rangeWavelength = new NumRange(arrParam[1]);
                         }
                         catch (Exception)
                         {
@@ -462,7 +462,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
                     try
                     {
-                        rangeIndex = new NumRange((String)arrParam[0]);
+                        rangeIndex = new NumRange(arrParam[0]);
                         // The index range may cover several slots; each slot in it gets the same
                         // settings.
                         if (rangeIndex.Min < 0 || rangeIndex.Max > m_ExcitationSettings.Length - 1)
@@ -484,7 +484,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
                     try
                     {
-                        sUsage = ((String)arrParam[1]);
+                        sUsage = arrParam[1];
                     }
                     catch (Exception)
                     {
@@ -494,7 +494,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
                     try
                     {
-                        rangeWlIndex = new NumRange((String)arrParam[2]);
+                        rangeWlIndex = new NumRange(arrParam[2]);
                     }
                     catch (Exception)
                     {
@@ -502,7 +502,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                         return;
                     }
 
-                    if (!Int32.TryParse((String)arrParam[3], out iBw))
+                    if (!Int32.TryParse(arrParam[3], out iBw))
                     {
                         SetErrorAnswer(CErrors.GENERAL, "Bandwidth format error");
                         return;
@@ -511,7 +511,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     iAtt = 0;
                     // arrParam.Length is already 5 here, so the length test is always true and
                     // attenuation is always parsed.
-                    if ((arrParam.Length >= 5) && (!Int32.TryParse((String)arrParam[4], out iAtt)))
+                    if ((arrParam.Length >= 5) && (!Int32.TryParse(arrParam[4], out iAtt)))
                     {
                         SetErrorAnswer(CErrors.GENERAL, "Attenuation format error");
                         return;
@@ -577,7 +577,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             if (arrParam.Length > 1)
             {
                 // Module motor position
-                String sModulMotorName = ((String)arrParam[1]).ToUpper();
+                String sModulMotorName = arrParam[1].ToUpper();
                 // The motor name is upper cased before lookup, so motor names match regardless of
                 // case.
                 SetAnswer(m_Moduls[iModulParam].GetMotor(sModulMotorName).Position.Range.ToString());
@@ -644,11 +644,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
                 // POS with a third parameter returns the logical position for that name and skips
                 // that parameter with i++, so "POS NAME" counts as one item.
-                if ((((String)arrParam[i]).ToUpper() == "POS"))
+                if ((arrParam[i].ToUpper() == "POS"))
                 {
                     if (arrParam.Length >= 3)
                     {
-                        sAnswer += m_Moduls[iModulParam].GetLogicalPosition(((String)arrParam[2]).ToUpper());
+                        sAnswer += m_Moduls[iModulParam].GetLogicalPosition(arrParam[2].ToUpper());
                     }
                     else
                     {
@@ -660,7 +660,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 else
                 {
                     // Module motor position
-                    String sModulMotorName = ((String)arrParam[i]).ToUpper();
+                    String sModulMotorName = arrParam[i].ToUpper();
 
                     // An unknown motor sets an error answer but the loop goes on, and the
                     // SetAnswer after the loop then sets the partial result.
@@ -725,7 +725,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             }
 
             // Module motor position
-            m_sModulMotorName = ((String)arrParam[1]).ToUpper();
+            m_sModulMotorName = arrParam[1].ToUpper();
             Int32 iPosition = m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Value;
             SetAnswer(iPosition.ToString());
 
@@ -754,7 +754,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             if ((arrParam.Length == 3))
             {
-                switch (((String)arrParam[0]).ToUpper())
+                switch (arrParam[0].ToUpper())
                 {
                     case "INA":
                     case "INB":
@@ -777,10 +777,10 @@ namespace Garlario.At.Communication.Port.SIM.Common
             else if (arrParam.Length == 4)
             {
                 String[] sParam = new String[3];
-                switch (((String)arrParam[0]).ToUpper())
+                switch (arrParam[0].ToUpper())
                 {
                     case "INJ":
-                        String[] sInjChannels = ((String)arrParam[1]).Split(new char[] { '=' });
+                        String[] sInjChannels = arrParam[1].Split(new char[] { '=' });
 
                         if (sInjChannels.Length == 2)
                         {
@@ -800,8 +800,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                         SetErrorAnswer(CErrors.GENERAL, "Specified channel is not valid.");
                                         return;
                                 }
-                                sParam[1] = (String)arrParam[2];
-                                sParam[2] = (String)arrParam[3];
+                                sParam[1] = arrParam[2];
+                                sParam[2] = arrParam[3];
                             }
                             else
                             {
@@ -826,8 +826,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                                 return;
                                         }
                                     }
-                                    sParam[1] = (String)arrParam[2];
-                                    sParam[2] = (String)arrParam[3];
+                                    sParam[1] = arrParam[2];
+                                    sParam[2] = arrParam[3];
                                 }
                             }
                         }
@@ -874,7 +874,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             for (Int32 i = 1; i < arrParam.Length; i++)
             {
-                String[] keyValue = ((String)arrParam[i]).Split(new char[] { '=' });
+                String[] keyValue = arrParam[i].Split(new char[] { '=' });
                 if (keyValue.Length == 2)
                 {
                     String sPosValue = keyValue[keyValue.Length - 1].ToUpper();
@@ -1083,7 +1083,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             // is started.
             for (Int32 i = 1; i < arrParam.Length; i++)
             {
-                String[] keyValue = ((String)arrParam[i]).Split(new char[] { '=' });
+                String[] keyValue = arrParam[i].Split(new char[] { '=' });
 
                 // A parameter with no '=' makes keyValue[1] throw here, and this method does not
                 // catch that exception.
@@ -1107,7 +1107,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             for (Int32 i = 1; i < arrParam.Length; i++)
             {
-                String[] keyValue = ((String)arrParam[i]).Split(new char[] { '=' });
+                String[] keyValue = arrParam[i].Split(new char[] { '=' });
 
                 Int32 iMotorValue = Convert.ToInt32(keyValue[1]);
 
@@ -1193,7 +1193,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             // whole command before any entry is added to the move dictionary.
             for (Int32 i = 1; i < arrParam.Length; i++)
             {
-                String[] keyValue = ((String)arrParam[i]).Split(new char[] { '=' });
+                String[] keyValue = arrParam[i].Split(new char[] { '=' });
 
                 // A parameter with no '=' has no offset and is rejected, which is why the second
                 // loop can skip such parameters without checking again.
@@ -1224,7 +1224,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             for (Int32 i = 1; i < arrParam.Length; i++)
             {
-                String[] keyValue = ((String)arrParam[i]).Split(new char[] { '=' });
+                String[] keyValue = arrParam[i].Split(new char[] { '=' });
 
                 if (keyValue.Length != 1)
                 {
