@@ -1023,13 +1023,13 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     return null;
                 }
                 int iStep = excitationSettings.Wavelength.Step != 0 ? excitationSettings.Wavelength.Step : 1;
-                int iCnt = ((Range<int>)excitationSettings.Wavelength).Count;
-                int iExWavelength = ((Range<int>)excitationSettings.Wavelength).Min;
+                int iCnt = excitationSettings.Wavelength.Count;
+                int iExWavelength = excitationSettings.Wavelength.Min;
                 for (int j = 0; j < iCnt; j++)
                 {
                     AbsorbanceScanItem scanItem;
                     scanItem = new AbsorbanceScanItem();
-                    iExWavelength = ((Range<int>)excitationSettings.Wavelength).Min + (j * iStep);
+                    iExWavelength = excitationSettings.Wavelength.Min + (j * iStep);
                     scanItem.iLabel = i;
                     scanItem.iLabelStep = j;
                     scanItem.iExWavelength = iExWavelength;

@@ -927,7 +927,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                             {
                                 m_Moduls[m_iModulMotorNumber].LogicalPosition = "FLOATING";
                                 m_sModulMotorName = keyValue[0].ToUpper();
-                                if (!((NumRange) m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Range)
+                                if (!m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Range
                                          .Exists(iVal))
                                 {
                                     SetErrorAnswer(CErrors.GENERAL, "Module motor position out of range");
@@ -1091,7 +1091,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
                 // verify the absolute position
                 m_sModulMotorName = keyValue[0].ToUpper();
-                if (!((NumRange)m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Range).Exists(iPosValue))
+                if (!m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Range.Exists(iPosValue))
                 {
                     SetErrorAnswer(CErrors.GENERAL, "Module motor position out of range");
                     SetStatus(InstrumentStatus.Status.StandyBy);
@@ -1207,7 +1207,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 m_sModulMotorName = keyValue[0].ToUpper();
                 Int32 iMoveValue = Convert.ToInt32(keyValue[1]);
                 Int32 iAbsValue = m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Value + iMoveValue;
-                if (!((NumRange)m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Range)
+                if (!m_Moduls[m_iModulMotorNumber].GetMotor(m_sModulMotorName).Position.Range
                          .Exists(iAbsValue))
                 {
                     SetErrorAnswer(CErrors.GENERAL, "Module motor position out of range");

@@ -403,9 +403,9 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                     Gain += (UInt16)random.Next(5);
                                     // Random.Next(n) returns 0..n-1 and throws if n is negative.
                                     // It returns 0 when m_iMaxErrors is 0.
-                                    RefGain += (UInt16)random.Next((int)m_iMaxErrors);
+                                    RefGain += (UInt16)random.Next(m_iMaxErrors);
                                     Ref += (UInt16)random.Next(5);
-                                    RefGain_1 += (UInt16)random.Next((int)m_iMaxErrors);
+                                    RefGain_1 += (UInt16)random.Next(m_iMaxErrors);
                                     Ref_1 += (UInt16)random.Next(70);
                                 }
 
@@ -633,7 +633,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                 if (DataNoising)
                                 {
                                     sample += rnd.Next(400);
-                                    ref2 += (UInt16)rnd.Next((int)m_iMaxErrors);
+                                    ref2 += (UInt16)rnd.Next(m_iMaxErrors);
                                 }
                                 if (m_bIncreaseValues)
                                 {
@@ -645,7 +645,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                                 UInt16 sampl;
                                 // The sample is clamped to 65535 before the cast so that large
                                 // gain or exponent values saturate instead of wrapping.
-                                if (sample < (double)UInt16.MaxValue)
+                                if (sample < UInt16.MaxValue)
                                     sampl = (UInt16)sample;
                                 else
                                     sampl = UInt16.MaxValue;
@@ -675,7 +675,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                             }
                             if (this.IsRealtimeSimulation)
                             {
-                                System.Threading.Thread.Sleep((int)(this.m_iNumberOfReads[item.iLabel + 1] / 3));
+                                System.Threading.Thread.Sleep(this.m_iNumberOfReads[item.iLabel + 1] / 3);
                             }
                         }
                     }

@@ -283,7 +283,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 				// Gain scales the value as (gain/100)^PMTFactor. A gain of 100 leaves flu
 				// unchanged, while a gain of 200 with factor 6.85 multiplies it by roughly 115. A
 				// gain of 0 yields 0.
-				double result = flu * Math.Pow(iGain / (double)m_dNormGain, m_PMTFactor);
+				double result = flu * Math.Pow(iGain / m_dNormGain, m_PMTFactor);
 				return result;
 			}
 		}

@@ -405,7 +405,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 								// as overhead; Math.Max keeps the sleep from going negative, e.g.
 								// 50000 gives 40 ms and 5000 gives 0.
 								if (IsRealtimeSimulation)
-									Thread.Sleep((int)Math.Max((selection.iIntegrationTime / 1000 - 10), 0));
+									Thread.Sleep(Math.Max((selection.iIntegrationTime / 1000 - 10), 0));
 							}
 							SetAnswer(binMeasurementHeader.Count.ToString() + ",BIN:");
 							SetAnswer(binMeasurementHeader.ToArray());

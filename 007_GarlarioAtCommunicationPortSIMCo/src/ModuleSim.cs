@@ -167,7 +167,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
 				for (int i = 0; i < m_sMemory.Length / 2; ++i)
 				{
-					bytes[i] = byte.Parse(m_sMemory.Substring((int)i * 2, 2), System.Globalization.NumberStyles.HexNumber);
+					bytes[i] = byte.Parse(m_sMemory.Substring(i * 2, 2), System.Globalization.NumberStyles.HexNumber);
 				}
 				return bytes;
 			}
