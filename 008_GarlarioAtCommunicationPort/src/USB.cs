@@ -1637,7 +1637,7 @@ namespace Garlario.At.Communication.Port
 			uint bytesReceived;
 			m_iUsbStatus = (uint)m_oUsbStateChannelPipe.Read(m_oReadBufferStateChannel, out bytesReceived);
 
-			switch ((uint)m_iUsbStatus)
+			switch (m_iUsbStatus)
 			{
 				case USBIO_ERR_SUCCESS:
 					string status = Decode(m_oReadBufferStateChannel, bytesReceived);
