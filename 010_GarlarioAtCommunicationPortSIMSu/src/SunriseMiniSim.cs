@@ -94,13 +94,13 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       // Text answers carry the sequence number of the command being answered. Binary answers are
       // encoded without one.
       byte[] buffer = this.m_Encoder.GetBytes(sAnswer, this.m_nSeq);
-      ((PortCommon) this.m_oSimulatorDevice).LoopbackQueue(buffer, 0, buffer.Length);
+      this.m_oSimulatorDevice.LoopbackQueue(buffer, 0, buffer.Length);
     }
 
     public override void SetAnswer(byte[] answer)
     {
       byte[] buffer = this.m_Encoder.GetBytes(answer);
-      ((PortCommon) this.m_oSimulatorDevice).LoopbackQueue(buffer, 0, buffer.Length);
+      this.m_oSimulatorDevice.LoopbackQueue(buffer, 0, buffer.Length);
     }
 
     public override DialogResult ShowAboutDialog()
@@ -646,7 +646,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
                 // Synthetic value = 35000 + wavelength + label step + (gain/10)^7/10, using
                 // integer division for gain/10. For example, wavelength 450, step 0 and gain 20
                 // give 35000 + 450 + 12.8 = 35462.8, which truncates to 35462.
-                double dValue = ((35000 + item.iExWavelength) + item.iLabelStep) + (Math.Pow((double) (this.m_iGain[item.iLabel + 1] / 10), 7.0) / 10.0);
+                double dValue = ((35000 + item.iExWavelength) + item.iLabelStep) + (Math.Pow(this.m_iGain[item.iLabel + 1] / 10, 7.0) / 10.0);
                 ushort usScanValue = (ushort) dValue;
                 if (base.DataNoising)
                 {
@@ -659,12 +659,12 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
                 {
                   // iIntegrationTime is divided by 1000 and reduced by 10 ms, with a floor of
                   // zero. For example, 20000 gives a 10 ms sleep.
-                  Thread.Sleep(Math.Max((int) ((item.iIntegrationTime / 0x3e8) - 10), 0));
+                  Thread.Sleep(Math.Max((item.iIntegrationTime / 0x3e8) - 10, 0));
                 }
               }
               if (base.IsRealtimeSimulation)
               {
-                Thread.Sleep((int) (this.m_iNumberOfReads[item.iLabel + 1] / 10));
+                Thread.Sleep(this.m_iNumberOfReads[item.iLabel + 1] / 10);
               }
             }
           }
