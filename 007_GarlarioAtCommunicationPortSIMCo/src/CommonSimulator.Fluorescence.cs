@@ -450,17 +450,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
             }
             catch (ThreadInterruptedException ex)
             {
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             catch (ThreadAbortException ex)
             {
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             catch (Exception ex)
             {
-                SetErrorAnswer(500, "Unknown exception thrown from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
         }
@@ -702,17 +702,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
             }
             catch (ThreadInterruptedException ex)
             {
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             catch (ThreadAbortException ex)
             {
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             catch (Exception ex)
             {
-                SetErrorAnswer(500, "Unknown exception thrown from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
         }

@@ -455,19 +455,19 @@ namespace Garlario.At.Communication.Port.SIM.Common
             //Exception for thread is interrupted
             catch (ThreadInterruptedException iEx)
             {
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + iEx.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + iEx.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             //Exception for thread is aborted
             catch (ThreadAbortException aEx)
             {
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + aEx.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + aEx.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             //Exception while processing the command
             catch (Exception ex)
             {
-                SetErrorAnswer(500, "Unknown exception thrown from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
         }
@@ -802,19 +802,19 @@ namespace Garlario.At.Communication.Port.SIM.Common
             //Exception for thread is interrupted
             catch (ThreadInterruptedException iEx)
             {
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + iEx.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + iEx.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             //Exception for thread is aborted
             catch (ThreadAbortException aEx)
             {
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + aEx.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + aEx.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             //Exception while processing the command
             catch (Exception ex)
             {
-                SetErrorAnswer(500, "Unknown exception thrown from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
         }
@@ -865,19 +865,19 @@ namespace Garlario.At.Communication.Port.SIM.Common
             //Exception for thread is interrupted
             catch (ThreadInterruptedException iEx)
             {
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + iEx.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + iEx.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             //Exception for thread is aborted
             catch (ThreadAbortException aEx)
             {
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + aEx.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + aEx.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
             //Exception while processing the command
             catch (Exception ex)
             {
-                SetErrorAnswer(500, "Unknown exception thrown from " + ex.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + ex.TargetSite);
                 SetStatus(InstrumentStatus.Status.StandyBy);
             }
         }

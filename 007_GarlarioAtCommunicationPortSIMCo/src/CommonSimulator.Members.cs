@@ -866,13 +866,13 @@ namespace Garlario.At.Communication.Port.SIM.Common
 					SetAnswer(StatusAsString());
 				}
 			} catch (ThreadInterruptedException e) {
-				SetErrorAnswer(501, "Instrument function interrupted externaly from " + e.TargetSite);
+				SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + e.TargetSite);
 				SetStatus(InstrumentStatus.Status.StandyBy);
 			} catch (ThreadAbortException e) {
-				SetErrorAnswer(502, "Instrument function aborted externaly from " + e.TargetSite);
+				SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + e.TargetSite);
 				SetStatus(InstrumentStatus.Status.StandyBy);
 			} catch (Exception e) {
-				SetErrorAnswer(500, "Unknown exception thrown from " + e.TargetSite);
+				SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + e.TargetSite);
 				SetStatus(InstrumentStatus.Status.StandyBy);
 			}
 		}

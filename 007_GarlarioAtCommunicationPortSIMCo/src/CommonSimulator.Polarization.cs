@@ -245,17 +245,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			}
 			catch (ThreadInterruptedException eTI)
 			{
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + eTI.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + eTI.TargetSite);
 				SetStatus(InstrumentStatus.Status.StandyBy);
 			}
 			catch (ThreadAbortException eTA)
 			{
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + eTA.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + eTA.TargetSite);
 				SetStatus(InstrumentStatus.Status.StandyBy);
 			}
 			catch (Exception e)
 			{
-                SetErrorAnswer(500, "Unknown exception thrown from " + e.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + e.TargetSite);
 				SetStatus(InstrumentStatus.Status.StandyBy);
 			}
 		}
@@ -424,17 +424,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			}
 			catch (ThreadInterruptedException eTI)
 			{
-                SetErrorAnswer(501, "Instrument function interrupted externaly from " + eTI.TargetSite);
+                SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + eTI.TargetSite);
 				SetStatus( InstrumentStatus.Status.StandyBy );
 			}
 			catch (ThreadAbortException eTA)
 			{
-                SetErrorAnswer(502, "Instrument function aborted externaly from " + eTA.TargetSite);
+                SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + eTA.TargetSite);
 				SetStatus( InstrumentStatus.Status.StandyBy );
 			}
 			catch (Exception e)
 			{
-                SetErrorAnswer(500, "Unknown exception thrown from " + e.TargetSite);
+                SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + e.TargetSite);
 				SetStatus( InstrumentStatus.Status.StandyBy );
 			}
 		}
@@ -899,17 +899,17 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			}
 			catch (ThreadInterruptedException eTI)
 			{
-				SetErrorAnswer(501, "Instrument function interrupted externaly from " + eTI.TargetSite);
+				SetErrorAnswer(CErrors.INTERRUPTED, "Instrument function interrupted externaly from " + eTI.TargetSite);
 				SetStatus( InstrumentStatus.Status.StandyBy );
 			}
 			catch (ThreadAbortException eTA)
 			{
-				SetErrorAnswer(502, "Instrument function aborted externaly from " + eTA.TargetSite);
+				SetErrorAnswer(CErrors.ABORTED, "Instrument function aborted externaly from " + eTA.TargetSite);
 				SetStatus( InstrumentStatus.Status.StandyBy );
 			}
 			catch (Exception e)
 			{
-				SetErrorAnswer(500, "Unknown exception thrown from " + e.TargetSite);
+				SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + e.TargetSite);
 				SetStatus( InstrumentStatus.Status.StandyBy );
 			}
 		}

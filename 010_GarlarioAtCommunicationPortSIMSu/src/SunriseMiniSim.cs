@@ -328,7 +328,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       }
       catch (Exception exception)
       {
-        base.SetErrorAnswer(500, "Unknown exception thrown from " + exception.TargetSite);
+        base.SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + exception.TargetSite);
         base.SetStatus(InstrumentStatus.Status.eIdle);
       }
     }
@@ -690,7 +690,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       }
       catch (Exception exception)
       {
-        base.SetErrorAnswer(500, "Unknown exception thrown from " + exception.TargetSite);
+        base.SetErrorAnswer(CErrors.EXCEPTION, "Unknown exception thrown from " + exception.TargetSite);
         base.SetStatus(InstrumentStatus.Status.eIdle);
       }
     }
