@@ -330,7 +330,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			
 			if (arrParams.Length != 1)
 			{
-				SetErrorAnswer(3, "Wrong number of parameters.");	
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");	
 				return;
 			}
 			
@@ -1055,7 +1055,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			
 			if (arrParams.Length != 0)
 			{
-				SetErrorAnswer(3, "Wrong number of parameters.");	
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");	
 				return;
 			}
 			else {
@@ -1076,7 +1076,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			
 			if (arrParams.Length != 1)
 			{
-				SetErrorAnswer(3, "Wrong number of parameters.");
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
 				return;
 			}
 			else {
@@ -1128,7 +1128,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			
 			if (arrParams.Length != 1)
 			{
-				SetErrorAnswer(3, "Wrong number of parameters.");
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
 				return;
 			}
 			else {

@@ -591,7 +591,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (1 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             string values = "";
@@ -615,7 +615,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (1 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             string values = "";
@@ -639,7 +639,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out parms);
             if (1 != parms.Length && 2 != parms.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
 
@@ -648,7 +648,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             string[] asParams = parms[0].Split(new char[1] { '=' });
             if (2 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
 
@@ -694,7 +694,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (0 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -710,7 +710,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (0 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -728,7 +728,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (1 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -879,7 +879,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (2 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
 
@@ -957,7 +957,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (1 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -1131,7 +1131,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (1 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -1169,7 +1169,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out asParams);
             if (1 != asParams.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -1206,7 +1206,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             GetParams(param, out parms);
             if (1 != parms.Length)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             SetStatus(InstrumentStatus.Status.Busy);
@@ -1215,7 +1215,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             if (2 != asCmds.Length)
             {
                 // This early return puts the status back to stand-by, since Busy was already set.
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 SetStatus(InstrumentStatus.Status.StandyBy);
                 return;
             }

@@ -127,7 +127,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 }
                 if (!IsInjectionParameterRequestSupported(sParams[2]))
                 {
-                    SetErrorAnswer(3, "Not supported parameter request: " + sParams[2]);
+                    SetErrorAnswer(CErrors.BAD_PARAM, "Not supported parameter request: " + sParams[2]);
                     return;
                 }
 
@@ -145,7 +145,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     case "VOL":
                         if (!IsInjectionParameterVolumeRequestSupported(scType1))
                         {
-                            SetErrorAnswer(3, "Not supported parameter request: " + scType1);
+                            SetErrorAnswer(CErrors.BAD_PARAM, "Not supported parameter request: " + scType1);
                             break;
                         }
                         SetErrorAnswer(99, "Not supported by Firmare now: comment in in Simulator");
@@ -269,7 +269,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 string[] sch2 = sa2[1].Split(new char[] { '|' });
                 if (sch2.Length != 1)
                 {
-                    SetErrorAnswer(3, "Only one value supporte for Parameter: " + sa2[0]);
+                    SetErrorAnswer(CErrors.BAD_PARAM, "Only one value supporte for Parameter: " + sa2[0]);
                     return;
                 }
 

@@ -460,7 +460,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
 			this.GetParams(param, out sParams);
 			if (sParams.Length != 1) {
-				SetErrorAnswer(3, "Wrong number of parameters.");
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
 				return;
 			}
 
@@ -576,11 +576,11 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			// At most one numeric parameter is accepted. Without one, slot 0 is reported.
 			if (sParams.Length >= 1) {
 				if (!Information.IsNumeric(sParams[0])) {
-					SetErrorAnswer(3, "Parameter is not supported.");
+					SetErrorAnswer(CErrors.BAD_PARAM, "Parameter is not supported.");
 					return;
 				}
 				if (sParams.Length > 1) {
-					SetErrorAnswer(3, "Parameters are supported.");
+					SetErrorAnswer(CErrors.BAD_PARAM, "Parameters are supported.");
 					return;
 				}
 			}
@@ -631,7 +631,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
 			this.GetParams(param, out sParams);
 			if (sParams.Length == 0) {
-				SetErrorAnswer(3, "Wrong number of parameters.");
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
 				return;
 			}
 
@@ -640,7 +640,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 				case "CLEAR":
 					// check count of settings
 					if (sParams.Length != 1) {
-						SetErrorAnswer(3, "Wrong number of parameters for CLEAR.");
+						SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters for CLEAR.");
 						return;
 					}
 					// CLEAR replaces the array with a new one of empty slots.
@@ -651,7 +651,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 				case "SCAN":
 					// check count of settings
 					if (sParams.Length != 3) {
-						SetErrorAnswer(3, "Wrong number of parameters for SCAN.");
+						SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters for SCAN.");
 						return;
 					}
 
@@ -688,7 +688,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 					// A fixed filter needs exactly five parameters: index range, usage,
 					// wavelength, bandwidth and attenuation.
 					if (sParams.Length != 5) {
-						SetErrorAnswer(3, "Wrong number of parameters for FIXED.");
+						SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters for FIXED.");
 						return;
 					}
 

@@ -505,7 +505,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
 			if (sParamValues.Length > 1)
 			{
-				SetErrorAnswer(3, "Wrong number of parameters.");
+				SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
 				return;
 			}
 
@@ -559,7 +559,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             if (sParamValues.Length < 1 || sParamValues.Length > 2)
             {
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
 
@@ -657,7 +657,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 				case "CLEAR":
                     if (sParamValues.Length != 1)
                     {
-                        SetErrorAnswer(3, "Wrong number of parameters for CLEAR.");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters for CLEAR.");
                         return;
                     }
 

@@ -332,7 +332,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
         private void ProcessCommandConfigRange(object param)
         {
             // Always answers error 3 for this command, then returns to standby.
-            SetErrorAnswer(3, "Command not implemented yet.");
+            SetErrorAnswer(CErrors.BAD_PARAM, "Command not implemented yet.");
             SetStatus(InstrumentStatus.Status.StandyBy);
         }
 
@@ -346,7 +346,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
             {
                 // Only 2 or 3 parameters are accepted. The first is the category and the second is
                 // the item name or dotted path.
-                SetErrorAnswer(3, "Wrong number of parameters.");
+                SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                 return;
             }
             // check paramters and return value
@@ -367,13 +367,13 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     sTokenInjectionType = s.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                     if (sTokenInjectionType.Length == 0)
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     //check number of parameters
                     if (ps.Length != 2)
                     {
-                        SetErrorAnswer(3, "Wrong number of parameters.");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
                         return;
                     }
                     break;
@@ -381,7 +381,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "OFFSET":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -390,7 +390,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "MODULE":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -399,7 +399,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "GLOBALS":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -416,14 +416,14 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     {
                         if (sTokenFilterLValue.Length != 2)
                         {
-                            SetErrorAnswer(3, "Missing lvalue token.");
+                            SetErrorAnswer(CErrors.BAD_PARAM, "Missing lvalue token.");
                             return;
                         }
                         // check wheter attribute exists or not
                         string s1;
                         if (!(m_ConfigSettings.TryGetValue(ps[0] + "-" + sTokenFilterLValue[0] + "-" + sTokenFilterLValue[1], out s1)))
                         {
-                            SetErrorAnswer(3, "Wrong lvalue in parameter 1.");
+                            SetErrorAnswer(CErrors.BAD_PARAM, "Wrong lvalue in parameter 1.");
                             return;
                         }
 
@@ -484,7 +484,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "CONST":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -493,7 +493,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "SENSOR":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -502,7 +502,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "CHECK":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -511,7 +511,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 case "BEAM":
                     if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                     {
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         return;
                     }
                     break;
@@ -531,7 +531,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                         // Rinse and prime need all three keys. Otherwise none of them is reported.
                         if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1] + ".VOLUME") && m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1] + ".SPEED") && m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1] + ".REFILLSPEED")))
                         {
-                            SetErrorAnswer(3, "Unknown config name");
+                            SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                             return;
                         }
                         break;
@@ -539,7 +539,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     case "PUMPEDVOL":
                         if (!(m_ConfigSettings.ContainsKey(ps[0] + "-" + ps[1])))
                         {
-                            SetErrorAnswer(3, "Unknown config name");
+                            SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                             return;
                         }
                         break;
@@ -559,7 +559,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
                     // Any other injector type reaches this branch without a prior check, and the
                     // answer is error 3.
                     default:
-                        SetErrorAnswer(3, "Unknown config name");
+                        SetErrorAnswer(CErrors.BAD_PARAM, "Unknown config name");
                         break;
                 }
             }

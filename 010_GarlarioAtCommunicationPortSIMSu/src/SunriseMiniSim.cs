@@ -344,7 +344,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       base.GetParams(param, out asParams);
       if (asParams.Length != 1)
       {
-        base.SetErrorAnswer(3, "Wrong number of parameters.");
+        base.SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
         return;
       }
       // MAXINDEX is answered before the read-mode check and without setting the status to idle.
@@ -477,7 +477,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       base.GetParams(param, out asParams);
       if (asParams.Length != 1)
       {
-        base.SetErrorAnswer(3, "Wrong number of parameters.");
+        base.SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
       }
       else
       {
@@ -497,7 +497,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
         }
         if (base.ReadMode == READMODE.eLuminescence)
         {
-          base.SetErrorAnswer(3, "No excitation filter settings available in LUM mode.");
+          base.SetErrorAnswer(CErrors.BAD_PARAM, "No excitation filter settings available in LUM mode.");
           return;
         }
         if (asParams[0].CompareTo("MAXINDEX") == 0)
@@ -896,7 +896,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       base.GetParams(param, out asParams);
       if ((asParams.Length != 1) && (asParams.Length != 2))
       {
-        base.SetErrorAnswer(3, "Wrong number of parameters.");
+        base.SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
         return;
       }
       int iValue;
@@ -908,7 +908,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
         case "CLEAR":
           if (asParams.Length != 1)
           {
-            base.SetErrorAnswer(3, "Wrong number of parameters for CLEAR.");
+            base.SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters for CLEAR.");
             return;
           }
           // CLEAR replaces the array with zeros, so every setting reports zero reads until it is
@@ -958,7 +958,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       }
       if (asAssignment.Length != 2)
       {
-        base.SetErrorAnswer(3, "Wrong number of parameters.");
+        base.SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
         return;
       }
       try
@@ -1020,7 +1020,7 @@ namespace Garlario.At.Communication.Port.SIM.SunriseMini
       base.GetParams(param, out asParams);
       if (asParams.Length != 1)
       {
-        base.SetErrorAnswer(3, "Wrong number of parameters.");
+        base.SetErrorAnswer(CErrors.BAD_PARAM, "Wrong number of parameters.");
         return;
       }
       string sAnswer;
