@@ -362,15 +362,15 @@ namespace Garlario.At.Communication.Port.SIM.Common
 			/// </summary>
 			public double GetDataResult(string filter, int x, int y, int iWavelength, int iGain)
 			{
-				foreach (KeyValuePair<String, DataFactoryRangeItem> ptrFaction in m_FactoryRanges)
+				foreach (KeyValuePair<String, DataFactoryRangeItem> rangeEntry in m_FactoryRanges)
 				{
-					string sfilter_digit_prefix = ptrFaction.Key;
-					string[] arTokens = sfilter_digit_prefix.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+					string sRangeKey = rangeEntry.Key;
+					string[] arTokens = sRangeKey.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 					if (filter.Length == 0 || arTokens[0] == filter)
 					{
-						if (ptrFaction.Value.IsPtInRange(x, y))
+						if (rangeEntry.Value.IsPtInRange(x, y))
 						{
-							return ptrFaction.Value.GetDataResult(iWavelength, iGain);
+							return rangeEntry.Value.GetDataResult(iWavelength, iGain);
 						}
 					}
 				}
