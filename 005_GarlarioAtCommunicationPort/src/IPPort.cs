@@ -146,7 +146,7 @@ namespace Garlario.At.Communication.Port
         }
         #endregion
 
-        #region IPortDeviceDocumentation Members
+        #region IPortDeviceDetection Members
 
         // Query for the devices connected on this port.
         // NOTE: we use UDP broadcast so not to stall this thread for 30 seconds like nmap does!
