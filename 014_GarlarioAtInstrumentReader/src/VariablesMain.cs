@@ -573,7 +573,7 @@ namespace Garlario.At.Instrument.Reader
 			System.IO.BinaryReader oReader;
 
 			// 801 values x 4 bytes = 3204 bytes per table, which takes 4 transfer blocks.
-			iSize = 801 * iValueSize;
+			iSize = SunriseMini.EX_CALIBRATION_WAVELENGTHS * iValueSize;
 			bTemp = new byte[iSize];
 			m_Variables.m_ExcitationMonoCalibration = new float[iSize/iValueSize];
 			ReceiveBinData(true,ref bTemp, iSize);
@@ -586,7 +586,7 @@ namespace Garlario.At.Instrument.Reader
 			//
 			// Emission....
 			//
-			iSize = 801 * iValueSize;
+			iSize = SunriseMini.EM_CALIBRATION_WAVELENGTHS * iValueSize;
 			bTemp = new byte[iSize];
 			m_Variables.m_EmissionMonoCalibration = new float[iSize/iValueSize];
 			ReceiveBinData(false,ref bTemp, iSize);
@@ -774,12 +774,12 @@ namespace Garlario.At.Instrument.Reader
 			m_Variables.m_XSWCompatibilityNum = m_iXSWNumber;
 			m_Variables.m_HWCompatibilityNum = m_iHWNumber;
 			// 801 entries of 1.0, the same length ReadMonoCalibration expects.
-			m_Variables.m_ExcitationMonoCalibration = new float[801];
+			m_Variables.m_ExcitationMonoCalibration = new float[SunriseMini.EX_CALIBRATION_WAVELENGTHS];
 			for (int iIter=0; iIter < m_Variables.m_ExcitationMonoCalibration.Length; iIter++)
 			{
 				m_Variables.m_ExcitationMonoCalibration[iIter] = 1.0f;
 			}
-			m_Variables.m_EmissionMonoCalibration = new float[801];
+			m_Variables.m_EmissionMonoCalibration = new float[SunriseMini.EM_CALIBRATION_WAVELENGTHS];
 			for (int iIter=0; iIter < m_Variables.m_EmissionMonoCalibration.Length; iIter++)
 			{
 				m_Variables.m_EmissionMonoCalibration[iIter] = 1.0f;
