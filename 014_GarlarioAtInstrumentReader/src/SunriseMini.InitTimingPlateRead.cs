@@ -443,8 +443,8 @@ namespace Garlario.At.Instrument.Reader
         private int GetTime(int iFrom, string sType)
         {
             int[] iResult = GetTimes(iFrom, iFrom, sType);
-            int sResult = iResult[0];
-            return sResult;
+            int iTime = iResult[0];
+            return iTime;
         }
 
         private void SetTime(int iFrom, string sType, int iTime)
@@ -611,15 +611,15 @@ namespace Garlario.At.Instrument.Reader
             int iTo = iFrom - 1 + iTimes.Length;
             for (int i = iFrom; i <= iTo; i++)
             {
-                string iAddressResult = String.Format("{0}.{1}", sType, i);
+                string sAddress = String.Format("{0}.{1}", sType, i);
                 int iDataResult = iTimes[i - iFrom];
-                if (m_Times.ContainsKey(iAddressResult))
+                if (m_Times.ContainsKey(sAddress))
                 {
-                    m_Times[iAddressResult] = iDataResult;
+                    m_Times[sAddress] = iDataResult;
                 }
                 else
                 {
-                    m_Times.Add(iAddressResult, iDataResult);
+                    m_Times.Add(sAddress, iDataResult);
                 }
             }
         }
@@ -688,10 +688,10 @@ namespace Garlario.At.Instrument.Reader
             m_Times = new Dictionary<string, int>();
             for (int i = 0; i < iCount; i++)
             {
-                string iAddress = binReader.ReadString();
+                string sAddress = binReader.ReadString();
                 int iValue = binReader.ReadInt32();
 
-                m_Times.Add(iAddress, iValue);
+                m_Times.Add(sAddress, iValue);
             }
         }
         /// <summary>
