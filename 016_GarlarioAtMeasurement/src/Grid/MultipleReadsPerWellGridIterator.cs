@@ -847,7 +847,6 @@ namespace Garlario.At.Measurement.Grid
                         }
                         else
                         {
-                            // S0125: Assignment of Grid Position to array positions was missing
                             gridPositions[0, 0].CoordinateX = 0;
                             gridPositions[0, 0].CoordinateY = 0;
                             break;
