@@ -832,7 +832,7 @@ namespace Garlario.At.Measurement.Grid
                                             dGridPosX = (iSize / 2 - i);
                                             dGridPosY = (iSize / 2 - j);
                                         }
-                                        double dBeamRadiusGridPos = (double)2 * Math.Sqrt(dGridPosX * dGridPosX + dGridPosY * dGridPosY);
+                                        double dBeamRadiusGridPos = 2 * Math.Sqrt(dGridPosX * dGridPosX + dGridPosY * dGridPosY);
                                         dBeamOffset = Math.Min(dBeamOffset, dBeamRadiusGridPos);
                                         bNonEmptyGridPosFound = true;
                                         // Only the first named cell is used. Both loops stop here.
