@@ -108,7 +108,7 @@ namespace Garlario.At.Instrument.Common
 
               // With any header size other than 20, myHeaderCorrect stays false and the loop ends
               // after this message.
-              if( myHeaderSize == 20 )
+              if( myHeaderSize == m_bHeaderSize )
               {
                 myHeader.bHeaderSize = myHeaderSize;
                 myHeader.bFiller = myBinaryData[ 5 ];
@@ -129,7 +129,7 @@ namespace Garlario.At.Instrument.Common
         }
 
         if( myHeaderCorrect )
-          myExit = (myHeader.dwDataSize <= (myBinaryDataLength - 20)); // the 20 header bytes are not counted as data
+          myExit = (myHeader.dwDataSize <= (myBinaryDataLength - m_bHeaderSize)); // the 20 header bytes are not counted as data
         else
         {
           // Without a valid header, the data size reported to the reader is the total number of
