@@ -193,7 +193,7 @@ namespace Garlario.At.Measurement.Server.Actions {
         label.ExFilter.Wavelength = referenceWavelength.ToString();
 
         if (reader.Reading.SupportsVariableBandwidths) {
-          label.ExFilter.Bandwidth = readingAction.DetermineHighestExBandwidth; // #BOB07561
+          label.ExFilter.Bandwidth = readingAction.DetermineHighestExBandwidth;
         }
       }
 
@@ -298,7 +298,7 @@ namespace Garlario.At.Measurement.Server.Actions {
     }
 
     private void SendMirrorPreparationNotification(IRunState oState, RatioReadingActionBase reading) {
-      //#32315 In order to get the real mirror movement for topside measurements send prepared mirror to host
+      // In order to get the real mirror movement for topside measurements send prepared mirror to host
       if (ScriptBase.ReadingMode.ToString().ToUpper() == "TOP") {
         IMirror mirror = oState.Reader.Mirror;
         if (mirror != null) {
@@ -460,7 +460,6 @@ namespace Garlario.At.Measurement.Server.Actions {
         if (readingAction.IsScan) {
           return false;
         }
-        // #34632
         if (readingAction.IsMultipleReadsPerWell(oState)) {
           return false;
         }
@@ -529,7 +528,7 @@ namespace Garlario.At.Measurement.Server.Actions {
     }
 
     protected override void RunActionListMeasurement(IRunState oState, IActionList actionList) {
-      // #BOB07561 EDR
+      // EDR
       int iCounter = 0;
       if (m_bGainIsExtendedDynamicRange) {
         m_oLowGainValues.Clear();
@@ -687,7 +686,6 @@ namespace Garlario.At.Measurement.Server.Actions {
         Logging.Debug(log);
       }
 
-      // #BOB07561 
       if (m_bGainIsExtendedDynamicRange) {
         // Keys carry the multiple-read grid X and Y so that each read point pairs its low- and
         // high-gain scans on its own. Example: "B3;1;2".
@@ -724,7 +722,6 @@ namespace Garlario.At.Measurement.Server.Actions {
         }
       }
 
-      // #BOB06761
       if (m_bAutomaticGain) {
         string strMultipacket = "SCAN.HEADER.MULTIPACKET";
         if (oData.DataDictionary.ContainsKey(strMultipacket) &&
@@ -1165,7 +1162,7 @@ namespace Garlario.At.Measurement.Server.Actions {
       }
     }
 
-    #endregion #BOB06761 Automatic Gain Handling
+    #endregion Automatic Gain Handling
 
     #region EDR
 
@@ -1459,7 +1456,7 @@ namespace Garlario.At.Measurement.Server.Actions {
       return true;
     }
 
-    #endregion #BOB07561 EDR
+    #endregion EDR
 
     /// <summary>
     /// Search the parent with a special type recursively

@@ -993,7 +993,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 }
             }
 
-            //	10/2005 Bug 16790 Plunger of Injectors and Z Drive of Grid Movement
+            //	Plunger of Injectors and Z Drive of Grid Movement
             //  Move back to original position to have a fresh start for receiving Tecando Data from Instrument
             if (m_bMoveBackToLastGridPosition)
             {
@@ -1186,7 +1186,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 }
             }
 
-            //	10/2005 Bug 16790 Plunger of Injectors and Z Drive of Grid Movement
+            //	Plunger of Injectors and Z Drive of Grid Movement
             //  Move back to original position to have a fresh start for receiving Tecando Data from Instrument
             if (m_bMoveBackToLastGridPosition)
             {
