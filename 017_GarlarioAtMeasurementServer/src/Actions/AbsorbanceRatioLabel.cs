@@ -110,7 +110,7 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             // Clones the script object and wraps it, so the copy does not share the label data
             // with this instance.
-            return new AbsorbanceRatioLabel((ReadingLabel)ScriptBase.Clone());
+            return new AbsorbanceRatioLabel(ScriptBase.Clone());
         }
 
         #endregion

@@ -34,7 +34,7 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             // Parsing is delegated to the parse state's script parser, so this list class holds no
             // parsing rules of its own.
-            return oParseState.ScriptParser.ParseActions(oParseState, oParsingParent, oParent, classFactory, actionList, (IActionList)actions);
+            return oParseState.ScriptParser.ParseActions(oParseState, oParsingParent, oParent, classFactory, actionList, actions);
         }
         /// <summary>
         /// Links the actions of this action list using the script linker of the given parse state
@@ -45,7 +45,7 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             // Linking is delegated to the parse state's script linker, which receives this list as
             // the set of actions to link.
-            return oParseState.ScriptLinker.LinkActions(oParseState, (IActionList)this);
+            return oParseState.ScriptLinker.LinkActions(oParseState, this);
         }
         /// <summary>
         /// Method is used to validate this action list. The method run through all actions.
@@ -57,7 +57,7 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             // Validation is delegated to the validate state's script validator, so validation
             // rules live there and not in this list.
-            return oValidateState.ScriptValidator.ValidateActions(oValidateState, (IActionList)this);
+            return oValidateState.ScriptValidator.ValidateActions(oValidateState, this);
         }
         /// <summary>
         /// method to run the script. The simply runs through all its actions.
@@ -173,7 +173,7 @@ namespace Garlario.At.Measurement.Server.Actions
             {
                 // Because of this check, a list element that is not an IAction ends the search of
                 // the whole current list.
-                anActionForID = anAction as IAction;
+                anActionForID = anAction;
                 // if action points to null it simply gets returned
                 if (anActionForID == null)
                     return;
@@ -321,7 +321,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
             foreach (Action anAction in root)
             {
-                oParent = anAction as IAction;
+                oParent = anAction;
 
                 if ((oParent != null) && (oParent.ID == referenceToID) && (!bAlreadyFound))
                 {

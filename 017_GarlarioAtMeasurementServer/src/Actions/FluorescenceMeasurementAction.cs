@@ -1520,7 +1520,7 @@ namespace Garlario.At.Measurement.Server.Actions {
             // Check whether the reader label had not a ZPosition and the reading mode is bottom
             if (m_RefLabel.ZPosition == null) {
               // Override the ref label z position with the z label position
-              m_RefLabel.ZPosition = label.ZPosition.Clone() as ReadingZPosition;
+              m_RefLabel.ZPosition = label.ZPosition.Clone();
             }
           }
         }
@@ -1588,7 +1588,7 @@ namespace Garlario.At.Measurement.Server.Actions {
            (ReferenceReadingAction.Labels.Count > 0)) {
           FluorescenceRatioLabel label = ReferenceReadingAction[0] as FluorescenceRatioLabel;
           if (label.ZPosition != null) {
-            m_RefLabel.ZPosition = label.ZPosition.Clone() as ReadingZPosition;
+            m_RefLabel.ZPosition = label.ZPosition.Clone();
           }
         }
 

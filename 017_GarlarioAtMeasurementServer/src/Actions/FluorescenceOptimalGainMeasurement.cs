@@ -560,7 +560,7 @@ namespace Garlario.At.Measurement.Server.Actions
                                 // permanently to the label's ranges.
                                 if (label.Gain.Ranges.Count == 0 && m_oSampleCaseRange != null)
                                 {
-                                    label.Gain.Ranges.Add(m_oSampleCaseRange.Clone() as SampleCaseRange);
+                                    label.Gain.Ranges.Add(m_oSampleCaseRange.Clone());
 
                                 }
 
@@ -799,7 +799,7 @@ namespace Garlario.At.Measurement.Server.Actions
             OptimalGainWellData oRet = null;
             foreach (KeyValuePair<string, OptimalGainWellData> pair in m_dataArray)
             {
-                OptimalGainWellData oWellData = pair.Value as OptimalGainWellData;
+                OptimalGainWellData oWellData = pair.Value;
                 double[] values = Statistic.ToDouble(oWellData.MeasCountsData);
                 double currentDataMean = Statistic.Mean(values);
                 double currentDataMax = Statistic.Max(values);
@@ -945,7 +945,7 @@ namespace Garlario.At.Measurement.Server.Actions
             int labels = readingAction.Labels.Count;
             // In FP mode, a polarization unit that supports only one label delivers both channels
             // from a single label, so the gain is set for one label only.
-            if ((string)oMeasurementReader.GetMeasurementMode() == "FP" && polarizationReader != null && polarizationReader.SupportsOneLabelOnly)
+            if (oMeasurementReader.GetMeasurementMode() == "FP" && polarizationReader != null && polarizationReader.SupportsOneLabelOnly)
             {
                 labels = 1;
             }
@@ -1407,7 +1407,7 @@ namespace Garlario.At.Measurement.Server.Actions
             item.AddGridPosition(pos);
 
             bool bIsOneLabelFp = false;
-            if ((string ) oMeasurementReader.GetMeasurementMode() == "FP" && polarizationReader != null && polarizationReader.SupportsOneLabelOnly)
+            if (oMeasurementReader.GetMeasurementMode() == "FP" && polarizationReader != null && polarizationReader.SupportsOneLabelOnly)
             {
                 bIsOneLabelFp = true;
             }

@@ -561,7 +561,7 @@ namespace Garlario.At.Measurement.Server.Actions
             // The cast truncates toward zero. Near the target the factor is close to 1, so the
             // product often rounds back to the current gain, and that equal gain is what ends the
             // scan loop.
-            return (int) ((double)currentGain * de);
+            return (int) (currentGain * de);
         }
 
         protected virtual OptimalZWellData GetScanData(ref double dataMean, ref double dataMin, ref double dataMax,
@@ -882,7 +882,7 @@ namespace Garlario.At.Measurement.Server.Actions
                     if (averageMax >= m_maxValue)
                     {
                         maxGain = LimitGain(m_currentGain - 1, m_minGainLimit, m_maxGainLimit);
-                        iNewGain = System.Math.Max(m_minGain, (int) (m_currentGain / 2));
+                        iNewGain = System.Math.Max(m_minGain, m_currentGain / 2);
                     }
                     else if (averageMax <= m_minValue)
                     {

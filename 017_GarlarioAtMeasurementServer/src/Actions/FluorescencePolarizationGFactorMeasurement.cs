@@ -332,7 +332,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 string sKey = string.Format("{0}.{1}.{2}=(Ex={3}/Em={4})", GetAlignment(oLabel.ExFilter.Usage, oLabel.EmFilter.Usage), oWellData.WellIdentifier, nLabel, ex, em);
                 m_dataArray.Add(sKey, oWellData);
                 
-                string sType = (string) ((Dictionary<string, object>) oWellData.DataDictionary)["SCAN.HEADER.TYPE"];
+                string sType = (string) oWellData.DataDictionary["SCAN.HEADER.TYPE"];
                 string sInfoDump = String.Format("{0} Scan Signal Measurement Counts for {1}", sType, oWellData.WellIdentifier);
                 double[] values = Statistic.ToDouble(intValue);
                 double dMin = Statistic.Min(values);
@@ -648,7 +648,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
                     // One-label FP hardware gets a single label, and it delivers both channels per
                     // scan. This matches the double dequeue in HandleScanData.
-                    if ((string)oReadingDriver.GetMeasurementMode() == "FP" && oPolarizationFilter != null && oPolarizationFilter.SupportsOneLabelOnly)
+                    if (oReadingDriver.GetMeasurementMode() == "FP" && oPolarizationFilter != null && oPolarizationFilter.SupportsOneLabelOnly)
                     {
                         oLabelCount = 1;
                     }

@@ -260,7 +260,7 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             IMeasurement oMeasurement = oState.Reader.Measurement;
 
-            EnqueueWellData(oState, (IRatioReadingAction)reading,
+            EnqueueWellData(oState, reading,
                             "FLUO.PREPARE.REF", "PREPARE POSITION", 0, 0, 1, oState.Cycles.ToString(),
                             MeasurementWellData.NoAddDictionary, MeasurementWellData.NoAddInfo);
 
@@ -625,7 +625,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 if (ReferenceReadingAction!=null && ReferenceReadingAction.Labels.Count > 0)
                 {
                     FluorescenceRatioLabel readingLabel = ReferenceReadingAction[0] as FluorescenceRatioLabel;
-                    m_RefLabel.ZPosition = (ReadingZPosition)readingLabel.ZPosition.Clone();
+                    m_RefLabel.ZPosition = readingLabel.ZPosition.Clone();
 					if (oState.KineticState.RunKineticAsStackerKinetic && oState.KineticState.CurrentCycle == 0)
 					{	// never touch the original plate settings in a Multi-Cycle-Kinetic
 						// Only cycle 0 of a stacker kinetic records the Z position, so later
@@ -1089,12 +1089,12 @@ namespace Garlario.At.Measurement.Server.Actions
 						{
 							// The key is added first and then assigned. A second add for the same
 							// key would throw.
-							m_dictBlankMeanValues.Add("MEAS.BLANK.PAR.MEAN", (double)0);
+							m_dictBlankMeanValues.Add("MEAS.BLANK.PAR.MEAN", 0);
 							m_dictBlankMeanValues["MEAS.BLANK.PAR.MEAN"] = m_BlankMeasurement.GetValue("MEAS.BLANK.PAR.MEAN");
 						}
 						if (m_BlankMeasurement.HasValue("MEAS.BLANK.PERP.MEAN"))
 						{
-							m_dictBlankMeanValues.Add("MEAS.BLANK.PERP.MEAN", (double)0);
+							m_dictBlankMeanValues.Add("MEAS.BLANK.PERP.MEAN", 0);
 							m_dictBlankMeanValues["MEAS.BLANK.PERP.MEAN"] = m_BlankMeasurement.GetValue("MEAS.BLANK.PERP.MEAN");
                         }
 
@@ -1130,8 +1130,8 @@ namespace Garlario.At.Measurement.Server.Actions
 				{   // No blank measurement -> values undefined
 					// Without blank settings the blanks count as 0, so the polarization is
 					// computed without blank correction.
-					m_dictBlankMeanValues.Add("MEAS.BLANK.PAR.MEAN", (double)0);
-					m_dictBlankMeanValues.Add("MEAS.BLANK.PERP.MEAN", (double)0);
+					m_dictBlankMeanValues.Add("MEAS.BLANK.PAR.MEAN", 0);
+					m_dictBlankMeanValues.Add("MEAS.BLANK.PERP.MEAN", 0);
 				}
 			}
 

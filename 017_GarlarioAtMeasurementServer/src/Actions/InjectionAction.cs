@@ -168,7 +168,7 @@ namespace Garlario.At.Measurement.Server.Actions
         public object Clone()
         {
             InjectionAction clone = new InjectionAction();
-            clone.ScriptBase = (Injection) this.ScriptBase.Clone();
+            clone.ScriptBase = this.ScriptBase.Clone();
             // The queue is shared with the clone, not copied, so skipping wells in one instance
             // affects the other.
             clone.m_Injections = this.m_Injections;
@@ -460,7 +460,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
         private void Refill(IRunState oState, bool bRefillAnyhow)
         {
-            IInjector instrument = oState.Reader.Injector as IInjector;
+            IInjector instrument = oState.Reader.Injector;
 
             string currentInjectorChannels = "";
             string refillChannels = ScriptBase.InjectionChannels;
@@ -679,8 +679,8 @@ namespace Garlario.At.Measurement.Server.Actions
         {
             MultiSelectionGridIterator actgi = new MultiSelectionGridIterator(oState.ActivePlateDefinition.RectangleBaseDimensions);
             TimeoutTicker timer = new TimeoutTicker();
-            IMovementReader movementInstrument = oState.Reader.Movement as IMovementReader;
-            IInjector injectionInstrument = oState.Reader.Injector as IInjector;
+            IMovementReader movementInstrument = oState.Reader.Movement;
+            IInjector injectionInstrument = oState.Reader.Injector;
             string dispensePosition = "";
 
             BeforeDispense(oState);
@@ -839,11 +839,11 @@ namespace Garlario.At.Measurement.Server.Actions
 
             MultiSelectionGridIterator actgi = new MultiSelectionGridIterator(oState.ActivePlateDefinition.RectangleBaseDimensions);
             TimeoutTicker timer = new TimeoutTicker();
-            IMovementReader movementInstrument = oState.Reader.Movement as IMovementReader;
-            IInjector injectionInstrument = oState.Reader.Injector as IInjector;
+            IMovementReader movementInstrument = oState.Reader.Movement;
+            IInjector injectionInstrument = oState.Reader.Injector;
             // m_iTimeSpan is in 100 ns ticks; dividing by 10000 gives milliseconds, e.g. 25000000
             // ticks gives 2500 ms. Zero means inject one well only.
-            long lMaxInjectionTime = (long)(m_iTimeSpan / (ulong)10000);
+            long lMaxInjectionTime = (long)(m_iTimeSpan / 10000);
 
             long elapsedTimeForInjection = 0;
 
@@ -1017,9 +1017,9 @@ namespace Garlario.At.Measurement.Server.Actions
 
             MultiSelectionGridIterator actgi = new MultiSelectionGridIterator(oState.ActivePlateDefinition.RectangleBaseDimensions);
             TimeoutTicker timer = new TimeoutTicker();
-            IMovementReader movementInstrument = oState.Reader.Movement as IMovementReader;
-            IInjector injectionInstrument = oState.Reader.Injector as IInjector;
-            long lMaxInjectionTime = (long)(m_iTimeSpan / (ulong)10000);
+            IMovementReader movementInstrument = oState.Reader.Movement;
+            IInjector injectionInstrument = oState.Reader.Injector;
+            long lMaxInjectionTime = (long)(m_iTimeSpan / 10000);
 
             long elapsedTimeForInjection = 0;
 
@@ -1219,7 +1219,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
         private void Wash(IRunState oState)
         {
-            IInjector injectionInstrument = oState.Reader.Injector as IInjector;
+            IInjector injectionInstrument = oState.Reader.Injector;
 
             string channels = ScriptBase.InjectionChannels;
 
@@ -1234,7 +1234,7 @@ namespace Garlario.At.Measurement.Server.Actions
 
         private void Backflush(IRunState oState)
         {
-            IInjector injectionInstrument = oState.Reader.Injector as IInjector;
+            IInjector injectionInstrument = oState.Reader.Injector;
 
             string channels = ScriptBase.InjectionChannels;
 
@@ -1264,11 +1264,11 @@ namespace Garlario.At.Measurement.Server.Actions
                 if (oState.Cycles.Count > 0)
                     m_bWithinKinetic = true;
 
-                IPosition movementReader = oState.Reader.Position as IPosition;
-                IVariables variableReader = oState.Reader.Variables as IVariables;
+                IPosition movementReader = oState.Reader.Position;
+                IVariables variableReader = oState.Reader.Variables;
                 // Injector Z is the plate's usable height plus the luminescence safety height; the
                 // cast requires the variables reader to implement IVariablesLumi.
-                int z = SampleCaseAction.GetUsableHeight(oState.ActiveSampleCase) + ((IVariablesLumi)variableReader).LumiSecurityHeight;
+                int z = SampleCaseAction.GetUsableHeight(oState.ActiveSampleCase) + variableReader.LumiSecurityHeight;
 
                 string channelsToParse = ScriptBase.InjectionChannels;
                 string[] channels = channelsToParse.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);

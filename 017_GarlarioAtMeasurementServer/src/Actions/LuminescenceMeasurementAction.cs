@@ -62,7 +62,7 @@ namespace Garlario.At.Measurement.Server.Actions
             m_iDarkIntegrationTime = 0;
             m_iMaxIntegrationTime = 0;
             
-            oVMS.AddRange(oParseState.ScriptParser.ParseActions(oParseState, this, this, classFactory, ((Garlario.At.DocumentManagement.RangeMeasurement)oScriptBase).Actions, m_Actions));
+            oVMS.AddRange(oParseState.ScriptParser.ParseActions(oParseState, this, this, classFactory, oScriptBase.Actions, m_Actions));
 
             // The count is taken after all the child actions have been parsed, so every reading is
             // included.

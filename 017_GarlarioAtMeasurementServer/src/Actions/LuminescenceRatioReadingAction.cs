@@ -101,7 +101,7 @@ namespace Garlario.At.Measurement.Server.Actions
 		{
 			// Clones the wrapped ReadingLabel, so the copy does not share script state with this
 			// label.
-			return new LuminescenceRatioLabel((ReadingLabel)ScriptBase.Clone());
+			return new LuminescenceRatioLabel(ScriptBase.Clone());
 		}
 		#endregion
 	}

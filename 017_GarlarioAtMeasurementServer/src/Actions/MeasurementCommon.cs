@@ -564,7 +564,7 @@ namespace Garlario.At.Measurement.Server.Actions
 			// Must be set before GetMeasurementStartData and the mode preparation, which read the
 			// run state.
 			oState.MeasurementActions = this.Actions;
-			MeasurementData xmlData = GetMeasurementStartData(oState, ScriptBase.ID, ScriptBase as IXmlSupport);
+			MeasurementData xmlData = GetMeasurementStartData(oState, ScriptBase.ID, ScriptBase);
 
 			if (Logging.Log.IsDebugEnabled)
 			{

@@ -162,7 +162,7 @@ namespace Garlario.At.Measurement.Server.Actions
     // public GetEnumerator
     public IEnumerator GetEnumerator()
     {
-      return (IEnumerator)m_Labels.GetEnumerator();
+      return m_Labels.GetEnumerator();
     }
     //---------------------------------------------------------------------------------------
     // public string ScanDirection 
@@ -849,7 +849,7 @@ namespace Garlario.At.Measurement.Server.Actions
     {
       // The underlying ReadingLabel is cloned, so the copy does not share script settings with
       // this label.
-      return new FluorescenceRatioLabel((ReadingLabel)this.ScriptBase.Clone());
+      return new FluorescenceRatioLabel(this.ScriptBase.Clone());
     }
     #endregion Interface ICloneable
   }

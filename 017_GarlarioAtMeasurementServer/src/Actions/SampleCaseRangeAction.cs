@@ -79,7 +79,7 @@ namespace Garlario.At.Measurement.Server.Actions
                                                                        this,
                                                                        classFactory,
                                                                        ScriptBase.Actions,
-                                                                       (IActionList)m_Actions);
+                                                                       m_Actions);
             oValidation.AddRange(oValidateSubActions);
             return oValidation;
         }

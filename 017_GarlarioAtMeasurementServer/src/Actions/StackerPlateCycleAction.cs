@@ -58,7 +58,7 @@ namespace Garlario.At.Measurement.Server.Actions
                                                                     this,
                                                                     classFactory,
                                                                     this.ScriptBase.Actions,
-                                                                    (IActionList)m_Actions));
+                                                                    m_Actions));
             return oValidation;
         }
         #region publics

@@ -48,7 +48,7 @@ namespace Garlario.At.Measurement.Server.Actions.Data
                 // The Z position key is written only when a value exists, never as -1.
                 if (oRatioLabel.ZPosition.ZPosition != null)
                 {
-                    zPosition = (int)oRatioLabel.ZPosition.ZPosition.Value;
+                    zPosition = oRatioLabel.ZPosition.ZPosition.Value;
                     m_oWellData.DataDictionary.Add("SCAN.HEADER.ZPOSITION", zPosition);
                 }
             }
@@ -56,7 +56,7 @@ namespace Garlario.At.Measurement.Server.Actions.Data
             if (oRatioLabel.IsGainValid)
             {
                 // The fractional part of the gain is truncated before it is stored.
-                int gain = (int)oRatioLabel.Gain.Gain;
+                int gain = oRatioLabel.Gain.Gain;
                 m_oWellData.DataDictionary.Add("SCAN.HEADER.GAIN", gain);
             }
 

@@ -52,7 +52,7 @@ namespace Garlario.At.Measurement.Server.Actions.Data
                 // the key is left out rather than written as -1.
                 if (oRatioLabel.ZPosition.ZPosition != null)
                 {
-                    zPosition = (int)oRatioLabel.ZPosition.ZPosition.Value;
+                    zPosition = oRatioLabel.ZPosition.ZPosition.Value;
                     m_oWellData.DataDictionary.Add("SCAN.HEADER.ZPOSITION", zPosition);
                 }
             }
@@ -60,7 +60,7 @@ namespace Garlario.At.Measurement.Server.Actions.Data
             if (oRatioLabel.IsGainValid)
             {
                 // The gain is cast to int, so any fractional part is dropped before it is stored.
-                int gain = (int)oRatioLabel.Gain.Gain;
+                int gain = oRatioLabel.Gain.Gain;
                 m_oWellData.DataDictionary.Add("SCAN.HEADER.GAIN", gain);
             }
 
