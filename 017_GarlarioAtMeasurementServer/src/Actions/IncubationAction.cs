@@ -221,7 +221,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 }
                 // Allows 3 s for the return move. Example: a 60 s wait with a 2 s move there and
                 // 40 s of sub-steps sleeps 60 − (40+2+3) = 15 s before moving back.
-                TimeSpan TsMovementRequired = new TimeSpan(3 * 10000000L);
+                TimeSpan TsMovementRequired = new TimeSpan(I_MINIMAL_TIME_FOR_MOVEMENT * TimeSpan.TicksPerSecond);
                 TimeSpan tsForHW = DateTime.Now - oTEnd;
                 TimeSpan tsWaitTimeToMove = oWaitTime - (tsForHW + span + TsMovementRequired);
                 // Sub-steps can overrun the budget. A negative sleep is skipped instead of being

@@ -519,7 +519,7 @@ namespace Garlario.At.Measurement.Server.Actions
               {
                 // Milliseconds are converted to TimeSpan ticks (1 ms is 10000 ticks), e.g. an
                 // elapsed time of 150 ms is stored as 1,500,000 ticks.
-                TimeSpan currentTimingOffset = new TimeSpan( 10000 * (long)(RunTickerBase.SystemTickCountInMilliSeconds - prevTicker.SystemMilliSeconds));
+                TimeSpan currentTimingOffset = new TimeSpan( TimeSpan.TicksPerMillisecond * (long)(RunTickerBase.SystemTickCountInMilliSeconds - prevTicker.SystemMilliSeconds));
                 scriptItem.ActionRunData.Set(keyString, currentTimingOffset);
               }
               else if (scriptItem.ActionRunData.Contains(keyString))

@@ -122,7 +122,7 @@ namespace Garlario.At.Measurement.Server.Actions
 				// Measured against the absolute target, so any time the moves or the sleep overran
 				// is absorbed here rather than added.
 				var diffWaitAbs = timeAbsTarget - DateTime.Now;
-				this.Logging.Debug("Wait over Absolute Position = " + diffWaitAbs.TotalSeconds + " sec. = " + ((int)(diffWaitAbs.Ticks / 10000)).ToString() + " (" + diffWaitAbs.ToString() + ")");
+				this.Logging.Debug("Wait over Absolute Position = " + diffWaitAbs.TotalSeconds + " sec. = " + ((int)(diffWaitAbs.Ticks / TimeSpan.TicksPerMillisecond)).ToString() + " (" + diffWaitAbs.ToString() + ")");
 				if (diffWaitAbs.TotalMilliseconds > 0)
 				{
 					Thread.Sleep(diffWaitAbs);

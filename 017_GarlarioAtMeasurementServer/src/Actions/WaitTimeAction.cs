@@ -114,7 +114,7 @@ namespace Garlario.At.Measurement.Server.Actions
                 // This is measured against the fixed end time, not the original span, so delays
                 // from both moves are absorbed. The total stays close to waitTime.
                 TimeSpan timeToWaitAbsolute = oTargetSystemTimeEnd - DateTime.Now;
-                this.Logging.Debug("Wait over Absolute Position = " + timeToWaitAbsolute.TotalSeconds + " sec. = " + ((int)(timeToWaitAbsolute.Ticks / 10000)).ToString() + " (" + timeToWaitAbsolute.ToString() + ")");
+                this.Logging.Debug("Wait over Absolute Position = " + timeToWaitAbsolute.TotalSeconds + " sec. = " + ((int)(timeToWaitAbsolute.Ticks / TimeSpan.TicksPerMillisecond)).ToString() + " (" + timeToWaitAbsolute.ToString() + ")");
                 if (timeToWaitAbsolute.TotalMilliseconds > 0)
                 {
                     Thread.Sleep(timeToWaitAbsolute);
