@@ -754,8 +754,8 @@ namespace Garlario.At.Measurement.Server.Actions
                     {
                         // The reference name is expanded per well, so each well gets its own start
                         // ticker under this action's ID.
-                        string ticketname = oState.ExpandReferenceName("INJECTION.START." + @"{$Well}".ToString());
-                        oState.RunTickers.SetTicker(ScriptBase.ID, ticketname, new RunTicker((ulong)m_iTickerFromInstrument * 1000));
+                        string tickerName = oState.ExpandReferenceName("INJECTION.START." + @"{$Well}".ToString());
+                        oState.RunTickers.SetTicker(ScriptBase.ID, tickerName, new RunTicker((ulong)m_iTickerFromInstrument * 1000));
                     }
 
                     elapsedTimeForInjection += timer.Current - startTime;

@@ -22,10 +22,10 @@ namespace Garlario.At.Measurement.Server.Actions
         /// </summary>
         public virtual ValidationMessages Parse(IParseState oParseState, IAction oParsingParent, IAction oParent, IFactory classFactory, DocumentManagement.Loop oScriptBase)
         {
-            var parseState = base.Parse(oParseState, oParsingParent, oParent, oScriptBase, oScriptBase.Actions, classFactory);
+            var oMessages = base.Parse(oParseState, oParsingParent, oParent, oScriptBase, oScriptBase.Actions, classFactory);
             // The repeat count comes from the script loop after the base parse.
             m_iMaxLoops = oScriptBase.NrOfLoops;
-            return parseState;
+            return oMessages;
         }
     }
 }
