@@ -3311,7 +3311,7 @@ namespace Garlario.At.XFluor.Connect
         {
             // Only the Hours, Minutes and Seconds fields are used, so whole days of a duration are
             // not shown.
-            string s1 = string.Format(ParamLocalization.KINETIC_DURATION_FORMAT, (int)timeSpan.Hours, (int)timeSpan.Minutes, (int)timeSpan.Seconds);
+            string s1 = string.Format(ParamLocalization.KINETIC_DURATION_FORMAT, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
             return s1;
         }
 

@@ -3197,7 +3197,7 @@ namespace Garlario.At.XFluor.Connect
 
 			// Row and column are sent 1-based. Volume and channel default to 0 when missing or
 			// when they do not parse as integers.
-			ProgressArguments oArguments = new ProgressArguments((int)oMeasurementCell.WellData.Row + 1, (int)oMeasurementCell.WellData.Col + 1, (double)iInjectVolume);
+			ProgressArguments oArguments = new ProgressArguments((int)oMeasurementCell.WellData.Row + 1, (int)oMeasurementCell.WellData.Col + 1, iInjectVolume);
 			if( m_nCurrentCycle == 0)
 			{
 				oArguments.CurrentCycle = 1;

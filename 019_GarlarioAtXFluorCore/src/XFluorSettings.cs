@@ -696,11 +696,11 @@ namespace Garlario.At.XFluor.Core
 
       // The NanoQuant limits read here come only from the application store. SaveSettings does not
       // write CVlimit, OpticalPathDefault, RefFilterM, RefFilterF or MVersionBound back.
-      m_dNqCVlimit = (double)(double)objApplSettings.GetVal("NanoQuant", "CVlimit", (double)10);
-      m_dNqOpticalPathDefault = (double)objApplSettings.GetVal("NanoQuant", "OpticalPathDefault", (double).05);
-      m_iNqRefFilterM = (int)objApplSettings.GetVal("NanoQuant", "RefFilterM", (int)3100);
-      m_iNqRefFilterF = (int)objApplSettings.GetVal("NanoQuant", "RefFilterF", (int)3400);
-      m_iNqMVersionBound = (int)objApplSettings.GetVal("NanoQuant", "MVersionBound", (int)210);
+      m_dNqCVlimit = (double)objApplSettings.GetVal("NanoQuant", "CVlimit", (double)10);
+      m_dNqOpticalPathDefault = (double)objApplSettings.GetVal("NanoQuant", "OpticalPathDefault", .05);
+      m_iNqRefFilterM = (int)objApplSettings.GetVal("NanoQuant", "RefFilterM", 3100);
+      m_iNqRefFilterF = (int)objApplSettings.GetVal("NanoQuant", "RefFilterF", 3400);
+      m_iNqMVersionBound = (int)objApplSettings.GetVal("NanoQuant", "MVersionBound", 210);
       m_bNqIndividualBlanking = (bool)objApplSettings.GetVal("NanoQuant", "IndividualBlanking", false);
       // "ResultPresentaion" is the key used in both LoadSettings and SaveSettings. Renaming it in
       // only one place loses the stored value.

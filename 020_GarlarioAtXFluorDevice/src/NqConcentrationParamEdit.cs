@@ -154,7 +154,7 @@ namespace Garlario.At.XFluor.Device
 
             for (int i = 0; i < this.m_eSequence.Length; i++)
             {
-                string s = this.m_oConfig[i, (int)0];
+                string s = this.m_oConfig[i, 0];
                 if (s.StartsWith("="))
                 {
                     // A config whose value differs from a constant spec gets no row. Floats are

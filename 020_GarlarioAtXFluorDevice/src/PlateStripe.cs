@@ -314,7 +314,7 @@ namespace Garlario.At.XFluor.Device
                 planeDefViewer.Testmode = XFluorSettings.TestMode;
                 // The viewer gets the smaller of the device's two minimum well sizes. For example,
                 // 2 and 3 give 2.
-                planeDefViewer.MinWellDiameter = Math.Min(((XFluorDeviceReaderBase)(object)objPlateData.Device).MinWellSizeX, ((XFluorDeviceReaderBase)(object)objPlateData.Device).MinWellSizeY);
+                planeDefViewer.MinWellDiameter = Math.Min(((XFluorDeviceReaderBase)objPlateData.Device).MinWellSizeX, ((XFluorDeviceReaderBase)objPlateData.Device).MinWellSizeY);
                 planeDefViewer.ShowDialog(this);
             }
         }
@@ -491,11 +491,11 @@ namespace Garlario.At.XFluor.Device
             Int32 maximalHeight = Math.Max(plate.PlateListItemValue.PlateHeight, plate.PlateListItemValue.PlateHeightWithCover);
             maximalHeight = maximalHeight + plate.PlateListItemValue.HeightTolerance;
 
-            blnResult = (plate.PlateListItemValue.RectWell.Width >= ((XFluorDeviceReaderBase)(object)objData.DeviceXFluor).MinWellSizeX);
-            blnResult = blnResult && !(plate.PlateListItemValue.RectWell.Height < ((XFluorDeviceReaderBase)(object)objData.DeviceXFluor).MinWellSizeY);
+            blnResult = (plate.PlateListItemValue.RectWell.Width >= ((XFluorDeviceReaderBase)objData.DeviceXFluor).MinWellSizeX);
+            blnResult = blnResult && !(plate.PlateListItemValue.RectWell.Height < ((XFluorDeviceReaderBase)objData.DeviceXFluor).MinWellSizeY);
             blnResult = blnResult && !(this.Height > maximalHeight);
-            blnResult = blnResult && !(plate.PlateListItemValue.PlateWidthX > ((XFluorDeviceReaderBase)(object)objData.DeviceXFluor).MaximalPlateWithX);
-            blnResult = blnResult && !(plate.PlateListItemValue.PlateWidthY > ((XFluorDeviceReaderBase)(object)objData.DeviceXFluor).MaximalPlateWithY);
+            blnResult = blnResult && !(plate.PlateListItemValue.PlateWidthX > ((XFluorDeviceReaderBase)objData.DeviceXFluor).MaximalPlateWithX);
+            blnResult = blnResult && !(plate.PlateListItemValue.PlateWidthY > ((XFluorDeviceReaderBase)objData.DeviceXFluor).MaximalPlateWithY);
 
 
             return blnResult;
