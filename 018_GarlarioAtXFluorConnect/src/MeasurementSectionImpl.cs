@@ -3311,8 +3311,7 @@ namespace Garlario.At.XFluor.Connect
         {
             // Only the Hours, Minutes and Seconds fields are used, so whole days of a duration are
             // not shown.
-            string s1 = string.Format(ParamLocalization.KINETIC_DURATION_FORMAT, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
-            return s1;
+            return string.Format(ParamLocalization.KINETIC_DURATION_FORMAT, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
         }
 
         private void DetermineWellKineticSubParams(MeasurementReading oR, RangeMeasurement oMeasurement, int nLabels, bool bCuvette)
@@ -4428,8 +4427,7 @@ namespace Garlario.At.XFluor.Connect
         /// <returns>int</returns>
         public int GetNumberOfMRWPoints( int nLabelid  )
         {
-            int n = m_oLabels[ nLabelid ].MultipleReadsPerWellPoints;
-            return n;
+            return m_oLabels[ nLabelid ].MultipleReadsPerWellPoints;
         }
 
         /// <summary>
@@ -4439,8 +4437,7 @@ namespace Garlario.At.XFluor.Connect
         /// <returns>int</returns>
         public int GetNumberOfExWavelengths( int nLabelID )
         {
-            int n = m_oLabels[ nLabelID ].ScanPointsEx;
-            return n;
+            return m_oLabels[ nLabelID ].ScanPointsEx;
         }
 
         /// <summary>
@@ -4450,8 +4447,7 @@ namespace Garlario.At.XFluor.Connect
         /// <returns>int</returns>
         public int GetNumberOfEmWavelengths( int nLabelId )
         {
-            int n = m_oLabels[ nLabelId ].ScanPointsEm;
-            return n;
+            return m_oLabels[ nLabelId ].ScanPointsEm;
         }
 
         /// <summary>

@@ -57,8 +57,7 @@ namespace Garlario.At.XFluor.Device
         /// <returns>List of all groups in the set of stripes.</returns>
         public override List<GroupData> GetGroups(EditModeBase objMode)
         {
-            List<GroupData> listData = base.GetGroups(objMode);
-            return listData;
+            return base.GetGroups(objMode);
         }
 
         /// <summary>
@@ -68,8 +67,7 @@ namespace Garlario.At.XFluor.Device
         /// <returns>List of stripe data.</returns>
         public override List<StripeData> GetStrips(EditModeBase objMode)
         {
-            List<StripeData> stripeData = base.GetStrips(objMode);
-            return stripeData;
+            return base.GetStrips(objMode);
         }
 
 
@@ -80,9 +78,7 @@ namespace Garlario.At.XFluor.Device
         /// <returns>Stripe data.</returns>
         protected override StripeData MakeNewStripeData(string strStripe)
         {
-            StripeData stripeData = null;
-            stripeData = base.MakeNewStripeData(strStripe);
-            return stripeData;
+            return base.MakeNewStripeData(strStripe);
         }
 
 
@@ -93,8 +89,7 @@ namespace Garlario.At.XFluor.Device
         /// <returns>Stripe data.</returns>
         protected override StripeData MakeStripeFromXML(object objNode, XFluorStatus objStatus, int nLevel)
         {
-            StripeData retValue = base.MakeStripeFromXML(objNode, objStatus, nLevel);
-            return retValue;
+            return base.MakeStripeFromXML(objNode, objStatus, nLevel);
         }
 
         /// <summary>

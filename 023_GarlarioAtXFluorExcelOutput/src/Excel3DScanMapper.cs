@@ -13,8 +13,7 @@ namespace Garlario.At.XFluor.ExcelOutput
         #region overridden members
         public override int GetSubSectionCount()
         {
-            int nVal = DataReducedMapper.GetCellCount() as int? ?? 0;
-            return nVal;
+            return DataReducedMapper.GetCellCount();
         }
 
         public override bool HasSubSection()
