@@ -287,15 +287,15 @@ namespace Garlario.At.XFluor.Device {
 			return arResIndex;
 		}
 
-		protected int DetermineNrOfMeasurements(int nFormVal, int nToVal, int nStep) {
+		protected int DetermineNrOfMeasurements(int nFromVal, int nToVal, int nStep) {
 			// From and to are swapped if given in reverse, so the count never goes negative.
-			int nTo = Math.Max(nFormVal, nToVal);
-			int nForm = Math.Min(nFormVal, nToVal);
+			int nTo = Math.Max(nFromVal, nToVal);
+			int nFrom = Math.Min(nFromVal, nToVal);
 			int nSte = Math.Max(1, nStep);
 			// Integer division truncates a partial last step: from 400 to 450 with step 20 gives
 			// (50 / 20) + 1 = 3 measurements. A step below 1 is treated as 1 so it never divides
 			// by zero.
-			int nMeasurements = ((nTo - nForm) / nSte)+1;
+			int nMeasurements = ((nTo - nFrom) / nSte)+1;
 			return nMeasurements;
 		}
 

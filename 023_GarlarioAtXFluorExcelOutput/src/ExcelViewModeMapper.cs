@@ -41,7 +41,7 @@ namespace Garlario.At.XFluor.ExcelOutput
 
     private IMeasurementDataProvider m_oDataProvider;
     private IMeasurementSection m_oSection;
-    private ExcelDataReducedMapper m_nDataReducedMapper;
+    private ExcelDataReducedMapper m_oDataReducedMapper;
     private ViewModes m_nViewMode;
 
     public abstract ExcelPoint ToVirtualPoint(ExcelPoint point);
@@ -165,8 +165,8 @@ namespace Garlario.At.XFluor.ExcelOutput
 
     public ExcelDataReducedMapper DataReducedMapper
     {
-      get { return (m_nDataReducedMapper); }
-      set { m_nDataReducedMapper = value; }
+      get { return (m_oDataReducedMapper); }
+      set { m_oDataReducedMapper = value; }
     }
 
     public IMeasurementDataProvider DataProvider
