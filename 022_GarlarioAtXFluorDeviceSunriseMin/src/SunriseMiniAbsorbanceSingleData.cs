@@ -103,8 +103,8 @@ namespace Garlario.At.XFluor.Device.SunriseMini
 
         private XFluorFilterEntry m_objMeasurementWavelength = new XFluorFilterEntry();
         private XFluorFilterEntry m_objReferenceWavelength = new XFluorFilterEntry();
-        private GarlarioDecimal      m_oNumberOfReads           = new GarlarioDecimal(1);
-        private GarlarioDecimal      m_oTimeBetweenReads        = new GarlarioDecimal(0);
+        private GarlarioDecimal      m_oNumberOfReads           = new GarlarioDecimal(SunriseMiniDefaults.Abs.NumbersOfReads);
+        private GarlarioDecimal      m_oTimeBetweenReads        = new GarlarioDecimal(SunriseMiniDefaults.Abs.TimeBetweenReads);
 
 
 
