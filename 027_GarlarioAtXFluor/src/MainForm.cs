@@ -81,15 +81,14 @@ namespace Garlario.At.XFluor
 		#region layout and menu
 		private void BuildLayout()
 		{
-			SplitContainer objSplit = m_objSplit;
-			objSplit.Dock = DockStyle.Fill;
-			objSplit.FixedPanel = FixedPanel.Panel1;
+			m_objSplit.Dock = DockStyle.Fill;
+			m_objSplit.FixedPanel = FixedPanel.Panel1;
 			m_objToolbox.Dock = DockStyle.Fill;
 			m_objToolbox.ImageList = new ImageList();
 			m_objToolbox.NodeMouseDoubleClick += delegate(object sender, TreeNodeMouseClickEventArgs e) { AddFromToolbox(e.Node); };
-			objSplit.Panel1.Controls.Add(m_objToolbox);
+			m_objSplit.Panel1.Controls.Add(m_objToolbox);
 			m_objPane.Dock = DockStyle.Fill;
-			objSplit.Panel2.Controls.Add(m_objPane);
+			m_objSplit.Panel2.Controls.Add(m_objPane);
 
 			m_objMessages.Multiline = true;
 			m_objMessages.ReadOnly = true;
@@ -102,7 +101,7 @@ namespace Garlario.At.XFluor
 			m_objStatusScript.TextAlign = ContentAlignment.MiddleLeft;
 			objStatus.Items.AddRange(new ToolStripItem[] { m_objStatusReader, m_objStatusScript, m_objStatusRun });
 
-			Controls.Add(objSplit);
+			Controls.Add(m_objSplit);
 			Controls.Add(m_objMessages);
 			Controls.Add(objStatus);
 		}
