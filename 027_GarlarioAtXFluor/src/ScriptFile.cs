@@ -48,7 +48,7 @@ namespace Garlario.At.XFluor
 					IList lstTarget = lstContainers.Count > 0 ? lstContainers[lstContainers.Count - 1].Value : objMeasurement.Actions;
 					lstTarget.Add(objNode.Root);
 					IItemList objContainer = objNode.List as IItemList;
-					if (objContainer is CyclePlate && !objList.Items.Exists(o => o.StripeKey == "idPlateRange" && objList.FindParentStripe(o, "idPlate") == objData))
+					if (objContainer is CyclePlate && !objList.Items.Exists(o => o.StripeKey == RangeData.DefStripeKey && objList.FindParentStripe(o, PlateData.DefStripeKey) == objData))
 					{
 						// a plate without a part of plate is measured whole: its steps go into the
 						// automatic range of the whole plate, which loading skips
