@@ -1,5 +1,5 @@
 // Stand-in for the outside grid library (Infragistics.Win.UltraWinGrid): an UltraGrid that is a
-// DataGridView. Only the members the NanoQuant parameter editor (020 NqConcentrationParamEdit) uses:
+// DataGridView. Only the members the NanoQuant parameter editor (NqConcentrationParamEdit of Garlario.At.XFluor.Device) uses:
 // data binding, the InitializeLayout / AfterRowsDeleted events and drop-down columns fed by value lists.
 using System;
 using System.Collections.Generic;

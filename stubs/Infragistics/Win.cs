@@ -1,5 +1,5 @@
 // Stand-in for the outside grid library (Infragistics.Win): only the members the NanoQuant
-// parameter editor (020 NqConcentrationParamEdit) uses. Appearance objects and layout settings are
+// parameter editor (NqConcentrationParamEdit of Garlario.At.XFluor.Device) uses. Appearance objects and layout settings are
 // kept as plain values; value lists hold the items a drop-down column offers.
 using System.Collections;
 using System.Collections.Generic;
