@@ -267,7 +267,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 		/// </summary>
 		private static Point Find(Dictionary<Point, object> oCells, string sLabel1, string sLabel2)
 		{
-			Point? oCell = Find2(oCells, sLabel1, sLabel2) ?? Find2(oCells, sLabel2, sLabel1);
+			Point? oCell = FindByRowAndColumnLabel(oCells, sLabel1, sLabel2) ?? FindByRowAndColumnLabel(oCells, sLabel2, sLabel1);
 			if (oCell == null)
 			{
 				throw new KeyNotFoundException("No cell at " + sLabel1 + " / " + sLabel2);
@@ -275,7 +275,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			return oCell.Value;
 		}
 
-		private static Point? Find2(Dictionary<Point, object> oCells, string sRowLabel, string sColLabel)
+		private static Point? FindByRowAndColumnLabel(Dictionary<Point, object> oCells, string sRowLabel, string sColLabel)
 		{
 			foreach (Point oRowCell in oCells.Keys.Where(p => p.X == 1 && Convert.ToString(oCells[p]) == sRowLabel))
 			{
