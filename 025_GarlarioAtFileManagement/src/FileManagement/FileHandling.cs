@@ -22,7 +22,7 @@ namespace Garlario.At.FileManagement
 	/// </remarks>
 	public class FileHandling
 	{
-		private const string PLATE_DEFINITION_EXTENSION = "*.pdfx";
+		private const string PLATE_DEFINITION_SEARCH_PATTERN = "*.pdfx";
 
 		private string m_sSubFolder = "";
 
@@ -140,7 +140,7 @@ namespace Garlario.At.FileManagement
 		/// </summary>
 		public PlateListItem[] PlateDecriptionList()
 		{
-			string[] arrFiles = Directory.GetFiles(PlateDefinitionFolder, PLATE_DEFINITION_EXTENSION);
+			string[] arrFiles = Directory.GetFiles(PlateDefinitionFolder, PLATE_DEFINITION_SEARCH_PATTERN);
 			Array.Sort(arrFiles, StringComparer.OrdinalIgnoreCase);
 
 			List<PlateListItem> lstItems = new List<PlateListItem>();
