@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using Garlario.At.Common;
 using Garlario.At.Common.Results;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
-using Garlario.At.Instrument.Common;
-using Garlario.At.Measurement.Server;
 using Xunit;
 
 namespace Garlario.At.Measurement.Tests
@@ -18,38 +14,6 @@ namespace Garlario.At.Measurement.Tests
     /// </summary>
     public class MeasurementRunTests
     {
-        private static Well ReadingWell(int iID, int iKineticID, string sWavelength, int iRefNumber, string sLabel)
-        {
-            ReadingLabel oLabel = new ReadingLabel();
-            oLabel.ID = iID + 2;
-            oLabel.Name = iRefNumber == 0 ? sLabel : "Ref1_" + sLabel;
-            oLabel.ScanType = ScanMode.None;
-            oLabel.RefID = iRefNumber;
-            oLabel.Settings = new ReadingSettings();
-            oLabel.Settings.Number = 1;
-            oLabel.Timing = new ReadingTime();
-            oLabel.ExFilter = new ReadingFilter();
-            oLabel.ExFilter.ID = iID + 3;
-            oLabel.ExFilter.Wavelength = sWavelength;
-            oLabel.ExFilter.Bandwidth = "0";
-            oLabel.ExFilter.Attenuation = "0";
-            oLabel.ExFilter.Usage = "ABS";
-
-            MeasurementReading oReading = new MeasurementReading();
-            oReading.ID = iID + 1;
-            oReading.RefID = iKineticID;
-            oReading.RefName = "KINETIC.RUN.CYCLE";
-            // one read per well; the steps leave it to the document default, which must not be
-            // 'none' (the reading's parse refuses that as fatal)
-            oReading.Actions.Add(oLabel);
-
-            Well oWell = new Well();
-            oWell.ID = iID;
-            oWell.Auto = true;
-            oWell.Actions.Add(oReading);
-            return oWell;
-        }
-
         /// <summary>
         /// Plate, range A1:B3, a kinetic cycle of 2 with a shaking, an incubation of 6 s (the plate
         /// goes to the heating position) and an absorbance at one wavelength with a reference
@@ -67,8 +31,8 @@ namespace Garlario.At.Measurement.Tests
             oAbsorbance.ID = 6;
             oAbsorbance.Name = "ABS";
             oAbsorbance.Description = "";
-            oAbsorbance.Actions.Add(ReadingWell(7, 5, sMeasurement, 0, "Label1"));
-            oAbsorbance.Actions.Add(ReadingWell(11, 5, sReference, 1, "Label1"));
+            oAbsorbance.Actions.Add(SimulatedReaderRun.ReadingWell(7, 5, sMeasurement, 0, "Label1"));
+            oAbsorbance.Actions.Add(SimulatedReaderRun.ReadingWell(11, 5, sReference, 1, "Label1"));
 
             Incubation oIncubation = new Incubation();
             oIncubation.ID = 15;
@@ -85,69 +49,25 @@ namespace Garlario.At.Measurement.Tests
             oKinetic.Actions.Add(oIncubation);
             oKinetic.Actions.Add(oAbsorbance);
 
-            PlateRange oRange = new PlateRange();
-            oRange.ID = 3;
-            oRange.Range = "A1:B3";
-            oRange.Actions.Add(oKinetic);
-
-            CyclePlate oPlate = new CyclePlate();
-            oPlate.ID = 2;
-            oPlate.PlateName = "Standard96ft";
-            oPlate.Actions.Add(oRange);
-
-            MeasurementManualCycle oCycle = new MeasurementManualCycle();
-            oCycle.ID = 1;
-            oCycle.CycleType = CycleType.Manual;
-            oCycle.Number = 1;
-            oCycle.Actions.Add(oPlate);
-
-            GarlarioMeasurement oMeasurement = new GarlarioMeasurement();
-            oMeasurement.Actions.Add(oCycle);
-            GarlarioFile oFile = new GarlarioFile();
-            oFile.DocumentContent = oMeasurement;
-            return oFile;
+            return SimulatedReaderRun.Script("A1:B3", oKinetic);
         }
 
         [Fact]
         public void SunriseMiniScriptRunsOnTheSimulatedReader()
         {
-            List<string> oMessages = new List<string>();
-            MCS oMcs = new MCS();
-            oMcs.LogOn("Garlario.At.Measurement.Tests_" + Guid.NewGuid());
-            oMcs.Subscribe("ReaderData", "", "", "", "", "", 0);
-            oMcs.MessageReceivedEvent += (sender, e) => { lock (oMessages) oMessages.Add(e.MsgValue); };
-
-            MeasurementServer oServer = new MeasurementServer();
-            Assert.True(oServer.Connect(InstrumentConnectionMethod.SearchAndConnect, "PORTTYPE=SIM, NAME=SU"));
-            try
+            using (SimulatedReaderRun oSimulated = new SimulatedReaderRun())
             {
                 // the first two filters of the reader: measurement and reference wavelength
-                List<int> oWavelengths = new List<int>();
-                foreach (NumRange oFilter in oServer.ConnectedReader.Excitation.GetExcitationWavelengthRange())
-                {
-                    if (oFilter.First > 0)
-                    {
-                        oWavelengths.Add(oFilter.First);
-                    }
-                }
-                string sMode = oServer.ConnectedReader.Shaking.GetShakingModeRange().First;
-                int iAmplitude = oServer.ConnectedReader.Shaking.GetShakingAmplitudeRange(sMode).First;
+                List<int> oWavelengths = oSimulated.Wavelengths();
+                string sMode = oSimulated.Server.ConnectedReader.Shaking.GetShakingModeRange().First;
+                int iAmplitude = oSimulated.Server.ConnectedReader.Shaking.GetShakingAmplitudeRange(sMode).First;
 
-                oServer.ActionsAsObjects = Script(oWavelengths[0].ToString(), oWavelengths[1].ToString(), sMode, iAmplitude);
-                Assert.True(oServer.IsValid(ValidationLevel.Error), string.Join("\n", oServer.Validate(ValidationLevel.Error)));
+                oSimulated.Load(Script(oWavelengths[0].ToString(), oWavelengths[1].ToString(), sMode, iAmplitude));
                 Guid oRun = Guid.NewGuid();
-                oServer.Run(oRun);
+                oSimulated.Server.Run(oRun);
 
                 // the kinetic cycle's end is the last message of the run
-                List<string> oAll = new List<string>();
-                for (int i = 0; i < 300 && !oAll.Any(m => m.Contains("Plate_Measurement_End_Cycle")); i++)
-                {
-                    Thread.Sleep(50);
-                    lock (oMessages)
-                    {
-                        oAll = new List<string>(oMessages);
-                    }
-                }
+                List<string> oAll = oSimulated.WaitFor(m => m.Contains("Plate_Measurement_End_Cycle"));
 
                 // the run header comes first: the result output starts on it and takes the device
                 // name before the '/' as the instrument type
@@ -201,11 +121,6 @@ namespace Garlario.At.Measurement.Tests
                 }
                 Assert.Equal(oExpected.OrderBy(k => k), oReads.Keys.OrderBy(k => k));
                 Assert.All(oReads.Values, n => Assert.Equal(1, n));
-            }
-            finally
-            {
-                oServer.Disconnect(false);
-                oMcs.Dispose();
             }
         }
     }
