@@ -85,13 +85,13 @@ namespace Garlario.At.Common.Results
                 return;
 
             // Waits at most 2000 ms (2 s) for other writers locking the same logger object.
-            if (!System.Threading.Monitor.TryEnter(m_oLogging,2000))
-                return;
+            bool bLocked = System.Threading.Monitor.TryEnter(m_oLogging,2000);
             m_oLogging.Error(Message);
             // Called while this thread holds the lock, so the message and its details go out
             // together; Monitor is reentrant, so the nested TryEnter does not wait.
             LogAdvancedInfo();
-            System.Threading.Monitor.Exit(m_oLogging);
+            if (bLocked)
+                System.Threading.Monitor.Exit(m_oLogging);
         }
 
         /// <summary>
@@ -104,11 +104,11 @@ namespace Garlario.At.Common.Results
                 return;
 
             // Locks the same object as Log, so direct calls are serialized with it.
-            if (!System.Threading.Monitor.TryEnter(m_oLogging, 2000))
-                return;
+            bool bLocked = System.Threading.Monitor.TryEnter(m_oLogging, 2000);
             string sMessage = CollectInformations.GetMessageText(this);
             m_oLogging.Error(sMessage);
-            System.Threading.Monitor.Exit(m_oLogging);
+            if (bLocked)
+                System.Threading.Monitor.Exit(m_oLogging);
         }
 
         #endregion
