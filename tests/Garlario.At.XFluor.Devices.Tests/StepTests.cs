@@ -7,6 +7,7 @@ using Garlario.At.Common.Controls;
 using Garlario.At.DocumentManagement;
 using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.XFluor.Core;
+using Garlario.At.XFluor.Device.ControlFunctions;
 using Garlario.At.XFluor.Device.SunriseMini;
 using Xunit;
 
@@ -258,6 +259,21 @@ namespace Garlario.At.XFluor.Device.Tests
             incubation.ValidateHandler();
             Assert.Equal(0, incubation.NumErrors);
             Assert.Equal("Warning: " + string.Format(ReaderTexts.GetString("ErrorTextIncubationTimeToSmall"), 5), incubation.GetErrorString());
+        }
+
+        /// <summary>
+        /// Renaming an item of a specification step (A1 to B1) reaches the names in the data and range
+        /// of a Success function; A10, which only starts with the old name, stays.
+        /// </summary>
+        [Fact]
+        public void RenameReachesOnlyTheWholeNameInSuccessDataAndRange()
+        {
+            Success success = new Success();
+            success.Data = new SpecificationItemData();
+            success.Parameter = "type:Success; compare:; data:A1+A10; range:A10-A1; true:; false:; cell:";
+            success.ItemNotification(Tools.NotificationMode.Rename, new Tools.ControlFunctionItem { OldName = "A1", Name = "B1" });
+            Assert.Equal("B1+A10", Find<TextBox>(success, "textBoxData").Text);
+            Assert.Equal("A10-B1", Find<TextBox>(success, "textBoxRange").Text);
         }
 
         private static List<string> Texts(string names, string prefix)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Garlario.At.XFluor.Device.Properties;
 
@@ -41,9 +42,10 @@ namespace Garlario.At.XFluor.Device.ControlFunctions
       Busy = true;
       if (mode == Tools.NotificationMode.Rename)
       {
-        // Replace works on substrings, so renaming "A1" to "B1" also turns "A10" into "B10".
-        textBoxData.Text = textBoxData.Text.Replace(item.OldName, item.Name);
-        textBoxRange.Text = textBoxRange.Text.Replace(item.OldName, item.Name);
+        // Only whole names are replaced, so renaming "A1" to "B1" leaves "A10" as it is.
+        string pattern = @"(?<!\w)" + Regex.Escape(item.OldName) + @"(?!\w)";
+        textBoxData.Text = Regex.Replace(textBoxData.Text, pattern, m => item.Name);
+        textBoxRange.Text = Regex.Replace(textBoxRange.Text, pattern, m => item.Name);
       }
       Busy = false;
     }
