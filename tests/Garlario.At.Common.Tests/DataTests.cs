@@ -72,6 +72,15 @@ namespace Garlario.At.Common.Tests
 		}
 
 		[Fact]
+		public void RDROleBinaryFrameIsPayloadPlusBinaryOverhead()
+		{
+			byte[] payload = { 0x41, 0x42, 0x43 };
+			byte[] frame = new RDROleEncoding().GetBytes(payload);
+			Assert.Equal(payload.Length + new RDROleEncoding().SizeOfBinaryOverhead, frame.Length);
+			Assert.Equal(RDROleEncoding.ETX, frame[payload.Length + 1]);
+		}
+
+		[Fact]
 		public void QueueKeepsOrderOverWrapAroundAndAcceptsOnlyWhatFits()
 		{
 			BinaryDataQueue queue = new BinaryDataQueue(4);

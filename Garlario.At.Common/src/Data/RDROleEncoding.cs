@@ -132,11 +132,10 @@ namespace Garlario.At.Common.Data {
             get { return sizeofSTX + sizeofETX + sizeofCS + sizeofCR; }
         }
         /// <summary>
-        /// Gets the overhead of the checksum.
+        /// Gets the overhead that GetBytes adds to a byte string: STX, ETX, checksum and CR.
         /// </summary>
         public override int SizeOfBinaryOverhead {
-            // Binary overhead counts only the one checksum byte, not the STX, ETX and CR markers.
-            get { return sizeofCS; }
+            get { return sizeofSTX + sizeofETX + sizeofCS + sizeofCR; }
         }
     }
 }
