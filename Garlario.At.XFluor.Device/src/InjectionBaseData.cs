@@ -1227,21 +1227,21 @@ namespace Garlario.At.XFluor.Device
 									arWasteTube.SetValue(iNegWasteTube, objGridPathItem.From.GridX, objGridPathItem.From.GridY);
 									objGridPathItem = objRectGridIt.Next();
 								}
+
+								objRectGridIt = new RectangularGridIterator(iGridX, iGridY, 1, 1, iGridX, iGridY);
+								GridPathItem gpItemAct = objRectGridIt.First(IterationStart.UpperLeft, IterationDirection.ColumnWise, IterationStepping.ByColumn, IterationOptimization.ChessBoard,
+													iFirstRow, iFirstCol, iLastRow, iLastCol);
+
+								while (gpItemAct != null)
+								{
+									int iSetValue = (int)arActWaste.GetValue(gpItemAct.From.GridX, gpItemAct.From.GridY); iSetValue += (int)arWasteTube.GetValue(gpItemAct.From.GridX, gpItemAct.From.GridY);
+									arActWaste.SetValue(iSetValue, gpItemAct.From.GridX, gpItemAct.From.GridY);
+									gpItemAct = objRectGridIt.Next();
+								}
 							}
 						}
 
 						objInjectData = (InjectionData)List.FindNextStripe(objInjectData, "idInjection");
-
-						objRectGridIt = new RectangularGridIterator(iGridX, iGridY, 1, 1, iGridX, iGridY);
-						GridPathItem gpItemAct = objRectGridIt.First(IterationStart.UpperLeft, IterationDirection.ColumnWise, IterationStepping.ByColumn, IterationOptimization.ChessBoard,
-											iFirstRow, iFirstCol, iLastRow, iLastCol);
-
-						while (gpItemAct != null)
-						{
-							int iSetValue = (int)arActWaste.GetValue(gpItemAct.From.GridX, gpItemAct.From.GridY); iSetValue += (int)arWasteTube.GetValue(gpItemAct.From.GridX, gpItemAct.From.GridY);
-							arActWaste.SetValue(iSetValue, gpItemAct.From.GridX, gpItemAct.From.GridY);
-							gpItemAct = objRectGridIt.Next();
-						}
 					}
 				}
 

@@ -262,6 +262,28 @@ namespace Garlario.At.XFluor.Device.Tests
         }
 
         /// <summary>
+        /// Two injections of 200 µl into well A1 of the 300 µl plate, the second under a plate range of
+        /// two selections (A1 and B2): A1 holds 400 µl and the injection step reports it.
+        /// </summary>
+        [Fact]
+        public void InjectionReportsAWellOverTheWorkingVolumeInAnySelectionOfItsRange()
+        {
+            StripeList list = Script(true, "idPlate", "idPlateRange@1", "idWell@2", "idInjection@3", "idPlateRange@1", "idWell@2", "idInjection@3");
+            ((RangeData)list.Items[1]).SelectedPlateRanges = "A1:A1|";
+            ((RangeData)list.Items[4]).SelectedPlateRanges = "A1:A1|B2:B2|";
+            foreach (InjectionData injection in new[] { list.Items[3], list.Items[6] })
+            {
+                injection.InjectorA = new InjectorValues(injection) { Used = true, Volume = new Garlario.At.Common.GarlarioDecimal(200),
+                    VolumeRange = new Garlario.At.Common.NumRange(1, 300), SpeedRange = new Garlario.At.Common.NumRange(1, 300),
+                    RefillSpeedRange = new Garlario.At.Common.NumRange(1, 300) };
+            }
+            StripeData data = list.Items[6];
+            data.ValidateHandler();
+            string text = new ResourceManager("Garlario.At.XFluor.Device.ResourceStringLocalize", typeof(PlateData).Assembly).GetString("ErrorTextInjectMaxWorkingVolume");
+            Assert.Contains("Err: " + string.Format(text, 300, 400), data.GetErrorString());
+        }
+
+        /// <summary>
         /// Renaming an item of a specification step (A1 to B1) reaches the names in the data and range
         /// of a Success function; A10, which only starts with the old name, stays.
         /// </summary>
