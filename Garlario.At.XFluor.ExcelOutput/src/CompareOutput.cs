@@ -108,16 +108,14 @@ namespace Garlario.At.XFluor.ExcelOutput
                     throw (new Exception("Failed to initialize the Xml document"));
                 }
 
-                // Keys are the positions recorded during output. The inserted-row count is added
-                // only to the row that is read, so a position is shifted by every InsertRow call,
-                // including calls made after that position was recorded.
+                // Keys are the positions recorded during output, moved down by InsertRow for each
+                // row inserted above them after they were recorded.
                 foreach (KeyValuePair<Point,string> kvpDataPoint in m_oDataPoints)
                 {
-                    if (!CompareData(GetExcelData(kvpDataPoint.Key.X, kvpDataPoint.Key.Y + m_iOffsetRowInserted), GetXmlData(kvpDataPoint.Value)))
+                    if (!CompareData(GetExcelData(kvpDataPoint.Key.X, kvpDataPoint.Key.Y), GetXmlData(kvpDataPoint.Value)))
                     {
                         string sColumn = "";
-						// Uses the unshifted position, so the result file shows the cell as it was
-						// recorded, not the row that was actually read.
+						// The result file shows the cell that was read.
 						ExcelApplication.ConvertToStringPosition(kvpDataPoint.Key.X, kvpDataPoint.Key.Y, ref sColumn);
                         // Each result line is the cell position, a tab, then the XPath whose value
                         // did not match.
@@ -723,13 +721,17 @@ namespace Garlario.At.XFluor.ExcelOutput
         /// <summary>
 		/// Moves and initializes the measurement information to an appropriate position.
 		/// This mehtod is called to insert extra rows between data and cycle/cuvetette headers.
-		/// Don't do anything special because it is sufficient to count the number of moves.
+		/// The recorded positions from the row on move down by one, as the rows of the sheet do.
 		/// </summary>
 		/// <param name="iRow">index</param>
 		protected override void InsertRow(int iRow)
 		{
-            // Only the number of inserts is counted, not where they happen. Compare adds that
-            // count to every recorded row.
+            Dictionary<Point, string> oDataPoints = new Dictionary<Point, string>();
+            foreach (KeyValuePair<Point, string> kvpDataPoint in m_oDataPoints)
+            {
+                oDataPoints.Add(kvpDataPoint.Key.Y >= iRow ? new Point(kvpDataPoint.Key.X, kvpDataPoint.Key.Y + 1) : kvpDataPoint.Key, kvpDataPoint.Value);
+            }
+            m_oDataPoints = oDataPoints;
             m_iOffsetRowInserted++;
 			return;
 		}

@@ -497,3 +497,51 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 		}
 	}
 }
+
+namespace Garlario.At.XFluor.ExcelOutput.Tests
+{
+	/// <summary>
+	/// CompareOutput checking the workbook of a run against its XML result, as the program's output "Compare" does.
+	/// </summary>
+	public class CompareOutputTests : IClassFixture<RunFixture>
+	{
+		private readonly RunFixture m_oRuns;
+
+		public CompareOutputTests(RunFixture oRuns)
+		{
+			m_oRuns = oRuns;
+		}
+
+		[Fact]
+		public void Compare_MatchesAKineticWhoseLateCycleInsertedAWarningRow()
+		{
+			// the fixture's kinetic of 2 cycles on the whole plate, with an interval the first cycle overruns: the
+			// warning of the second cycle is inserted into the section header above the table
+			System.Reflection.BindingFlags eFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			GarlarioFile oScript = (GarlarioFile)typeof(RunFixture).GetMethod("Script", eFlags).Invoke(m_oRuns, new object[] { 2 });
+			PlateRange oRange = (PlateRange)((CyclePlate)((MeasurementManualCycle)((GarlarioMeasurement)oScript.DocumentContent).Actions[0]).Actions[0]).Actions[0];
+			oRange.Range = "A1~H12";
+			((MeasurementKinetic)oRange.Actions[0]).TimeSpan = new TimeSpan(1);
+			((MeasurementKinetic)oRange.Actions[0]).MaxDeviation = TimeSpan.FromHours(1);
+			string sWorkbook = Path.Combine(m_oRuns.Folder, "late.xls");
+			string sXml = Path.Combine(m_oRuns.Folder, "late.xml");
+			CompareOutput oCompare = new CompareOutput();
+			MultipleOutput oOutput = new MultipleOutput();
+			oOutput.OutputList.Add((ExcelOutput)Activator.CreateInstance(typeof(RunFixture).GetNestedType("SavedExcelOutput", eFlags), sWorkbook));
+			oOutput.OutputList.Add(new XmlOutput(sXml));
+			oOutput.OutputList.Add(oCompare);
+
+			ConnectReader oReader = new ConnectReader();
+			Assert.True(oReader.Connect("PORTTYPE=SIM, NAME=SU", InstrumentConnectionMethod.SearchAndConnect, null));
+			ManualResetEvent oStopped = new ManualResetEvent(false);
+			oReader.SetScriptStoppedHandler(delegate(string s) { oStopped.Set(); });
+			oReader.StartScript(oScript, "late", new DeviceCapabilities(), null, oOutput);
+			Assert.True(oStopped.WaitOne(180000));
+			oReader.Disconnect();
+
+			string sResult = Path.Combine(m_oRuns.Folder, "late.txt");
+			Assert.True(oCompare.Compare(sWorkbook, "Sheet1", sXml, sResult), string.Join(Environment.NewLine, File.ReadAllLines(sResult)));
+		}
+
+	}
+}
