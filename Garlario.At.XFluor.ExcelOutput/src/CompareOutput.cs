@@ -305,10 +305,9 @@ namespace Garlario.At.XFluor.ExcelOutput
             }
 
             // The tolerance is taken from the Excel value. With Excel at 100, an XML value from 90
-            // to 110 passes. With a negative Excel value the bounds swap and no nonzero value
-            // passes; zero matches only zero.
-            if (((dExcelData * 0.9) > dXmlData) ||
-                ((dExcelData * 1.1) < dXmlData))
+            // to 110 passes; with Excel at -100, one from -110 to -90. Zero matches only zero.
+            if ((Math.Min(dExcelData * 0.9, dExcelData * 1.1) > dXmlData) ||
+                (Math.Max(dExcelData * 0.9, dExcelData * 1.1) < dXmlData))
             {
                 return false;
             }

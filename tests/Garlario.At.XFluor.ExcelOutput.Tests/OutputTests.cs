@@ -543,5 +543,41 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			Assert.True(oCompare.Compare(sWorkbook, "Sheet1", sXml, sResult), string.Join(Environment.NewLine, File.ReadAllLines(sResult)));
 		}
 
+		[Fact]
+		public void Compare_MatchesTheSameNegativeValueInWorkbookAndXml()
+		{
+			// the value of B2 (and of the wells that read the same) set to -0.5 in copies of both files
+			RunResult oRun = m_oRuns.Endpoint;
+			string sWorkbook = Path.Combine(m_oRuns.Folder, "negative.xls");
+			string sXml = Path.Combine(m_oRuns.Folder, "negative.xml");
+			XmlDocument oDoc = new XmlDocument();
+			oDoc.Load(oRun.Xml);
+			string sB2 = oDoc.SelectSingleNode("//Well[@Pos='B2']/Single").InnerText;
+			foreach (XmlNode oSingle in oDoc.SelectNodes("//Well/Single"))
+			{
+				if (oSingle.InnerText == sB2)
+				{
+					oSingle.InnerText = "-0.5";
+				}
+			}
+			oDoc.Save(sXml);
+			ExcelApplication oExcel = new ExcelApplication(false, true);
+			oExcel.OpenWorkbook(oRun.Workbook, false, false);
+			for (int nRow = 1; nRow <= 150; nRow++)
+			{
+				for (int nCol = 1; nCol <= 20; nCol++)
+				{
+					if (oRun.Sent["B2/1"].Equals(oExcel.GetPosition(nCol, nRow)))
+					{
+						oExcel.SetPosition(nCol, nRow, -0.5);
+					}
+				}
+			}
+			oExcel.SaveWorkbook(sWorkbook);
+			oExcel.CloseWorkbook();
+
+			string sResult = Path.Combine(m_oRuns.Folder, "negative.txt");
+			Assert.True(oRun.Compare.Compare(sWorkbook, "Sheet1", sXml, sResult), string.Join(Environment.NewLine, File.ReadAllLines(sResult)));
+		}
 	}
 }
