@@ -188,11 +188,13 @@ namespace Garlario.At.XFluor.Device.SunriseMini
             objInfo.AddValue("MeasurementUsage"     , m_objMeasurementWavelength.Usage);
             objInfo.AddValue("MeasurementWavelength", m_objMeasurementWavelength.Wavelength);
             objInfo.AddValue("MeasurementBandwidth" , m_objMeasurementWavelength.Bandwidth);
+            objInfo.AddValue("MeasurementAttenuation", m_objMeasurementWavelength.Attenuation);
 
             objInfo.AddValue("ReferenceName"      , m_objReferenceWavelength.Name);
             objInfo.AddValue("ReferenceUsage"     , m_objReferenceWavelength.Usage);
             objInfo.AddValue("ReferenceWavelength", m_objReferenceWavelength.Wavelength);
             objInfo.AddValue("ReferenceBandwidth" , m_objReferenceWavelength.Bandwidth);
+            objInfo.AddValue("ReferenceAttenuation", m_objReferenceWavelength.Attenuation);
 
             objInfo.AddValue("UseReference", m_bUseReference);
             objInfo.AddValue("NumberOfReads", (decimal)m_oNumberOfReads);
@@ -213,16 +215,18 @@ namespace Garlario.At.XFluor.Device.SunriseMini
             string strMeasurementUsage = objInfo.GetString("MeasurementUsage");
             int iMeasurementWavelength = objInfo.GetInt32("MeasurementWavelength");
             int iMeasurementBandwidth = objInfo.GetInt32("MeasurementBandwidth");
+            int iMeasurementAttenuation = objInfo.GetInt32("MeasurementAttenuation");
 
             string strRefernceName = objInfo.GetString("ReferenceName");
             string strRefernceUsage = objInfo.GetString("ReferenceUsage");
             int iRefernceWavelength = objInfo.GetInt32("ReferenceWavelength");
             int iRefernceBandwidth = objInfo.GetInt32("ReferenceBandwidth");
+            int iRefernceAttenuation = objInfo.GetInt32("ReferenceAttenuation");
 
-            // Restored entries are rebuilt from name, usage, wavelength and bandwidth only,
-            // because those are the only filter fields written to the stream.
-            m_objMeasurementWavelength = new XFluorFilterEntry(strMeasurementName, strMeasurementUsage, iMeasurementWavelength, iMeasurementBandwidth);
-            m_objReferenceWavelength =   new XFluorFilterEntry(strRefernceName   , strRefernceUsage,    iRefernceWavelength   , iRefernceBandwidth);
+            // Restored entries are rebuilt from name, usage, wavelength, bandwidth and attenuation
+            // only, because those are the only filter fields written to the stream.
+            m_objMeasurementWavelength = new XFluorFilterEntry(strMeasurementName, strMeasurementUsage, iMeasurementWavelength, iMeasurementBandwidth, iMeasurementAttenuation);
+            m_objReferenceWavelength =   new XFluorFilterEntry(strRefernceName   , strRefernceUsage,    iRefernceWavelength   , iRefernceBandwidth   , iRefernceAttenuation);
 
             m_bUseReference             = objInfo.GetBoolean("UseReference");
             m_oNumberOfReads = (GarlarioDecimal)objInfo.GetDecimal("NumberOfReads");

@@ -1,17 +1,21 @@
 using System;
+using System.IO;
 using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Garlario.At.DocumentManagement;
+using Garlario.At.DocumentManagement.Reader;
 using Garlario.At.XFluor.Core;
 using Garlario.At.XFluor.Device.ControlFunctions;
+using Garlario.At.XFluor.Device.SunriseMini;
 using Xunit;
 
 namespace Garlario.At.XFluor.Device.Tests
 {
     /// <summary>
     /// The data behind the general steps of the XFluor front end: well names, a wait step read back
-    /// from its document node, the validation of kinetics and specification items, and the edits of
-    /// a specification function.
+    /// from its document node, the validation of kinetics and specification items, the edits of
+    /// a specification function, and an absorbance step restored by its serializer.
     /// </summary>
     public class StepDataTests : IClassFixture<DeviceFixture>
     {
@@ -101,6 +105,27 @@ namespace Garlario.At.XFluor.Device.Tests
 
             ((CheckBox)function.Controls.Find("checkBoxShowMOD", true)[0]).Checked = false;
             Assert.Contains("mod:0", item.Items[0].Value);
+        }
+
+        [Fact]
+        public void AbsorbanceFilterAttenuationComesBackFromTheStripeSerializerIntoTheDocument()
+        {
+            StripeList list = Script("idPlate", "idAbsorbanceSingle@1");
+            SunriseMiniAbsorbanceSingleData abs = (SunriseMiniAbsorbanceSingleData)list.Items[1];
+            abs.MeasurementWavelength = new XFluorFilterEntry("492 nm", "ABS", 4920, 100, 3);
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, abs);
+            stream.Position = 0;
+            SunriseMiniAbsorbanceSingleData copy = (SunriseMiniAbsorbanceSingleData)new BinaryFormatter().Deserialize(stream);
+
+            list.RemoveStripe(abs);
+            list.InsertStripe(1, copy);
+            copy.Device = m_oFixture.Device;
+            copy.Indent = 1;
+            list.PrepareGenerateXML();
+            MeasurementAbsorbance node = (MeasurementAbsorbance)copy.GetFileNode().Root;
+            ReadingLabel label = (ReadingLabel)((MeasurementReading)((Well)node.Actions[0]).Actions[0]).Actions[0];
+            Assert.Equal("3", label.ExFilter.Attenuation);
         }
     }
 }
