@@ -363,7 +363,7 @@ namespace Garlario.At.XFluor.Device {
 		}
 
 		protected bool CheckWavelengthRange(int nFrom, int nTo, int nStep, NumRangeCollection objRange, string strItem) {
-			bool bCheckOK = true;
+			bool bCheckOK = false;
 			int nMeasurements = 0;
 			int nWLMinTtl = 0;
 			int nWLMaxTtl = 0;
@@ -377,8 +377,7 @@ namespace Garlario.At.XFluor.Device {
 			  bool bMax = CheckRange((GarlarioDecimal) (decimal) (nTo / 10), (nWLMinTtl / 10), (nWLMaxTtl / 10), Resources.WavelengthTo, Resources.Unit_nm);
 
 			  // Min/max order and step are only checked once both ends are inside the device
-			  // range; a failing range check does not change the returned value, which stays true
-			  // unless the step check fails.
+			  // range; the method returns true only when every one of these checks passes.
 			  if (bMin) {
 				  if (bMax) {
 						bool bMinMax = CheckMinMax(nFrom / 10, nTo / 10, Resources.Wavelength, Resources.Unit_nm);

@@ -1,5 +1,8 @@
+using System.Reflection;
 using System.Windows.Forms;
+using Garlario.At.Common;
 using Garlario.At.XFluor.Core;
+using Garlario.At.XFluor.Device.SunriseMini;
 using Xunit;
 
 namespace Garlario.At.XFluor.Device.Tests
@@ -31,6 +34,21 @@ namespace Garlario.At.XFluor.Device.Tests
                 Assert.Equal(620, selection.Wavelength);
                 Assert.Equal(0, selection.Attenuation);
             }
+        }
+
+        /// <summary>
+        /// The wavelength range check of a measurement step against a reader range of 300..700 nm (held
+        /// in tenths of a nanometre): a range reaching past 700 nm, or running backwards, fails.
+        /// </summary>
+        [Fact]
+        public void WavelengthRangeOutsideTheReaderOrBackwardsFailsTheCheck()
+        {
+            SunriseMiniAbsorbanceSingleData step = new SunriseMiniAbsorbanceSingleData();
+            MethodInfo check = typeof(BaseMeasurementData).GetMethod("CheckWavelengthRange", BindingFlags.Instance | BindingFlags.NonPublic);
+            NumRangeCollection reader = new NumRangeCollection("3000~7000:10");
+            Assert.True((bool)check.Invoke(step, new object[] { 4000, 5000, 100, reader, "Wavelength" }));
+            Assert.False((bool)check.Invoke(step, new object[] { 4000, 8000, 100, reader, "Wavelength" }));
+            Assert.False((bool)check.Invoke(step, new object[] { 5000, 4000, 100, reader, "Wavelength" }));
         }
     }
 }
