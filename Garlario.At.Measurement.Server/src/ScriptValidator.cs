@@ -277,13 +277,16 @@ namespace Garlario.At.Measurement.Server
                                         if (bTimeFound)
                                         {
                                             bTimeFound = false;
-                                            // The loop ends at the first entry, so any non-empty
-                                            // list sets bTimeFound. The time value is never parsed
-                                            // or compared here.
                                             foreach (string sValue in arrSplitTime)
                                             {
-                                                bTimeFound = true;
-                                                break;
+                                                // Each entry is a value or a range such as
+                                                // "1~999:1", and the time in whole seconds, as the
+                                                // shaking action sends it, must lie in one of them.
+                                                if (new NumRange(sValue).Exists((int)(oShakingAction.Time.Ticks / TimeSpan.TicksPerSecond)))
+                                                {
+                                                    bTimeFound = true;
+                                                    break;
+                                                }
                                             }
 
                                             if (!bTimeFound)

@@ -74,5 +74,23 @@ namespace Garlario.At.Measurement.Tests
             oMessages = oActions.Validate(new DefinitionState(oDefinition, ValidationLevel.Error));
             Assert.Equal(new[] { 100, 100, 100 }, oMessages.Select(m => m.ErrorCode).ToArray());
         }
+
+        [Fact]
+        public void ShakingTimeOutsideTheReadersTimeRangeIsReported()
+        {
+            GarlarioReaderDefinition oDefinition = new GarlarioReaderDefinition();
+            oDefinition.ShakingDef = new ShakingDef();
+            oDefinition.ShakingDef.ModeRange = "LINEAR";
+            // as the Sunrise Mini answers #SHAKING TIME
+            oDefinition.ShakingDef.TimeRange.Add("LINEAR", "1~999:1");
+
+            ActionList oActions = new ActionList();
+            oActions.Add(Shake(1, ShakingMode.Linear, 0, 999));    // fits
+            oActions.Add(Shake(2, ShakingMode.Linear, 0, 1000));   // too long
+
+            ValidationMessages oMessages = oActions.Validate(new DefinitionState(oDefinition, ValidationLevel.Error));
+
+            Assert.Equal(new[] { 131 }, oMessages.Select(m => m.ErrorCode).ToArray());
+        }
     }
 }
