@@ -811,10 +811,10 @@ namespace Garlario.At.Instrument.Common.Reader
                 public const string EmScan =    "FI.BOTTOM.EMSCAN";
                 public const string SyncScan =  "FI.BOTTOM.SYNCSCAN";
                 /// <summary>
-                /// Bottom 3D scan key as the code spells it; code comparing against it has to use
-                /// this exact text.
+                /// Bottom 3D scan key, spelled as the reader definitions key it (see
+                /// HasFluoresenceScan).
                 /// </summary>
-                public const string Scan3D =    "FI.BOOTOM.3DSCAN";
+                public const string Scan3D =    "FI.BOTTOM.3DSCAN";
             }
         }
 

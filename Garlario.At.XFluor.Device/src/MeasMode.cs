@@ -46,7 +46,7 @@ namespace Garlario.At.XFluor.Device
                 public const string ExScan = "FI.BOTTOM.EXSCAN";
                 public const string EmScan = "FI.BOTTOM.EMSCAN";
                 public const string SyncScan = "FI.BOTTOM.SYNCSCAN";
-                public const string Scan3D = "FI.BOOTOM.3DSCAN";
+                public const string Scan3D = "FI.BOTTOM.3DSCAN";
             }
         }
         public class Pol // Polarization
