@@ -268,7 +268,7 @@ namespace Garlario.At.Communication.Port.SIM.Common
 
             if (arrParam.Length >= 1)
             {
-                if (!Information.IsNumeric(arrParam[0]))
+                if (!Information.IsNumeric(arrParam[0]) && arrParam[0] != "ALL")
                 {
                     SetErrorAnswer(CErrors.BAD_PARAM, "Parameter is not supported.");
                     return;
@@ -281,8 +281,8 @@ namespace Garlario.At.Communication.Port.SIM.Common
                 }
             }
 
-            // This is reached only with no parameters or a numeric first parameter, since anything
-            // else returned above, so in LUM mode every request is rejected.
+            // This is reached only with no parameters, a numeric first parameter or ALL, since
+            // anything else returned above, so in LUM mode every request but ALL is rejected.
             if ((m_eReadMode == READMODE.LUM) && ((arrParam.Length == 0) || ((arrParam.Length >= 1) && (Information.IsNumeric(arrParam[0])))))
             {
                 SetErrorAnswer(CErrors.BAD_PARAM, "No excitation filter settings available in LUM mode.");
