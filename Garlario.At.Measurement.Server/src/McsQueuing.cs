@@ -25,8 +25,8 @@ namespace Garlario.At.Measurement.Server
         private Thread m_threadProcessing;
         private Queue<string> m_queue = new Queue<string>();
         /// <summary>
-        /// Manual reset: the event stays signalled until the worker has drained the queue and
-        /// resets it on purpose.
+        /// Manual reset: the event stays signalled until the worker resets it, each time before it
+        /// looks at the queue.
         /// </summary>
         private EventWaitHandle m_queueEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
         private MCS m_oMcs;
@@ -135,6 +135,9 @@ namespace Garlario.At.Measurement.Server
         {
             while (true)
             {
+                // The reset comes before the queue is looked at, so an item enqueued from here on
+                // sets the event again and the wait below returns at once.
+                m_queueEvent.Reset();
                 if (m_queue.Count > 0)
                 {
                     do
@@ -150,11 +153,6 @@ namespace Garlario.At.Measurement.Server
                             m_oMcs.PostMessage(m_sReceiver, m_sMsgType, message, "", "", false, 0, 2);
                     }
                     while (m_queue.Count > 0);
-
-                    // The reset happens after the drain loop; an item enqueued between the last
-                    // Count check and this reset waits until the next enqueue sets the event
-                    // again.
-                    m_queueEvent.Reset();
                 }
                 m_queueEvent.WaitOne();
             }
