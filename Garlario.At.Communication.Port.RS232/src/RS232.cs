@@ -379,7 +379,8 @@ namespace Garlario.At.Communication.Port
         #region Port Event Handling
         /// <summary>
         /// Runs on the SerialPort event thread. All pending bytes are moved into the base read
-        /// queue, and ReadDataEvent is set so a waiting reader wakes up.
+        /// queue, and ReadDataEvent is set so a waiting reader wakes up. A failure is reported to
+        /// the exception listeners, not thrown.
         /// </summary>
         private void ReceivedEvent(Object sender, SerialDataReceivedEventArgs e)
         {            
@@ -405,7 +406,13 @@ namespace Garlario.At.Communication.Port
             catch (Exception ex)
             {
                 m_oLogging.Error("ReceivedEvent catched OUTER with: " + ex.Message);
-                throw new CommunicationException("ERR_READ_FROM_DEVICE|" + m_sPortDescription, ex);
+                // Nothing above this event thread catches, so the error goes to the port's
+                // exception listeners, as the USB read thread does.
+                CommunicationException oReadEx = new CommunicationException("ERR_READ_FROM_DEVICE|" + m_sPortDescription, ex);
+                foreach (ExceptionListener listener in m_ExceptionListeners)
+                {
+                    listener(this, oReadEx);
+                }
             }
             finally
             {
