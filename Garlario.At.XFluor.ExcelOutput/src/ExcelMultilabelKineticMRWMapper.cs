@@ -837,12 +837,18 @@ namespace Garlario.At.XFluor.ExcelOutput
 
     private int CycleToColumn(int cycle)
     {
-      // Both branches return the cycle unchanged.
+      // Multiple reads count their columns by cycle. Otherwise a chosen range starts at column 1
+      // with FromCycle, as GetColCount and GetColHeader count it, and cycles outside it give -1,
+      // which ToVirtualPoint drops.
       if (Section.GetNumberOfMRWPoints(m_nCurrentSubSectionLevel) > 1)
       {
         return cycle;
       }
-      return (cycle);
+      if (!m_bAllCycles && (cycle < Section.GetSettings().FromCycle || cycle > Section.GetSettings().ToCycle))
+      {
+        return -1;
+      }
+      return (CycleOffset(cycle) + 1);
     }
     #endregion
   }

@@ -496,6 +496,52 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MeanTime, 1, 2, 2)));
 		}
 	}
+
+	/// <summary>
+	/// The multiple-reads view of a multilabel kinetic of A1:B3 showing the cycles 3 to 5, where the first label has
+	/// one read per well and the second four.
+	/// </summary>
+	public class MultilabelKineticMRWMapperTests
+	{
+		private static ExcelPoint Point(ExcelPoint.ContentTypes eType, int nCycle)
+		{
+			ExcelPoint oPoint = new ExcelPoint();
+			oPoint.ContentType = eType;
+			oPoint.Row = 1;
+			oPoint.Col = 2;
+			oPoint.Cycle = nCycle;
+			return oPoint;
+		}
+
+		[Fact]
+		public void OneReadLabel_PutsTheShownCyclesUnderTheirHeadersAndLeavesOutTheOthers()
+		{
+			Connect.MeasurementSectionImpl oSection = new Connect.MeasurementSectionImpl(null, null, null, false, true);
+			oSection.ResultSettings.Mode = MeasurementSectionSettings.Modes.Multilabel;
+			oSection.ResultSettings.Kinetic = MeasurementSectionSettings.Kinetics.Kinetic;
+			oSection.ResultSettings.View = MeasurementSectionSettings.Views.MultipleReadsPerWell;
+			oSection.ResultSettings.DisplayCycle = MeasurementSectionSettings.DisplayCycles.FromTo;
+			oSection.ResultSettings.FromCycle = 3;
+			oSection.ResultSettings.ToCycle = 5;
+			foreach (int nPoints in new int[] { 1, 4 })
+			{
+				Connect.Label oLabel = new Connect.Label(0);
+				oLabel.MultipleReadsPerWellPoints = nPoints;
+				oSection.LabelList.Add(oLabel);
+			}
+			// the label count that parsing the readings keeps
+			typeof(Connect.MeasurementSectionImpl).GetField("m_nLabels", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(oSection, 2u);
+			ExcelViewModeMapper oMapper = ExcelViewModeMapper.CreateViewModeMapper(oSection, new ExcelDataReducedMapper("(0,0)-(2,1)", 8, 12, false), null, false);
+
+			Assert.Equal(3, oMapper.GetColCount(0));
+			Assert.Equal("3", oMapper.GetColHeader(0, 0));
+			int nFirstCol = oMapper.ToVirtualPoint(new ExcelPoint { ContentType = ExcelPoint.ContentTypes.ColHeader }).Col;
+			Assert.Equal(nFirstCol, oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MultipleReadsPerWell, 3)).Col);
+			Assert.Equal(nFirstCol + 2, oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.CycleTemp, 5)).Col);
+			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MultipleReadsPerWell, 2)));
+			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MultipleReadsPerWell, 6)));
+		}
+	}
 }
 
 namespace Garlario.At.XFluor.ExcelOutput.Tests
