@@ -43,7 +43,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 		/// <summary>
 		/// The Excel output whose workbook is saved when it closes (before the CompareOutput quits Excel).
 		/// </summary>
-		private class SavedExcelOutput : ExcelOutput
+		internal class SavedExcelOutput : ExcelOutput
 		{
 			private readonly string m_sFile;
 
@@ -155,7 +155,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 		/// <summary>
 		/// Plate, range A1:B3, an absorbance at 405 nm (inside a kinetic of nCycles cycles when nCycles &gt; 0).
 		/// </summary>
-		private GarlarioFile Script(int nCycles)
+		internal GarlarioFile Script(int nCycles)
 		{
 			ReadingLabel oLabel = Item(new ReadingLabel());
 			oLabel.Name = "OD405";
@@ -542,10 +542,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			Assert.Null(oMapper.ToVirtualPoint(Point(ExcelPoint.ContentTypes.MultipleReadsPerWell, 6)));
 		}
 	}
-}
 
-namespace Garlario.At.XFluor.ExcelOutput.Tests
-{
 	/// <summary>
 	/// CompareOutput checking the workbook of a run against its XML result, as the program's output "Compare" does.
 	/// </summary>
@@ -563,8 +560,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 		{
 			// the fixture's kinetic of 2 cycles on the whole plate, with an interval the first cycle overruns: the
 			// warning of the second cycle is inserted into the section header above the table
-			System.Reflection.BindingFlags eFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-			GarlarioFile oScript = (GarlarioFile)typeof(RunFixture).GetMethod("Script", eFlags).Invoke(m_oRuns, new object[] { 2 });
+			GarlarioFile oScript = m_oRuns.Script(2);
 			PlateRange oRange = (PlateRange)((CyclePlate)((MeasurementManualCycle)((GarlarioMeasurement)oScript.DocumentContent).Actions[0]).Actions[0]).Actions[0];
 			oRange.Range = "A1~H12";
 			((MeasurementKinetic)oRange.Actions[0]).TimeSpan = new TimeSpan(1);
@@ -573,7 +569,7 @@ namespace Garlario.At.XFluor.ExcelOutput.Tests
 			string sXml = Path.Combine(m_oRuns.Folder, "late.xml");
 			CompareOutput oCompare = new CompareOutput();
 			MultipleOutput oOutput = new MultipleOutput();
-			oOutput.OutputList.Add((ExcelOutput)Activator.CreateInstance(typeof(RunFixture).GetNestedType("SavedExcelOutput", eFlags), sWorkbook));
+			oOutput.OutputList.Add(new RunFixture.SavedExcelOutput(sWorkbook));
 			oOutput.OutputList.Add(new XmlOutput(sXml));
 			oOutput.OutputList.Add(oCompare);
 
