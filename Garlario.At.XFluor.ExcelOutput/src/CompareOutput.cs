@@ -57,11 +57,6 @@ namespace Garlario.At.XFluor.ExcelOutput
         private XmlDocument m_oXmlDoc;
        
         /// <summary>
-        /// Number of inserted rows
-        /// </summary>
-        private int m_iOffsetRowInserted =0;
-
-        /// <summary>
         /// Parameter to store the validation results
         /// </summary>
         private string m_sValidationResult = "";
@@ -731,7 +726,6 @@ namespace Garlario.At.XFluor.ExcelOutput
                 oDataPoints.Add(kvpDataPoint.Key.Y >= iRow ? new Point(kvpDataPoint.Key.X, kvpDataPoint.Key.Y + 1) : kvpDataPoint.Key, kvpDataPoint.Value);
             }
             m_oDataPoints = oDataPoints;
-            m_iOffsetRowInserted++;
 			return;
 		}
 
